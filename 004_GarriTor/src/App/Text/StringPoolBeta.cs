@@ -1,0 +1,86 @@
+namespace App.Text
+{
+	using global::System.Reflection;
+
+	internal sealed class StringPoolBeta
+	{
+		internal static string DecodeString(int id)
+		{
+			int num = id ^ 0x609DF65E;
+			string text;
+			if ((text = StringPoolBeta.cache[num]) == null)
+			{
+				switch (num)
+				{
+				default:
+					text = null;
+					break;
+				case 0:
+					text = "";
+					break;
+				case 1:
+					text = "";
+					break;
+				case 2:
+					text = "";
+					break;
+				case 3:
+					text = "";
+					break;
+				case 4:
+					text = "ଡ܂ԼɃ";
+					break;
+				case 5:
+					text = "";
+					break;
+				case 6:
+					text = "";
+					break;
+				case 7:
+					text = "";
+					break;
+				case 8:
+					text = "";
+					break;
+				case 9:
+					text = "";
+					break;
+				case 10:
+					text = "";
+					break;
+				}
+				string text2 = text;
+				int num2 = text2.Length;
+				char[] array = new char[num2];
+				char[] array2 = keyChars;
+				int num3 = array2.Length;
+				for (int i = 0; i < num2; i++)
+				{
+					array[i] = (char)(text2[i] ^ array2[(i + id) % num3]);
+				}
+				text = new string(array);
+				StringPoolBeta.cache[num] = text;
+			}
+			return text;
+		}
+
+		private static readonly char[] keyChars;
+
+		private static readonly string[] cache;
+
+		static StringPoolBeta()
+		{
+			byte[] publicKeyToken = Assembly.GetExecutingAssembly().GetName().GetPublicKeyToken();
+			int num = publicKeyToken.Length;
+			char[] array = new char[num];
+			for (int i = 0; i < num; i++)
+			{
+				int num2 = (int)publicKeyToken[i];
+				num2 &= 0xFF;
+				array[i] = (char)(num2 ^ (num2 << 4));
+			}
+			StringPoolBeta.keyChars = array;
+			StringPoolBeta.cache = new string[11];
+		}
+	}
+}

@@ -1,0 +1,16 @@
+namespace GarriTor.MP4Toolkit
+{
+    using System; 
+
+    public class ColorParameterBox : Box
+    {
+        public string ColorParameterType; //string attribute ( 'nclx' or 'nclc' )
+
+        /// <summary>
+        /// Each index is an unsigned 16-bit value, range 0 to 65535.
+        /// </summary>
+        public UInt16 PrimariesIndex;
+        public UInt16 TransferFunctionIndex;
+        public UInt16 MatrixIndex;
+    }
+}

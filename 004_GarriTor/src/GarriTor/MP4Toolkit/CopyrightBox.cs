@@ -1,0 +1,52 @@
+namespace GarriTor.MP4Toolkit
+{
+	/// <summary>
+	/// Copyright box.
+	/// </summary>
+	internal class CopyrightBox : FullBox
+	{
+		/// <summary>
+		/// ISO-639-2/T language code
+		/// </summary>
+		public ushort Language;
+		
+		/// <summary>
+		/// Copyright notice
+		/// </summary>
+		public string Notice;
+
+		/// <summary>
+		/// Constructor
+		/// </summary>
+		public CopyrightBox(Box box) 
+			: base(box)
+		{
+			Language = sr.ReadUShort();
+			byte[] buf = sr.ReadZeroTerminatedByteArraySafe((int)(SizeWithoutHeader - LocalReaderBytesRead));
+			if (buf[0] == 0xFE && buf[1] == 0xFF)
+			{
+				Notice = System.Text.Encoding.Unicode.GetString(buf, 2, buf.Length - 2);
+			}
+			else
+			{
+				Notice = System.Text.UTF8Encoding.UTF8.GetString(buf);
+			}
+		}
+
+		/// <summary>
+		/// Writes the box to a byte stream.
+		/// </summary>
+		/// <param name="hostWriter"></param>
+		public override MP4StreamWriter WriteBox(MP4StreamWriter hostWriter)
+		{
+			MP4StreamWriter writer = new MP4StreamWriter();
+			
+			writer.WriteUShort(Language);
+			writer.WriteStringUTF8ZeroTerminated(Notice);
+
+			writer.ReadFrom(hostWriter);
+
+			return base.WriteBox(writer);
+		}
+	}
+}

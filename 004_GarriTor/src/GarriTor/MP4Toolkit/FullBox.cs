@@ -1,0 +1,31 @@
+using System;
+
+namespace GarriTor.MP4Toolkit
+{
+    public class FullBox : Box
+    {
+        public byte Version;
+        public uint Flags;
+        public FullBox(BoxType boxtype, byte version, uint flags) :
+            base(boxtype)
+        {
+            Version = version;
+            Flags = flags;
+        }
+        public FullBox(Box box) : base(box)
+        {
+            Version = cm.ReadByte();
+            Flags = cm.ReadUint24();
+        }
+        public override MP4StreamWriter WriteBox(MP4StreamWriter hostWriter)
+        {
+            MP4StreamWriter writer = new MP4StreamWriter();
+            // Version and the 24-bit flags make a 4-byte prefix. It is placed before the derived
+            // box's fields, which arrive through hostWriter.
+            writer.WriteByte(Version);
+            writer.WriteUint24(Flags);
+            writer.ReadFrom(hostWriter);
+            return (base.WriteBox(writer));
+        }
+    }
+}

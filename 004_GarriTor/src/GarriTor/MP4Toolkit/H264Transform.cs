@@ -1,0 +1,117 @@
+using System;
+
+namespace GarriTor.MP4Toolkit
+{
+	internal class H264Transform
+	{
+		int currentOffset;
+		int bufferSize;
+
+		H264NalType FindStartCode(byte[] buffer)
+		{
+			while (currentOffset < bufferSize - 3)
+			{
+				if (buffer[currentOffset] == 0 && buffer[currentOffset+1] == 0 && buffer[currentOffset+2] == 1)
+				{
+					H264NalType n = (H264NalType)(byte)(buffer[currentOffset + 3] & 0x1f);
+					return n;
+				}
+
+				currentOffset++;
+			}
+
+			return H264NalType.NAL_UT_RESERVED;
+		}
+
+		public H264TransformPackage TransformNal(MediaPackage mp)
+		{
+			H264TransformPackage transformPackage = new H264TransformPackage();
+
+			MP4StreamWriter writer = new MP4StreamWriter();
+
+			this.currentOffset = 0; //start
+			this.bufferSize = mp.DataLength;
+			H264NalType n = FindStartCode(mp.Buffer);
+			int lastOffset = 0;
+
+			while (currentOffset < bufferSize - 3 && (byte)n != 0)
+			{
+				if ((byte)n != 0)
+				{
+					lastOffset = currentOffset;
+					currentOffset++; //because zeros are common last offset stays desired value
+					FindStartCode(mp.Buffer);
+
+					if (n == H264NalType.NAL_UT_SPS || n == H264NalType.NAL_UT_SPS_EX)
+					{
+						if(currentOffset == bufferSize - 3)
+							currentOffset += 3;
+						else
+							currentOffset--;
+
+						lastOffset += 3;
+
+						int length = currentOffset - lastOffset + 1;
+						transformPackage.sps = new byte[length];
+						Array.Copy(mp.Buffer, lastOffset, transformPackage.sps, 0, length);
+
+						n = FindStartCode(mp.Buffer);
+					}
+					else if (n == H264NalType.NAL_UT_PPS)
+					{
+						if (currentOffset == bufferSize - 3)
+							currentOffset += 3;
+						else
+							currentOffset--;
+
+						lastOffset += 3;
+
+						int length = currentOffset - lastOffset + 1;
+						transformPackage.pps = new byte[length];
+						Array.Copy(mp.Buffer, lastOffset, transformPackage.pps, 0, length);
+
+						n = FindStartCode(mp.Buffer);
+					}
+					else
+					{
+						if (n == H264NalType.NAL_UT_SLICE || n == H264NalType.NAL_UT_AUXILIARY || n == H264NalType.NAL_UT_IDR_SLICE)
+						{
+							if (currentOffset == bufferSize - 3)
+								currentOffset += 3;
+							else
+								currentOffset--;
+
+							lastOffset += 3;
+
+							int length = currentOffset - lastOffset;
+
+							System.Console.WriteLine("Writing {0} bytes", length);
+
+							writer.WriteInt(length);
+							writer.WriteBuffer(mp.Buffer, lastOffset, length);
+
+							n = FindStartCode(mp.Buffer);
+						}
+						else
+						{
+							n = FindStartCode(mp.Buffer);
+						}
+					}
+				}
+				
+			}
+
+			if (writer.BytesWritten > 0)
+			{
+				transformPackage.frameData = new MediaPackage();
+				transformPackage.frameData.Buffer = (writer.stream as System.IO.MemoryStream).GetBuffer();
+				transformPackage.frameData.DataLength = (int)writer.BytesWritten;
+				transformPackage.frameData.startTime = mp.startTime;
+				transformPackage.frameData.endTime = mp.endTime;
+			}
+
+			return transformPackage;
+		}
+	}
+
+}

@@ -1,0 +1,213 @@
+using System;
+
+namespace GarriTor.MP4Toolkit
+{
+    /// <summary>
+    /// Stream-layer configuration descriptor. The Predefined byte selects a preset: 0x02 and 0x01
+    /// carry only that one byte, while 0x00 is followed by explicit flags and field lengths.
+    /// </summary>
+    public class SLConfigDescriptor : BaseDescriptor
+    {
+        /// <summary>
+        /// Defaults to preset 0x02, so a descriptor built with the parameterless constructor writes
+        /// a single payload byte.
+        /// </summary>
+        public byte Predefined = 0x02;
+
+        public bool UseAccessUnitStartFlag;
+        public bool UseAccessUnitEndFlag;
+        public bool UseRandomAccesssPointFlag;
+        public bool hasRandomAccessUnitsOnlyFlag;
+        public bool UsePaddingFlag;
+        public bool UseTimeStampsFlag = true;
+        public bool UseIdleFlag;
+        public bool DurationFlag;
+
+        public uint TimeStampResolution;
+        public uint OCRResolution;
+        public byte TimeStampLength;
+        public byte OCRLength;
+        public byte AULength;
+        public byte InstantBitRateLength;
+        public byte DegradationPriorityLength;
+        public byte AUSeqNumLength;
+        public byte PacketSeqNumLength;
+        public uint TimeScale;
+        public ushort AccessUnitDuration;
+        public ushort CompositionUnitDuration;
+        public uint StartDecodingTimeStamp;
+        public uint StartCompositionTimeStamp;
+
+        public SLConfigDescriptor()
+            : base(DescriptorTag.SLConfigDescrTag)
+        {
+
+        }
+
+        public SLConfigDescriptor(BaseDescriptor bd)
+            : base(bd)
+        {
+            Byte tmp;
+            UInt16 tmp2;
+
+            // The preset byte decides how much follows. Only 0x00 reads further bytes; any other
+            // value leaves every field at its default.
+            Predefined = ch.ReadByte();
+            if (Predefined == 0x02)
+            {
+                UseAccessUnitStartFlag = false;
+                UseAccessUnitEndFlag = false;
+                UseRandomAccesssPointFlag = false;
+                hasRandomAccessUnitsOnlyFlag = false;
+                UsePaddingFlag = false;
+                UseTimeStampsFlag = true;
+                UseIdleFlag = false;
+                DurationFlag = false;
+                TimeStampResolution = 0;
+                OCRResolution = 0;
+                TimeStampLength = 0;
+                OCRLength = 0;
+                AULength = 0;
+                InstantBitRateLength = 0;
+                DegradationPriorityLength = 0;
+                AUSeqNumLength = 0;
+                PacketSeqNumLength = 0;
+            }
+            else if (Predefined == 0x01)
+            {
+                UseAccessUnitStartFlag = false;
+                UseAccessUnitEndFlag = false;
+                UseRandomAccesssPointFlag = false;
+                hasRandomAccessUnitsOnlyFlag = false;
+                UsePaddingFlag = false;
+                UseTimeStampsFlag = false;
+                UseIdleFlag = false;
+                DurationFlag = false;
+                TimeStampResolution = 1000;
+                OCRResolution = 0;
+                TimeStampLength = 32;
+                OCRLength = 0;
+                AULength = 0;
+                InstantBitRateLength = 0;
+                DegradationPriorityLength = 0;
+                AUSeqNumLength = 0;
+                PacketSeqNumLength = 0;
+            }
+            else if (Predefined == 0x00)
+            {
+                // Flag byte, most significant bit first: bit 7 is UseAccessUnitStartFlag, down to
+                // bit 0 for DurationFlag. The writer packs the bits in the same order.
+                tmp = ch.ReadByte();
+                UseAccessUnitStartFlag = Utility.IsBitSet(tmp, 7);
+                UseAccessUnitEndFlag = Utility.IsBitSet(tmp, 6);
+                UseRandomAccesssPointFlag = Utility.IsBitSet(tmp, 5);
+                hasRandomAccessUnitsOnlyFlag = Utility.IsBitSet(tmp, 4);
+                UsePaddingFlag = Utility.IsBitSet(tmp, 3);
+                UseTimeStampsFlag = Utility.IsBitSet(tmp, 2);
+                UseIdleFlag = Utility.IsBitSet(tmp, 1);
+                DurationFlag = Utility.IsBitSet(tmp, 0);
+                TimeStampResolution = ch.ReadUint();
+                OCRResolution = ch.ReadUint();
+                TimeStampLength = ch.ReadByte();
+                OCRLength = ch.ReadByte();
+                AULength = ch.ReadByte();
+                InstantBitRateLength = ch.ReadByte();
+                tmp2 = ch.ReadUShort();
+                // The top four bits of the 16-bit word hold the degradation priority length, e.g.
+                // 0x3000 gives 3.
+                DegradationPriorityLength = (byte)(tmp2 >> 12);
+                AUSeqNumLength = (byte)(tmp >> 6);
+                PacketSeqNumLength = (byte)((tmp >> 2) & 0x1f);
+                // The duration fields are present only when DurationFlag is set. The writer uses
+                // the same condition, so byte positions stay aligned on a round trip.
+                if (DurationFlag)
+                {
+                    TimeScale = ch.ReadUint();
+                    AccessUnitDuration = ch.ReadUShort();
+                    CompositionUnitDuration = ch.ReadUShort();
+                }
+                // Start timestamps follow only when timestamps are not carried per packet.
+                if (!UseTimeStampsFlag)
+                {
+                    if (TimeStampLength == 32)
+                    {
+                        StartDecodingTimeStamp = ch.ReadUint();
+                        StartCompositionTimeStamp = ch.ReadUint();
+                    }
+                    else
+                    {
+                        Int32 bytesToRead = (Int32)(Size - Size_BoxHeader());
+                        ch.ReadBuffer(bytesToRead);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Builds the payload in a separate writer first, so the base class can prefix a tag and
+        /// length taken from the finished body.
+        /// </summary>
+        public override MP4StreamWriter WriteDescriptor(MP4StreamWriter hostWriter)
+        {
+            MP4StreamWriter dataWriter = new MP4StreamWriter();
+            dataWriter.WriteByte(Predefined);
+
+            // Presets other than 0x00 write only the preset byte.
+            if (Predefined == 0)
+            {
+                Byte tmp;
+                tmp = 0;
+                Utility.SetBit(ref tmp, 7, UseAccessUnitStartFlag);
+                Utility.SetBit(ref tmp, 6, UseAccessUnitEndFlag);
+                Utility.SetBit(ref tmp, 5, UseRandomAccesssPointFlag);
+                Utility.SetBit(ref tmp, 4, hasRandomAccessUnitsOnlyFlag);
+                Utility.SetBit(ref tmp, 3, UsePaddingFlag);
+                Utility.SetBit(ref tmp, 2, UseTimeStampsFlag);
+                Utility.SetBit(ref tmp, 1, UseIdleFlag);
+                Utility.SetBit(ref tmp, 0, DurationFlag);
+                dataWriter.WriteByte(tmp);
+
+                dataWriter.WriteUint(TimeStampResolution);
+                dataWriter.WriteUint(OCRResolution);
+                dataWriter.WriteByte(TimeStampLength);
+                dataWriter.WriteByte(OCRLength);
+                dataWriter.WriteByte(AULength);
+                dataWriter.WriteByte(InstantBitRateLength);
+
+                UInt16 tmp2 = 0;
+                tmp2 |= (UInt16)(DegradationPriorityLength << 12);
+                tmp2 |= (UInt16)(AUSeqNumLength << 6);
+                tmp2 |= (UInt16)(PacketSeqNumLength & 0x1f);
+                // The two lowest bits are written as ones.
+                tmp2 |= 0x3;
+
+                dataWriter.WriteUShort(tmp2);
+
+                if (DurationFlag)
+                {
+                    dataWriter.WriteUint(TimeScale);
+                    dataWriter.WriteUShort(AccessUnitDuration);
+                    dataWriter.WriteUShort(CompositionUnitDuration);
+                }
+
+                if (!UseTimeStampsFlag)
+                {
+                    if (TimeStampLength == 32)
+                    {
+                        dataWriter.WriteUint(StartDecodingTimeStamp);
+                        dataWriter.WriteUint(StartCompositionTimeStamp);
+                    }
+                    else
+                    {
+                        dataWriter.FillBytes((int)(TimeStampLength >> 3), 0);
+                    }
+                }
+            }
+
+            dataWriter.ReadFrom(hostWriter);
+
+            return base.WriteDescriptor(dataWriter);
+        }
+
+    }
+}

@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace GarriTor.MP4Toolkit
+{
+    /// <summary>
+    /// Time-to-sample table: runs of samples that share one duration. The totals are filled in only
+    /// while parsing.
+    /// </summary>
+    public class TimeToSampleBox : FullBox
+    {
+        internal UInt64 TotalSampleCount;
+        internal UInt64 TotalDuration;
+        public List<TimeToSampleEntry> TimeToSampleEntries = new List<TimeToSampleEntry>();
+
+        public TimeToSampleBox(Box box)
+            : base(box)
+        {
+            ReadDebugData();
+            TimeToSampleEntry tmp_TimeToSampleEntry = new TimeToSampleEntry();
+            UInt32 entry_count = cm.ReadUint();
+            // Each entry takes 8 bytes, so a count larger than the payload can hold is rejected
+            // before the loop. The product is taken in 64 bits so it cannot wrap; e.g. a 16-byte
+            // payload allows at most 2 entries.
+            if ((UInt64)entry_count * 8 > (UInt64)SizeWithoutHeader)
+                throw new InvalidDataException("Entry count exceeds the size of the stts box");
+            for (Int32 i = 0; i < entry_count; i++)
+            {
+                tmp_TimeToSampleEntry = new TimeToSampleEntry();
+                tmp_TimeToSampleEntry.SampleCount = cm.ReadUint();
+                tmp_TimeToSampleEntry.SampleDelta = cm.ReadUint();
+
+                TotalSampleCount += tmp_TimeToSampleEntry.SampleCount;
+                TotalDuration += tmp_TimeToSampleEntry.SampleCount * tmp_TimeToSampleEntry.SampleDelta;
+
+                TimeToSampleEntries.Add(tmp_TimeToSampleEntry);
+            }
+            VerifyDebugData();
+        }
+
+        public TimeToSampleBox(Byte Version)
+            : base(BoxType.stts, Version, 0)
+        {
+        }
+
+        public override MP4StreamWriter WriteBox(MP4StreamWriter hostWriter)
+        {
+            MP4StreamWriter dataWriter = new MP4StreamWriter();
+
+            dataWriter.WriteUint((UInt32)TimeToSampleEntries.Count);
+            foreach (TimeToSampleEntry tmp in TimeToSampleEntries)
+            {
+                dataWriter.WriteUint(tmp.SampleCount);
+                dataWriter.WriteUint(tmp.SampleDelta);
+            }
+
+            dataWriter.ReadFrom(hostWriter);
+            return base.WriteBox(dataWriter);
+        }
+
+        /// <summary>
+        /// SampleNumber is one-based. The loop adds up runs until the running count reaches it,
+        /// then backs out the surplus. With runs (3 × 10) and (2 × 20), sample 4 gives Index 1,
+        /// Offset 1, Dts 50 and Duration 20.
+        /// </summary>
+        public TimeToSamplePoint GetSample(UInt64 SampleNumber)
+        {
+            TimeToSamplePoint tmp = new TimeToSamplePoint();
+            for (Int32 i = 0; i < TimeToSampleEntries.Count; i++)
+            {
+                TimeToSampleEntry tmp_tse = TimeToSampleEntries[i];
+                tmp.SampleCount += tmp_tse.SampleCount;
+                tmp.Dts += tmp_tse.SampleCount * tmp_tse.SampleDelta;
+                tmp.Index = i;
+                if (tmp.SampleCount >= SampleNumber)
+                {
+                    UInt64 Offset = tmp.SampleCount - SampleNumber;
+                    tmp.SampleCount -= Offset;
+                    tmp.Dts -= Offset * (UInt64)tmp_tse.SampleDelta;
+                    tmp.Offset = (UInt64)tmp_tse.SampleCount - Offset;
+                    tmp.Duration = tmp_tse.SampleDelta;
+                    return tmp;
+                }
+            }
+            // A SampleNumber past the last run returns the whole table's totals, with Duration
+            // left at 0.
+            return tmp;
+        }
+
+        public Boolean IsValidSampleNumber(UInt64 SampleNumber)
+        {
+            return SampleNumber < TotalSampleCount;
+        }
+
+        /// <summary>
+        /// A repeated delta extends the last run; any other delta starts a new run. E.g. deltas 10,
+        /// 10, 20 give runs (2 × 10) and (1 × 20).
+        /// </summary>
+        public void AddSample(UInt32 delta)
+        {
+            if (TimeToSampleEntries.LongCount() == 0)
+            {
+                TimeToSampleEntries.Add(new TimeToSampleEntry() { SampleCount = 1, SampleDelta = delta });
+            }
+            else if (TimeToSampleEntries.Last().SampleDelta != delta)
+            {
+                TimeToSampleEntries.Add(new TimeToSampleEntry() { SampleCount = 1, SampleDelta = delta });
+            }
+            else 
+            {
+                TimeToSampleEntries.Last().SampleCount++;
+            }
+        }
+
+        /// <summary>
+        /// Counts whole runs before the matching one, then divides the time elapsed in that run by
+        /// its delta. With runs (3 × 10) and (2 × 20), time 50 gives 3 + 20 / 20 = 4.
+        /// </summary>
+        public UInt64 GetSampleNumberByTime(UInt64 TimeOffset)
+        {
+            UInt64 currentChunkTimeOffset = 0;
+            UInt64 totalChunkCount = 0;
+            UInt64 totalCurrentTimeOffset = 0;
+            foreach (TimeToSampleEntry CurrentTimeToSampleEntry in TimeToSampleEntries)
+            {
+                currentChunkTimeOffset = CurrentTimeToSampleEntry.SampleCount * CurrentTimeToSampleEntry.SampleDelta;
+
+                if ((totalCurrentTimeOffset + currentChunkTimeOffset) >= TimeOffset)
+                {
+                    // need to calculate how far in the chunk we are
+                    UInt64 distanceOfCurrentChunkTimeOffsetFromTimeOffset = currentChunkTimeOffset - (TimeOffset - totalCurrentTimeOffset);
+                    UInt64 RemainingSampleNumber = (currentChunkTimeOffset - distanceOfCurrentChunkTimeOffsetFromTimeOffset) / CurrentTimeToSampleEntry.SampleDelta;
+                    return totalChunkCount + RemainingSampleNumber;
+                }
+                else
+                {
+                    totalChunkCount += CurrentTimeToSampleEntry.SampleCount;
+                    totalCurrentTimeOffset += (CurrentTimeToSampleEntry.SampleCount * CurrentTimeToSampleEntry.SampleDelta);
+                }
+            }
+
+            // A time beyond the end of the table returns 0, the same result as time 0.
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,91 @@
+using System;
+using System.Runtime.InteropServices;
+using GarriTor;
+
+namespace GarriTor.Writer
+{
+    public class MP4Writer : Writer
+    {
+        private bool compatibilityMode;
+        private unsafe global::Writer.MP4Writer* writer;
+        public unsafe MP4Writer()
+        {
+            global::Writer.MP4Writer* memory = (global::Writer.MP4Writer*)global::Module1.@new(2264ul);
+            bool constructed = false;
+            global::Writer.MP4Writer* created;
+            // If the constructor call throws, the raw allocation is freed here; once it returns,
+            // ownership passes to writer.
+            try {
+                // A null allocation leaves writer null, and the release steps then skip it.
+                created = memory != null ? global::Module1.em(memory) : null;
+                constructed = true;
+            } finally {
+                if (!constructed) {
+                    global::Module1.delete(memory);
+                }
+            }
+            writer = created;
+            // Compatibility mode starts on.
+            CompatibilityMode = true;
+        }
+        ~MP4Writer()
+        {
+            // Runs only if Dispose() was never called, because Dispose() suppresses finalization.
+            Dispose(false);
+        }
+        private unsafe void ReleaseNative()
+        {
+            global::Writer.MP4Writer* native = writer;
+            if (native != null) {
+                global::Module1.el(native);
+                global::Module1.delete(native);
+                // Clearing the pointer makes any later Dispose or finalizer call skip the release,
+                // so the native object is freed at most once.
+                writer = null;
+            }
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public new virtual bool WriteTrack(TrackInfo track, MediaPackage mediaPack, [MarshalAs(UnmanagedType.U1)] bool isKeyFrame)
+        {
+            return WriteTrack(track, mediaPack);
+        }
+        public new virtual unsafe void EndTrack(TrackInfo track)
+        {
+            global::Module1.ei(writer, track.TrackNumber);
+        }
+        public virtual bool CompatibilityMode
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            get {
+                return compatibilityMode;
+            }
+            [param: MarshalAs(UnmanagedType.U1)]
+            set {
+                compatibilityMode = value;
+            }
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public new virtual unsafe bool Init()
+        {
+            return global::Module1.en(writer);
+        }
+        protected new virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing) {
+                global::Writer.MP4Writer* native = writer;
+                if (native != null) {
+                    global::Module1.el(native);
+                    global::Module1.delete(native);
+                    writer = null;
+                }
+                return;
+            }
+            ReleaseNative();
+        }
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}

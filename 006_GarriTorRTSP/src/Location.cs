@@ -1,0 +1,46 @@
+using System;
+namespace GarriTor.RTSP
+{
+
+	public class Location : BaseHeader
+	{
+		private URL url_;
+
+		public override string ToString()
+		{
+			URL url = url_;
+			return String.Format("Location: {0}{1}", url.ToString(),ParserHelper.CarriageReturnLineFeed);
+		}
+
+		public override bool Parse(string line)
+		{
+			int start = 0;
+
+			// The value stops at the first carriage return.
+			string right = "\r";
+
+			string value = ParserHelper.NextStringByToken(line, ref start, right);
+
+			URL url = new URL();
+
+			url_ = url;
+
+			// An unparsable URL leaves Url null, yet Parse still returns true.
+			if(!url.Parse(value))
+			{
+				url_ = null;
+			}
+
+			return true;
+		}
+
+		public URL Url
+		{
+			get { return url_; }
+
+			set { url_ = value; }
+		}
+
+	}
+
+}

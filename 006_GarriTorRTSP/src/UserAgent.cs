@@ -1,0 +1,45 @@
+namespace GarriTor.RTSP {
+	using System;
+
+	/// <summary>
+	/// Defines the <see cref="UserAgent" />.
+	/// </summary>
+	public class UserAgent : BaseHeader {
+		private string name_;
+
+		/// <summary>
+		/// The ToString.
+		/// </summary>
+		/// <returns>The <see cref="String"/>.</returns>
+		public override string ToString() {
+			string token = name_;
+            return string.Format("User-Agent: {0}{1}", token, ParserHelper.CarriageReturnLineFeed);
+		}
+
+		/// <summary>
+		/// The ParseLine.
+		/// </summary>
+		/// <param name="line">The line<see cref="String"/>.</param>
+		/// <returns>The <see cref="Boolean"/>.</returns>
+		public override bool Parse(string line) {
+			int offset = 0;
+            string seperator = "\r";
+			// The line is cut at CR or LF first, so the whole remaining text becomes the name.
+			string temp = RTSP.ParserHelper.stripStringFromTerminationCharacters(line);
+			name_ = RTSP.ParserHelper.NextStringByToken(temp, ref offset, seperator);
+            return true;
+        }
+
+		/// <summary>
+		/// Gets and sets the Name.
+		/// </summary>
+		public string Name {
+			get {
+				return name_;
+			}
+			set {
+				name_ = value;
+			}
+		}
+	}
+}
