@@ -5,6 +5,9 @@ namespace Mp4Boxes
 
     sealed class CopyrightBox : FullBox
     {
+        public ushort Language;
+        public string Notice;
+
         /// <summary>
         /// Payload is a 16-bit language value followed by the notice as zero-terminated UTF-8.
         /// </summary>

@@ -5,6 +5,8 @@ namespace Mp4Boxes
 
     sealed class MetaBox : FullBox
     {
+        public byte[] Data;
+
         /// <summary>
         /// Same layout as the free box: optional Data, then child data. A null Data writes nothing.
         /// </summary>

@@ -51,6 +51,9 @@ namespace GarriTor.Writer
         // A boolean value that denotes if we will write in compatibility mode.
         bool m_fWriteDurationInCompatibilityMode;
 
+        // Where the NAL unit last returned by FindSPS begins in its package.
+        int m_foundNalStart;
+
         // FLV Constructor.
         public FLVWriter()
         {
@@ -131,7 +134,7 @@ namespace GarriTor.Writer
         public void EndTrack(TrackInfo track)
         {
             // Are we a video stream? If so, seek back to patch up our metadata tag.
-            if (track.TrackCategory == TrackCategories.TrackCategory_Video)
+            if (track.TrackCategory == TrackCategories.Video)
             {
                 // Are we seekable?
                 if (IsSeekable == true)
@@ -207,7 +210,7 @@ namespace GarriTor.Writer
             foreach (TrackInfo track in m_trackList)
             {
                 // Is this an audio track?
-                if (track.TrackCategory == TrackCategories.TrackCategory_Audio)
+                if (track.TrackCategory == TrackCategories.Audio)
                 {
                     // Yup, set the audio flag on the header.
                     m_header.hasAudio = true;
@@ -220,7 +223,7 @@ namespace GarriTor.Writer
 
 
                 // is this a video track?
-                if (track.TrackCategory == TrackCategories.TrackCategory_Video)
+                if (track.TrackCategory == TrackCategories.Video)
                 {
                     // Yup, set the video flag on the header.
                     m_header.hasVideo = true;
@@ -261,11 +264,11 @@ namespace GarriTor.Writer
             switch (track.TrackCategory)
             {
 
-                case TrackCategories.TrackCategory_Audio:
+                case TrackCategories.Audio:
                     WriteAudio(track, mediaPack, isKeyFrame);
                     break;
 
-                case TrackCategories.TrackCategory_Video:
+                case TrackCategories.Video:
                     WriteVideo(track, mediaPack, isKeyFrame);
                     break;
             }
@@ -275,7 +278,7 @@ namespace GarriTor.Writer
         }
 
         // This function writes a frame to the FLV file.
-        public bool WriteTrack(TrackInfo track, MediaPackage mediaPack)
+        public override bool WriteTrack(TrackInfo track, MediaPackage mediaPack)
         {
             // Without the flag, AVC frames other than Begin packages are marked as inter frames.
             return WriteTrack(track, mediaPack, false);
@@ -313,7 +316,7 @@ namespace GarriTor.Writer
             // go through the track type to find the encoding types.
             switch (track.TrackType)
             {
-                case TrackTypes.TrackType_Aac:
+                case TrackTypes.AAC:
                     // Handled below.
                     break;
 
@@ -322,6 +325,7 @@ namespace GarriTor.Writer
                     ByteWriter.WriteBytes(m_encodeBuffer, ref m_positionInEncodeBuffer, mediaPack.Buffer);
                     // The length covers only the bytes after the 11-byte tag header.
                     ByteWriter.WriteUInt24(m_encodeBuffer, ref lengthPosition, (int)(m_positionInEncodeBuffer - positionTagSize));
+                    ByteWriter.WriteInt32(m_encodeBuffer, ref m_positionInEncodeBuffer, (int)m_positionInEncodeBuffer);
                     WriteFlvData(m_encodeBuffer, 0, m_positionInEncodeBuffer);
                     return true;
             }
@@ -427,6 +431,7 @@ namespace GarriTor.Writer
 
                 // Look for the start code of the next NAL unit.
                 int endIndex = r + 3;
+                m_foundNalStart = endIndex;
                 bool fv = false;
                 while (endIndex < package.Length - 2)
                 {
@@ -444,7 +449,8 @@ namespace GarriTor.Writer
                     // Drops the byte just before the next start code, so a following four-byte
                     // code 00 00 00 01 leaves none of its zeros in the result. With four-byte
                     // codes at offsets 0 and 10, the unit is bytes 4 to 9, six bytes.
-                    endIndex--;
+                    if (package[endIndex - 1] == 0)
+                        endIndex--;
                     byte[] newV = new byte[endIndex - r - 3];
 
                     System.Array.Copy(package, r + 3, newV, 0, endIndex - r - 3);
@@ -496,7 +502,7 @@ namespace GarriTor.Writer
             uint positionTagSize = m_positionInEncodeBuffer;
 
             // Only H.264 video is written.
-            if (track.TrackType != TrackTypes.TrackType_Avc)
+            if (track.TrackType != TrackTypes.H264)
                 return true;
 
             // Encode the frame type and codec into the first byte of the datapacket.
@@ -567,7 +573,7 @@ namespace GarriTor.Writer
                     // with the 0xFF length size in the decoder configuration.
                     ByteWriter.WriteInt32(m_encodeBuffer, ref m_positionInEncodeBuffer, nalUnit.Length);
                     ByteWriter.WriteBytes(m_encodeBuffer, ref m_positionInEncodeBuffer, nalUnit);
-                    searchPosition += nalUnit.Length;
+                    searchPosition = m_foundNalStart + nalUnit.Length;
                 }
             }
 

@@ -12,5 +12,19 @@ namespace GarriTor.MP4Toolkit
         public UInt16 PrimariesIndex;
         public UInt16 TransferFunctionIndex;
         public UInt16 MatrixIndex;
+
+        /// <summary>
+        /// The three indexes follow only the 'nclx' and 'nclc' types.
+        /// </summary>
+        public ColorParameterBox(Box box) : base(box)
+        {
+            ColorParameterType = cm.ReadString(4);
+            if (ColorParameterType == "nclx" || ColorParameterType == "nclc")
+            {
+                PrimariesIndex = cm.ReadUShort();
+                TransferFunctionIndex = cm.ReadUShort();
+                MatrixIndex = cm.ReadUShort();
+            }
+        }
     }
 }

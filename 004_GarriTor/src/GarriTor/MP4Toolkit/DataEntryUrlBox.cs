@@ -5,6 +5,14 @@ namespace GarriTor.MP4Toolkit
     public class DataEntryUrlBox : DataEntryBox
     {
         public string Location;
+        public DataEntryUrlBox(Box box) :
+            base(box)
+        {
+            if (RemainingBytes() > 0 && (this.Flags & 1) != 1)
+            {
+                Location = cm.ReadZeroTerminatedUTF8Safe((int)RemainingBytes());
+            }
+        }
         public DataEntryUrlBox(byte Version, uint Flags) :
             base(BoxType.url, Version, Flags)
         {

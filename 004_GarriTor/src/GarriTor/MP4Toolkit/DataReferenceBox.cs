@@ -7,6 +7,18 @@ namespace GarriTor.MP4Toolkit
     public class DataReferenceBox : FullBox
     {
         public List<DataEntryBox> DataEntryBoxes = new List<DataEntryBox>();
+        /// <summary>
+        /// The entries are read as boxes of their own, after the entry count.
+        /// </summary>
+        public DataReferenceBox(Box box) :
+            base(box)
+        {
+            uint entry_count = cm.ReadUint();
+            for (int i = 0; i < entry_count; i++)
+            {
+                DataEntryBoxes.Add((DataEntryBox)ReadChildBox());
+            }
+        }
         public DataReferenceBox(byte Version) :
             base(BoxType.dref, Version, 0)
         {
@@ -15,7 +27,7 @@ namespace GarriTor.MP4Toolkit
         /// A local entry gets flag 1, which makes the url entry skip writing its location. The
         /// entry inherits this box's Version.
         /// </summary>
-        public DataEntryUrlBox AddUrl(bool isLocalContent, String url)
+        public DataEntryUrlBox AddUrl(bool isLocalContent, String url = null)
         {
             DataEntryUrlBox newbox = new DataEntryUrlBox(Version, isLocalContent ? 1u : 0u);
             newbox.Location = url;

@@ -11,6 +11,28 @@ namespace GarriTor.MP4Toolkit
         public short MediaRateInteger;
         public short MediaRateFraction;
         public List<EditListBoxEntry> EditListBoxEntries = new List<EditListBoxEntry>();
+        public EditListBox(Box box) :
+            base(box)
+        {
+            uint entry_count = cm.ReadUint();
+            for (int i = 0; i < entry_count; i++)
+            {
+                EditListBoxEntry item = new EditListBoxEntry();
+                if (Version == 1)
+                {
+                    item.SegmentDuration = cm.ReadUint64();
+                    item.MediaTime = (long)cm.ReadUint64();
+                }
+                else
+                {
+                    item.SegmentDuration = cm.ReadUint();
+                    item.MediaTime = cm.ReadInt();
+                }
+                item.MediaRateInteger = (short)cm.ReadUShort();
+                item.MediaRateFraction = (short)cm.ReadUShort();
+                EditListBoxEntries.Add(item);
+            }
+        }
         public EditListBox(BoxType boxtype, byte Version) :
             base(boxtype, Version, 0)
         {

@@ -12,6 +12,9 @@ namespace GarriTor.MP4Toolkit
             Version = version;
             Flags = flags;
         }
+        public FullBox()
+        {
+        }
         public FullBox(Box box) : base(box)
         {
             Version = cm.ReadByte();

@@ -1,5 +1,5 @@
 using System;
-using MediaEngine;
+using GarriTor;
 
 namespace GarriTor.MP4Toolkit
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MediaEngine;
+using GarriTor;
 
 namespace GarriTor.MP4Toolkit
 {
@@ -34,7 +34,8 @@ namespace GarriTor.MP4Toolkit
         /// </summary>
         public void Finalize(MP4StreamWriter writer)
         {
-            WriteChunk(writer);
+            if (Buffer.Count > 0)
+                WriteChunk(writer);
         }
         internal void FlushIfFull(MP4StreamWriter MP4StreamWriter)
         {

@@ -10,6 +10,15 @@ namespace GarriTor.MP4Toolkit
     {
         public ulong[] ChunkOffsets;
 
+        public ChunkLargeOffsetBox(Box box)
+            : base(box)
+        {
+            uint entry_count = ism.ReadUint();
+            ChunkOffsets = new ulong[entry_count];
+            for (int i = 0; i < entry_count; i++)
+                ChunkOffsets[i] = ism.ReadUint64();
+        }
+
         public ulong GetOffset(ulong chunk)
         {
             if ((ulong)ChunkOffsets.LongLength <= chunk)
@@ -34,6 +43,13 @@ namespace GarriTor.MP4Toolkit
     public class ChunkOffsetBox : FullBox
     {
         public List<uint> ChunkOffsets= new List<uint>();
+
+        public ChunkOffsetBox(Box box)
+            : base(box)
+        {
+            uint entry_count = ism.ReadUint();
+            ChunkOffsets.AddRange(ism.ReadUintBuffer((int)entry_count));
+        }
 
         public ChunkOffsetBox(byte Version)
             : base(BoxType.stco, Version, 0)

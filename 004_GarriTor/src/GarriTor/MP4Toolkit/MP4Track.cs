@@ -61,7 +61,7 @@ namespace GarriTor.MP4Toolkit
 		/// <summary>
 		/// The transform data.
 		/// </summary>
-		private Boxes.H264TransformSampleEntry transformData;
+		private H264Transform transformData;
 
 		/// <summary>
 		/// The aac transform.
@@ -127,7 +127,7 @@ namespace GarriTor.MP4Toolkit
 					case BoxType.mp4a:
 						trackInfo.TrackCategory = TrackCategories.Audio;
 						trackInfo.Audio = new AudioTrack();
-						Checksums.Mpeg4AudioSampleEntry mp4as = sampleDescriptionEntry as Checksums.Mpeg4AudioSampleEntry;
+						MP4AudioSampleEntry mp4as = sampleDescriptionEntry as MP4AudioSampleEntry;
 						trackInfo.TrackType = TrackTypes.AAC;
 						trackInfo.Audio.Channels = mp4as.ChannelCount;
 						trackInfo.Audio.SampleFrequency = (int)mp4as.SampleRate;
@@ -189,7 +189,7 @@ namespace GarriTor.MP4Toolkit
 					case BoxType.avc1:
 						trackInfo.TrackCategory = TrackCategories.Video;
 						trackInfo.Video = new VideoTrack();
-						Boxes.AvcSampleEntry   avc1 = sampleDescriptionEntry as Boxes.AvcSampleEntry;
+						AVC1VisualSampleEntry   avc1 = sampleDescriptionEntry as AVC1VisualSampleEntry;
 						trackInfo.TrackType = TrackTypes.H264;
 						trackInfo.Video.Bitrate = 0;
 						trackInfo.Video.Width = (int)avc1.Width;
@@ -209,7 +209,7 @@ namespace GarriTor.MP4Toolkit
 					case BoxType.samr:
 						trackInfo.TrackCategory = TrackCategories.Audio;
 						trackInfo.Audio = new AudioTrack();
-						Boxes.AmrSampleEntry samr = sampleDescriptionEntry as Boxes.AmrSampleEntry;
+						AMRAudioSampleEntry samr = sampleDescriptionEntry as AMRAudioSampleEntry;
 						trackInfo.TrackType = TrackTypes.AMR;
 						trackInfo.Audio.Channels = samr.ChannelCount;
 						trackInfo.Audio.SampleFrequency = (int)samr.SampleRate;
@@ -220,7 +220,7 @@ namespace GarriTor.MP4Toolkit
 					case BoxType.sawb:
 						trackInfo.TrackCategory = TrackCategories.Audio;
 						trackInfo.Audio = new AudioTrack();
-						Boxes.AmrSampleEntry sawb = sampleDescriptionEntry as Boxes.AmrSampleEntry;
+						AMRAudioSampleEntry sawb = sampleDescriptionEntry as AMRAudioSampleEntry;
 						trackInfo.TrackType = TrackTypes.AMRWB;
 						trackInfo.Audio.Channels = sawb.ChannelCount;
 						trackInfo.Audio.SampleFrequency = (int)sawb.SampleRate;
@@ -231,7 +231,7 @@ namespace GarriTor.MP4Toolkit
 					case BoxType.sawp:
 						trackInfo.TrackCategory = TrackCategories.Audio;
 						trackInfo.Audio = new AudioTrack();
-						Boxes.GenericAudioSampleEntry sawp = sampleDescriptionEntry as Boxes.GenericAudioSampleEntry;
+						AMRWPAudioSampleEntry sawp = sampleDescriptionEntry as AMRWPAudioSampleEntry;
 						trackInfo.TrackType = TrackTypes.AMRWBP;
 						trackInfo.Audio.Channels = sawp.ChannelCount;
 						trackInfo.Audio.SampleFrequency = (int)sawp.SampleRate;
@@ -409,9 +409,10 @@ namespace GarriTor.MP4Toolkit
 			// Sample table media container.
 			SampleDescriptionBox stsd = track.FindChildFull<SampleDescriptionBox>();
 
-			Boxes.AvcSampleEntry visualSED = new Boxes.AvcSampleEntry(BoxType.avc1);
+			AVC1VisualSampleEntry visualSED = new AVC1VisualSampleEntry(BoxType.avc1);
 			visualSED.Width = (ushort)trackInfo.Video.Width;
 			visualSED.Height = (ushort)trackInfo.Video.Height;
+			visualSED.DataReferenceIndex = 1;
 
 			sampleDescriptionEntry = visualSED;
 
@@ -422,7 +423,7 @@ namespace GarriTor.MP4Toolkit
 
 			visualSED.AddChild(avcc);
 
-			transformData = new Boxes.H264TransformSampleEntry();
+			transformData = new H264Transform();
 
 			return track;
 		}
@@ -434,7 +435,7 @@ namespace GarriTor.MP4Toolkit
 			// Sample table media container.
 			SampleDescriptionBox stsd = track.FindChildFull<SampleDescriptionBox>();
 			
-			Checksums.Mpeg4AudioSampleEntry audioSED = new Checksums.Mpeg4AudioSampleEntry();
+			MP4AudioSampleEntry audioSED = new MP4AudioSampleEntry();
 			audioSED.ChannelCount = (ushort)trackInfo.Audio.Channels;
 			audioSED.SampleRate = (uint)trackInfo.Audio.SampleFrequency;
 			audioSED.SampleSize = (ushort)trackInfo.Audio.BitsPerSample;
@@ -547,7 +548,7 @@ namespace GarriTor.MP4Toolkit
 			// Sample table media container.
 			SampleDescriptionBox stsd = track.FindChildFull<SampleDescriptionBox>();
 
-			Boxes.AmrSampleEntry amr = new Boxes.AmrSampleEntry();
+			AMRAudioSampleEntry amr = new AMRAudioSampleEntry();
 			amr.ChannelCount = (ushort)trackInfo.Audio.Channels;
 			amr.SampleRate = (uint)trackInfo.Audio.SampleFrequency;
 			amr.SampleSize = (ushort)trackInfo.Audio.BitsPerSample;
@@ -557,7 +558,7 @@ namespace GarriTor.MP4Toolkit
 
 			stsd.AddChild(amr);
 
-			Boxes.AmrSpecificBox damr = new Boxes.AmrSpecificBox();
+			AMRDecoderSpecificInfoBox damr = new AMRDecoderSpecificInfoBox();
 			sampleDescriptionEntry.AddChild(damr);
 
 			return track;
@@ -574,7 +575,7 @@ namespace GarriTor.MP4Toolkit
 			// Sample table media container.
 			SampleDescriptionBox stsd = track.FindChildFull<SampleDescriptionBox>();
 
-			Boxes.AmrSampleEntry amr = new Boxes.AmrSampleEntry();
+			AMRAudioSampleEntry amr = new AMRAudioSampleEntry();
 			amr.Type = BoxType.sawb;
 			amr.ChannelCount = (ushort)trackInfo.Audio.Channels;
 			amr.SampleRate = (uint)trackInfo.Audio.SampleFrequency;
@@ -583,7 +584,7 @@ namespace GarriTor.MP4Toolkit
 			sampleDescriptionEntry = amr;
 			stsd.AddChild(amr);
 
-			Boxes.AmrSpecificBox damr = new Boxes.AmrSpecificBox();
+			AMRDecoderSpecificInfoBox damr = new AMRDecoderSpecificInfoBox();
 			sampleDescriptionEntry.AddChild(damr);
 
 			return track;
@@ -709,11 +710,11 @@ namespace GarriTor.MP4Toolkit
 					}
 					else if (trackInfo.TrackType == TrackTypes.H264)
 					{
-						H264TransformPackage trmp = transformData.TransformData(mp);
+						H264TransformPackage trmp = transformData.TransformNal(mp);
 
 						if (trmp.sps != null)
 						{
-							Boxes.AvcSampleEntry avc1 = this.sampleDescriptionEntry as Boxes.AvcSampleEntry;
+							AVC1VisualSampleEntry avc1 = this.sampleDescriptionEntry as AVC1VisualSampleEntry;
 							AVCConfigurationBox cfg = avc1.FindChild<AVCConfigurationBox>();
 
 							cfg.AVCConfig.SequenceParameterSets.Add(trmp.sps);
@@ -721,7 +722,7 @@ namespace GarriTor.MP4Toolkit
 
 						if (trmp.pps != null)
 						{
-							Boxes.AvcSampleEntry avc1 = this.sampleDescriptionEntry as Boxes.AvcSampleEntry;
+							AVC1VisualSampleEntry avc1 = this.sampleDescriptionEntry as AVC1VisualSampleEntry;
 							AVCConfigurationBox cfg = avc1.FindChild<AVCConfigurationBox>();
 
 							cfg.AVCConfig.PictureParameterSets.Add(trmp.pps);
@@ -731,6 +732,7 @@ namespace GarriTor.MP4Toolkit
 						{
 							return trmp.frameData;
 						}
+						return null;
 					}
 				}
 				else if (trackInfo.TrackCategory == TrackCategories.Audio)
@@ -752,7 +754,7 @@ namespace GarriTor.MP4Toolkit
 							DecoderSpecificInfo dsi = dcd.FindChildAll<DecoderSpecificInfo>();
 							dsi.Buffer = aacmp.DecSpec;
 
-							Checksums.Mpeg4AudioSampleEntry mp4as = this.sampleDescriptionEntry as Checksums.Mpeg4AudioSampleEntry;
+							MP4AudioSampleEntry mp4as = this.sampleDescriptionEntry as MP4AudioSampleEntry;
 							mp4as.ChannelCount = (ushort)aacmp.ChannelConfig;
 							mp4as.SampleRate = (uint)aacmp.SampleFrequency;
 							mp4as.SampleSize = 16;

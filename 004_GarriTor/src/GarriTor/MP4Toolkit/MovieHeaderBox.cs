@@ -22,6 +22,30 @@ namespace GarriTor.MP4Toolkit
         };
         public uint[] Predefined = new uint[6];
         public uint NextTrackID = 0x00000001;
+        public MovieHeaderBox(Box box) : base(box)
+        {
+            if (Version == 1)
+            {
+                CreationTime = Utility.TimeSince1904(cm.ReadUint64());
+                ModificationTime = Utility.TimeSince1904(cm.ReadUint64());
+                TimeScale = cm.ReadUint();
+                Duration = Utility.TimeSpanFromUint64(cm.ReadUint64(), TimeScale);
+            }
+            else
+            {
+                CreationTime = Utility.TimeSince1904(cm.ReadUint());
+                ModificationTime = Utility.TimeSince1904(cm.ReadUint());
+                TimeScale = cm.ReadUint();
+                Duration = Utility.TimeSpanFromUint(cm.ReadUint(), TimeScale);
+            }
+            Rate = cm.ReadUint() / (double)0x10000;
+            Volume = cm.ReadUShort() / 256.0;
+            reserved = cm.ReadUShort();
+            reserved2 = cm.ReadUintBuffer(2);
+            Matrix = cm.ReadUintBuffer(9);
+            Predefined = cm.ReadUintBuffer(6);
+            NextTrackID = cm.ReadUint();
+        }
         public MovieHeaderBox() :
             base(BoxType.mvhd, 0, 0)
         {

@@ -12,6 +12,13 @@ namespace GarriTor.MP4Toolkit
     {
         public List<UInt32> SampleNumbers = new List<uint>();
 
+        public SyncSampleBox(Box box)
+            : base(box)
+        {
+            UInt32 entry_count = cm.ReadUint();
+            SampleNumbers.AddRange(cm.ReadUintBuffer((Int32)entry_count));
+        }
+
         public SyncSampleBox(Byte Version)
             : base(BoxType.stss, Version, 0)
         {

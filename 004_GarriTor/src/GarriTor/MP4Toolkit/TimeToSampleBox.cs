@@ -61,7 +61,7 @@ namespace GarriTor.MP4Toolkit
         }
 
         /// <summary>
-        /// SampleNumber is one-based. The loop adds up runs until the running count reaches it,
+        /// SampleNumber is zero-based. The loop adds up runs until the running count passes it,
         /// then backs out the surplus. With runs (3 × 10) and (2 × 20), sample 4 gives Index 1,
         /// Offset 1, Dts 50 and Duration 20.
         /// </summary>
@@ -74,7 +74,7 @@ namespace GarriTor.MP4Toolkit
                 tmp.SampleCount += tmp_tse.SampleCount;
                 tmp.Dts += tmp_tse.SampleCount * tmp_tse.SampleDelta;
                 tmp.Index = i;
-                if (tmp.SampleCount >= SampleNumber)
+                if (tmp.SampleCount > SampleNumber)
                 {
                     UInt64 Offset = tmp.SampleCount - SampleNumber;
                     tmp.SampleCount -= Offset;

@@ -35,6 +35,43 @@ namespace GarriTor.MP4Toolkit
 
         internal MovieHeaderBox MovieHeader;
 
+        /// <summary>
+        /// The duration is counted in the movie header's TimeScale, so the mvhd before this box is
+        /// looked up first.
+        /// </summary>
+        public TrackHeaderBox(Box box)
+            : base(box)
+        {
+            MovieHeader = FindParentOrChild<MovieHeaderBox>();
+            TrackEnabled = Utility.IsBitSet(Flags, 0);
+            TrackInMovie = Utility.IsBitSet(Flags, 1);
+            TrackInPreview = Utility.IsBitSet(Flags, 2);
+            if (Version == 1)
+            {
+                CreationTime = Utility.TimeSince1904(cm.ReadUint64());
+                ModificationTime = Utility.TimeSince1904(cm.ReadUint64());
+                TrackID = cm.ReadUint();
+                reserved = cm.ReadUint();
+                Duration = Utility.TimeSpanFromUint64(cm.ReadUint64(), MovieHeader.TimeScale);
+            }
+            else
+            {
+                CreationTime = Utility.TimeSince1904(cm.ReadUint());
+                ModificationTime = Utility.TimeSince1904(cm.ReadUint());
+                TrackID = cm.ReadUint();
+                reserved = cm.ReadUint();
+                Duration = Utility.TimeSpanFromUint(cm.ReadUint(), MovieHeader.TimeScale);
+            }
+            reserved2 = cm.ReadUintBuffer(2);
+            Layer = cm.ReadUShort();
+            Alternate_Group = cm.ReadUShort();
+            Volume = cm.ReadUShort();
+            reserved3 = cm.ReadUShort();
+            Matrix = cm.ReadUintBuffer(9);
+            Width = cm.ReadUint() / 65536.0;
+            Height = cm.ReadUint() / 65536.0;
+        }
+
         public TrackHeaderBox()
             : base(BoxType.tkhd, (Byte)0, 0)
         {

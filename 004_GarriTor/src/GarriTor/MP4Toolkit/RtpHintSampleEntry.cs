@@ -1,0 +1,21 @@
+namespace GarriTor.MP4Toolkit
+{
+    /// <summary>
+    /// RTP hint sample entry: hint track versions and the largest packet size, followed by child
+    /// boxes (tims, tsro, snro).
+    /// </summary>
+    public class RtpHintSampleEntry : SampleEntry
+    {
+        public ushort HintTrackVersion;
+        public ushort HighestCompatibleVersion;
+        public uint MaxPacketSize;
+
+        public RtpHintSampleEntry(Box box)
+            : base(box)
+        {
+            HintTrackVersion = cm.ReadUShort();
+            HighestCompatibleVersion = cm.ReadUShort();
+            MaxPacketSize = cm.ReadUint();
+        }
+    }
+}

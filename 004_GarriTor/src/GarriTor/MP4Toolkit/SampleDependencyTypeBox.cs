@@ -1,0 +1,16 @@
+namespace GarriTor.MP4Toolkit
+{
+    /// <summary>
+    /// Sample dependency flags: one byte per sample, filling the rest of the box.
+    /// </summary>
+    public class SampleDependencyTypeBox : FullBox
+    {
+        public byte[] SampleDependencies;
+
+        public SampleDependencyTypeBox(Box box)
+            : base(box)
+        {
+            SampleDependencies = cm.ReadBuffer(RemainingBytes());
+        }
+    }
+}
