@@ -7,6 +7,11 @@ namespace GarriTor.RTSP {
 	public class Accept : BaseHeader {
 		private string content;
 
+		public Accept() {
+			HeaderType = HeaderTypes.ACCEPT;
+			content = "application/sdp";
+		}
+
 		/// <summary>
 		/// The ToString.
 		/// </summary>

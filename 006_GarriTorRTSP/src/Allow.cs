@@ -7,6 +7,10 @@ namespace GarriTor.RTSP {
 	public class Allow : BaseHeader {
 		private string content;
 
+		public Allow() {
+			HeaderType = HeaderTypes.ALLOW;
+		}
+
 		/// <summary>
 		/// The ToString.
 		/// </summary>

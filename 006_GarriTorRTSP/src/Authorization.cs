@@ -15,6 +15,24 @@ namespace GarriTor.RTSP {
 		private string password_;
 		private string method_;
 
+		public Authorization() {
+			HeaderType = HeaderTypes.AUTHORIZATION;
+		}
+
+		/// <summary>
+		/// Answers the challenge for the request line: scheme, realm and nonce come from the
+		/// challenge, the method and URI from the request line.
+		/// </summary>
+		public Authorization(WwwAuth challenge, RequestHeader requestLine, string user, string password) : this() {
+			AuthType_ = challenge.AuthenticationType;
+			realm_ = challenge.Realm;
+			nonce_ = challenge.Nonce;
+			method_ = requestLine.MethodName;
+			uri_ = requestLine.RequestURL.ToString();
+			username_ = user;
+			password_ = password;
+		}
+
 		/// <summary>
 		/// The ToString.
 		/// </summary>

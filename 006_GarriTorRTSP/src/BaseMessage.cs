@@ -82,7 +82,7 @@ namespace GarriTor.RTSP
 
                     // A line that starts with CR is the blank line that ends the headers. It is
                     // never added to the header string list.
-                    if (line[0] == '\r')
+                    if (line.Length == 0 || line[0] == '\r')
                     {
                         if (i + 2 < stringToParse.Length)
                         {
@@ -324,7 +324,7 @@ namespace GarriTor.RTSP
             // wins.
             foreach (BaseHeader header in headerList)
             {
-                if (header.HeaderType == HeaderTypes.CSeq)
+                if (header.HeaderType == HeaderTypes.CSEQ)
                 {
                     return ((CSeq)(header));
                 }

@@ -7,6 +7,10 @@ namespace GarriTor.RTSP {
 	public class CSeq : BaseHeader {
 		private int seqNum_;
 
+		public CSeq() {
+			HeaderType = HeaderTypes.CSEQ;
+		}
+
 		/// <summary>
 		/// The ToString.
 		/// </summary>

@@ -6,6 +6,11 @@ namespace GarriTor.RTSP
 	{
 		private URL url_;
 
+		public Location()
+		{
+			HeaderType = HeaderTypes.LOCATION;
+		}
+
 		public override string ToString()
 		{
 			URL url = url_;

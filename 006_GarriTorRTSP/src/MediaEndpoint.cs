@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using GarriTor.Network;
+using GarriTor.RTP;
 
 namespace GarriTor.RTSP
 {

@@ -7,6 +7,10 @@ namespace GarriTor.RTSP {
     public class PublicHeader : BaseHeader {
 		private string content;
 
+		public PublicHeader() {
+			HeaderType = HeaderTypes.PUBLIC;
+		}
+
 		/// <summary>
 		/// The ToString.
 		/// </summary>

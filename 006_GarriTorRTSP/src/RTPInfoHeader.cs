@@ -10,6 +10,11 @@ namespace GarriTor.RTSP
         // List of RTPInfoStreamURL
         private List<RTPInfoStreamURL> tracks = new List<RTPInfoStreamURL>();
 
+        public RTPInfo()
+        {
+            HeaderType = HeaderTypes.RTPINFO;
+        }
+
         // Clear List of tracks
         private void Clear()
         {

@@ -64,6 +64,29 @@ namespace GarriTor.RTSP
 	{
 		private readonly DelegateManager delManager;
 
+		public RTSPPlay(URL url)
+		{
+			MethodType = MethodTypes.PLAY;
+
+			RequestLine = new RequestHeader();
+
+			RequestLine.RequestURL = url;
+		
+			string rtspVersion = "RTSP/1.0";
+
+			RequestLine.Version = rtspVersion;	
+			RequestLine.MethodName = "PLAY";
+
+			delManager = new DelegateManager();
+		}
+
+		public RTSPPlay()
+		{
+			MethodType = MethodTypes.PLAY;
+
+			delManager = new DelegateManager();
+		}
+
 		#region Destructors
 
 		/// <summary>

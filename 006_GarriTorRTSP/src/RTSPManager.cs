@@ -19,6 +19,19 @@ namespace GarriTor.RTSP
 	/// </summary>
 	public class RTSPManager : IDisposable
 	{
+		public RTSPManager()
+		{
+			asciiEncoder = new ASCIIEncoding();
+			receiveSemaphore = new Semaphore(0, int.MaxValue);
+			receiveMutex = new Mutex();
+			messageList = new List<RTSPMessage>();
+			requestList = new List<RTSPRequest>();
+			responseList = new List<RTSPResponse>();
+			trackList = new List<TrackInfo>();
+			interleave = new InterleaveBuffer(5000, 5000);
+			SessionInfo = new SessionInformation();
+		}
+
 		/// <summary>
 		/// Raised by the connection manager. Stores the connection info that Send needs for TCP and
 		/// sets the CONNECTED state that Init returns.
@@ -175,11 +188,11 @@ namespace GarriTor.RTSP
 									messageList.Add(request);
 									receiveSemaphore.Release();
 								}
+							}
 								// One buffer may hold several slices, so parsing goes on until
 								// GetSlice returns null.
 								interleave.ParseData();
 								slice = interleave.GetSlice();
-							}
 						}
 					}
 				} while (isRunning == true);
@@ -464,6 +477,7 @@ namespace GarriTor.RTSP
 					connectionManager.OnConnect += new RTSPConnectionManager.ConnectedDelegate( OnCMConnected );
 					connectionManager.OnPacketReceived += new RTSPConnectionManager.IncomingPacketDelegate( OnCMPacketReceived );
 					connectionManager.Connect( remoteEndpoint, true);
+					tcpSocket = connectionManager.Socket;
 					DateTime tstop = DateTime.Now;
 					TimeSpan tdelta = ( tstop - tstart );
 					double msecs = tdelta.TotalMilliseconds;
@@ -643,6 +657,8 @@ namespace GarriTor.RTSP
 			// The flag is cleared before the wake-up release, so the woken dispatcher exits.
 			isRunning = false;
 			receiveSemaphore.Release();	// releases the dispatcher thread if it was waiting for a message that had not been received.
+			if (udpSocket != null)
+				((IDisposable)udpSocket).Dispose();	// ends a Receive the receiver thread is blocked in
 			receiverThread.Join();		// waits for the thread to join the main thread
 			dispatcherThread.Join();
 			if (tcpSocket != null)

@@ -40,7 +40,7 @@ namespace GarriTor.RTSP
 			// Index 0 holds the request line, so headers start at 1.
 			int i = 1;
 
-			string hl = get_StringHeaders(0);
+			string hl = StringHeaders(0);
 
 			RequestHeader header = new RequestHeader();
 
@@ -57,7 +57,7 @@ namespace GarriTor.RTSP
 
 			for(; i < numStrings; ++i)
 			{
-				string l = get_StringHeaders(i);
+				string l = StringHeaders(i);
 
 				BaseHeader bh = ParseHeader(l);
 
@@ -92,7 +92,7 @@ namespace GarriTor.RTSP
 
 			for (int i = 0; i < num; i++)
 			{
-				retValue.AppendFormat("{0}", get_Headers(i));
+				retValue.AppendFormat("{0}", Headers(i));
 			}
 
 			int numH = GenericHeaderCount;
@@ -112,7 +112,7 @@ namespace GarriTor.RTSP
 
 				if(sdp != null)
 				{
-					retValue.AppendFormat("{0}{1}",ParserHelper.CarriageReturnLineFeed, sdp.ToString());
+					retValue.AppendFormat("{0}", sdp.ToString());
 				}
 			}
 

@@ -45,7 +45,7 @@ namespace GarriTor.RTSP
             }
 
             //get the status line
-            string responseLine = get_StringHeaders(0);
+            string responseLine = StringHeaders(0);
             ResponseHeader responseHeader = new ResponseHeader();
             if (!responseHeader.Parse(responseLine))
             {
@@ -61,7 +61,7 @@ namespace GarriTor.RTSP
             {
                 // Lines that ParseHeader returns null for are skipped, so the message holds no
                 // entry for them.
-                string lineToparse = get_StringHeaders(i);
+                string lineToparse = StringHeaders(i);
                 BaseHeader header = ParseHeader(lineToparse);
                 if (header != null)
                     AddBaseHeader(header);
@@ -92,14 +92,14 @@ namespace GarriTor.RTSP
             
             for (int i = 0; i < hdrCnt; ++i)
             {
-                BaseHeader currentBaseHdr = get_Headers(i);
+                BaseHeader currentBaseHdr = Headers(i);
                 sb.AppendFormat("{0}", currentBaseHdr.ToString());
             }
             
             int sHeaderCnt = this.GenericHeaderCount;
             for (int r = 0; r < sHeaderCnt; ++r)
             {
-                string hdr = this[r];
+                string hdr = this[r].ToString();
                 sb.AppendFormat("{0}", hdr);
             }
 

@@ -10,6 +10,11 @@ namespace GarriTor.RTSP {
 		private string clock_;
 		private string time_;
 
+		public Range() {
+			HeaderType = HeaderTypes.RANGE;
+			npt_ = clock_ = time_ = "";
+		}
+
 		/// <summary>
 		/// The ToString.
 		/// </summary>

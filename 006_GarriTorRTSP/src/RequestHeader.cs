@@ -9,6 +9,10 @@ namespace GarriTor.RTSP {
 		private URL requestURL_;
 		private string version_;
 
+		public RequestHeader() {
+			HeaderType = HeaderTypes.REQUESTLINE;
+		}
+
 		/// <summary>
 		/// The ToString.
 		/// </summary>

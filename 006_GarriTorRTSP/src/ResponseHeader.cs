@@ -9,6 +9,11 @@ namespace GarriTor.RTSP
         private int responseCode_;		// int value
         private string responseString_;	// string value
 
+        public ResponseHeader()
+        {
+            HeaderType = HeaderTypes.RESPONSELINE;
+        }
+
         /// <summary>
         /// Writes the status line back in the same order Parse reads it, ending with CRLF, e.g.
         /// "RTSP/1.0 454 Session Not Found\r\n".
@@ -146,6 +151,11 @@ namespace GarriTor.RTSP
     {
         private string content;
 
+        public Server()
+        {
+            HeaderType = HeaderTypes.SERVER;
+        }
+
         public override string ToString()
         {
             return string.Format("Server: {0}{1}",
@@ -173,6 +183,11 @@ namespace GarriTor.RTSP
     {
         // SOURCE + net/controlPath + carriage return + line feed
         // (Content-base: rtsp://192.168.54.1:554/live/channel1.sdp\r\n)
+
+        public ContentBase()
+        {
+            HeaderType = HeaderTypes.CONTENT_BASE;
+        }
 
         private URL url_;
 
@@ -219,6 +234,11 @@ namespace GarriTor.RTSP
     {
         private string content;
 
+        public ContentType()
+        {
+            HeaderType = HeaderTypes.CONTENT_TYPE;
+        }
+
         public override string ToString()
         {
             return string.Format("Content-Type: {0}{1}",
@@ -245,6 +265,11 @@ namespace GarriTor.RTSP
     public class ContentLength : BaseHeader
     {
         private Int32 length_;
+
+        public ContentLength()
+        {
+            HeaderType = HeaderTypes.CONTENT_LENGTH;
+        }
 
         public override string ToString()
         {
@@ -286,6 +311,11 @@ namespace GarriTor.RTSP
     {
         // SOURCE + net/controlPath + carriage return + line feed
         // (Content-Location: rtsp://192.168.54.1:554/live/channel1.sdp\r\n)
+
+        public ContentLocation()
+        {
+            HeaderType = HeaderTypes.CONTENT_LOCATION;
+        }
 
         private URL url_;
 
@@ -331,6 +361,21 @@ namespace GarriTor.RTSP
     {
         private DateTime httpTime_;
 
+        public Date()
+        {
+            HeaderType = HeaderTypes.DATE;
+        }
+
+        /// <summary>
+        /// Reads an HTTP date such as "Sun, 06 Nov 1994 08:49:37 GMT" as UTC; text that is not a
+        /// date fails the parse.
+        /// </summary>
+        public override bool Parse(string line)
+        {
+            return DateTime.TryParse(line, System.Globalization.CultureInfo.InvariantCulture,
+                System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal, out httpTime_);
+        }
+
         public override string ToString()
         {
             DateTime httpTime = httpTime_;
@@ -353,6 +398,17 @@ namespace GarriTor.RTSP
     {
         private DateTime httpTime_;
 
+        public Expires()
+        {
+            HeaderType = HeaderTypes.EXPIRES;
+        }
+
+        public override bool Parse(string line)
+        {
+            return DateTime.TryParse(line, System.Globalization.CultureInfo.InvariantCulture,
+                System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal, out httpTime_);
+        }
+
         public override string ToString()
         {
             DateTime httpTime = httpTime_;
@@ -373,6 +429,17 @@ namespace GarriTor.RTSP
     {
         private DateTime httpTime_;
 
+        public LastModified()
+        {
+            HeaderType = HeaderTypes.LAST_MODIFIED;
+        }
+
+        public override bool Parse(string line)
+        {
+            return DateTime.TryParse(line, System.Globalization.CultureInfo.InvariantCulture,
+                System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal, out httpTime_);
+        }
+
         public override string ToString()
         {
             DateTime httpTime = httpTime_;
@@ -392,6 +459,11 @@ namespace GarriTor.RTSP
     public class CacheControl : BaseHeader
     {
         private string content;
+
+        public CacheControl()
+        {
+            HeaderType = HeaderTypes.CACHE_CONTROL;
+        }
 
         public override string ToString()
         {
@@ -419,6 +491,11 @@ namespace GarriTor.RTSP
     public class Speed : BaseHeader
     {
         private string factor_;
+
+        public Speed()
+        {
+            HeaderType = HeaderTypes.SPEED;
+        }
 
         public override string ToString()
         {
@@ -546,6 +623,11 @@ namespace GarriTor.RTSP
     {
         string content;
 
+        public Scale()
+        {
+            HeaderType = HeaderTypes.SCALE;
+        }
+
         public override string ToString()
         {
             return string.Format("Scale: {0}{1}",
@@ -572,6 +654,11 @@ namespace GarriTor.RTSP
     public class Require : BaseHeader
     {
         string content;
+
+        public Require()
+        {
+            HeaderType = HeaderTypes.REQUIRE;
+        }
 
         public override string ToString()
         {
@@ -600,6 +687,11 @@ namespace GarriTor.RTSP
     {
         double time_;
         double delay_;
+
+        public Timestamp()
+        {
+            HeaderType = HeaderTypes.TIMESTAMP;
+        }
 
         public override string ToString()
         {
@@ -661,6 +753,17 @@ namespace GarriTor.RTSP
     public class IfModifiedSince : BaseHeader
     {
         private DateTime httpTime_;
+
+        public IfModifiedSince()
+        {
+            HeaderType = HeaderTypes.IF_MODIFIED_SINCE;
+        }
+
+        public override bool Parse(string line)
+        {
+            return DateTime.TryParse(line, System.Globalization.CultureInfo.InvariantCulture,
+                System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal, out httpTime_);
+        }
 
         public override string ToString()
         {

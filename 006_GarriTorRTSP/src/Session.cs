@@ -8,6 +8,10 @@ namespace GarriTor.RTSP {
 		private string sessionID_;
 		private int timeoutSeconds_;
 
+		public Session() {
+			HeaderType = HeaderTypes.SESSION;
+		}
+
 		/// <summary>
 		/// The ToString.
 		/// </summary>

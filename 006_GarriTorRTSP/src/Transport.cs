@@ -18,6 +18,13 @@ namespace GarriTor.RTSP {
         private string interleaved_;
         private string ttl_;
 
+		public Transport() {
+			HeaderType = HeaderTypes.TRANSPORT;
+			transportProtocol_ = "RTP/AVP";
+			scheme_ = "unicast";
+			mode_ = client_port_ = server_port_ = source_ = ssrc_ = port_ = destination_ = interleaved_ = ttl_ = "";
+		}
+
         /// <summary>
         /// Gets and sets the Ttl.
         /// </summary>

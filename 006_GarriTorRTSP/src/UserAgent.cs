@@ -7,6 +7,10 @@ namespace GarriTor.RTSP {
 	public class UserAgent : BaseHeader {
 		private string name_;
 
+		public UserAgent() {
+			HeaderType = HeaderTypes.USER_AGENT;
+		}
+
 		/// <summary>
 		/// The ToString.
 		/// </summary>

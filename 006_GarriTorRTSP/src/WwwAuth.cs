@@ -12,6 +12,10 @@ namespace GarriTor.RTSP {
 		private string realm_;
 		private string nonce_;
 
+		public WwwAuth() {
+			HeaderType = HeaderTypes.WWWAUTH;
+		}
+
 		/// <summary>
 		/// The ToString.
 		/// </summary>
@@ -24,7 +28,7 @@ namespace GarriTor.RTSP {
 			// with realm and nonce.
 			if (AuthType_ == AuthenticationTypes.BASIC) {
 				value1 = realm_;
-				sb.AppendFormat("Basic {0}{1}", RTSP.ParserHelper.Quote(value1), ParserHelper.CarriageReturnLineFeed);
+				sb.AppendFormat("Basic realm={0}{1}", RTSP.ParserHelper.Quote(value1), ParserHelper.CarriageReturnLineFeed);
 				return sb.ToString();
 			}
 			value1 = nonce_;

@@ -81,7 +81,8 @@ namespace GarriTor.MP4Toolkit
 
         /// <summary>
         /// Reads a box header at the reader's position: a 32-bit size, the type, and a 64-bit size when
-        /// the first is 1. A size of 0 means the box runs to the end of the stream.
+        /// the first is 1. A size of 0 means the box runs to the end of the stream; a size smaller
+        /// than the header is refused, as reading could not move on from it.
         /// </summary>
         protected Box(MP4StreamReader reader, Box parent)
         {
@@ -96,6 +97,8 @@ namespace GarriTor.MP4Toolkit
                 size = reader.Length - boxStart;
             type = BoxHeaderUtility.GetBoxType(ValueType);
             startPosition = reader.Position;
+            if (size < startPosition - boxStart)
+                throw new System.IO.InvalidDataException("Box size is smaller than its header");
             Size = size;
             SizeWithoutHeader = size - (startPosition - boxStart);
         }

@@ -45,9 +45,9 @@ namespace GarriTor.MP4Toolkit
 					if (n == H264NalType.NAL_UT_SPS || n == H264NalType.NAL_UT_SPS_EX)
 					{
 						if(currentOffset == bufferSize - 3)
-							currentOffset += 3;
+							currentOffset += 2;
 						else
-							currentOffset--;
+							currentOffset -= mp.Buffer[currentOffset - 1] == 0 ? 2 : 1;
 
 						lastOffset += 3;
 
@@ -60,9 +60,9 @@ namespace GarriTor.MP4Toolkit
 					else if (n == H264NalType.NAL_UT_PPS)
 					{
 						if (currentOffset == bufferSize - 3)
-							currentOffset += 3;
+							currentOffset += 2;
 						else
-							currentOffset--;
+							currentOffset -= mp.Buffer[currentOffset - 1] == 0 ? 2 : 1;
 
 						lastOffset += 3;
 

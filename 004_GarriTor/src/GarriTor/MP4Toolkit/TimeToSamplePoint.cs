@@ -3,7 +3,7 @@ using System;
 namespace GarriTor.MP4Toolkit
 {
     /// <summary>
-    /// Result of GetSample: the run Index, the one-based Offset within that run, the Dts total and
+    /// Result of GetSample: the run Index, the zero-based Offset within that run, the Dts total and
     /// the sample Duration.
     /// </summary>
     public class TimeToSamplePoint

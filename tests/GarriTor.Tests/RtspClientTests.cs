@@ -1,0 +1,180 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading.Tasks;
+using GarriTor.RTSP;
+using GarriTor.SDP;
+using Xunit;
+using Authorization = GarriTor.RTSP.Authorization;
+
+namespace GarriTor.Tests
+{
+	public class RtspClientTests
+	{
+		const string Sdp = "v=0\r\no=- 1 1 IN IP4 127.0.0.1\r\ns=t\r\nt=0 0\r\na=control:*\r\n" +
+			"m=audio 0 RTP/AVP 97\r\na=rtpmap:97 MPEG4-GENERIC/44100/2\r\na=control:trackID=2\r\n" +
+			"m=video 0 RTP/AVP 96\r\na=rtpmap:96 H264/90000\r\na=control:trackID=1\r\n";
+
+		static string Md5(string s)
+		{
+			return Convert.ToHexString(MD5.HashData(Encoding.ASCII.GetBytes(s))).ToLowerInvariant();
+		}
+
+		static RTSPResponse Next(BlockingCollection<RTSPResponse> responses)
+		{
+			RTSPResponse r;
+			Assert.True(responses.TryTake(out r, 5000), "no response");
+			return r;
+		}
+
+		// The peer: splits the stream with InterleaveBuffer and answers through the server-side
+		// session classes until the client closes the connection. Returns the log of what it checked.
+		static List<string> Serve(TcpListener listener, string baseUrl)
+		{
+			var log = new List<string>();
+			using Socket s = listener.AcceptSocket();
+			s.ReceiveTimeout = 5000;
+			var sessions = new RTSPSessionManager();
+			var conn = new ConnectionInfo();
+			var input = new InterleaveBuffer(4096, 4096);
+			var rx = new byte[4096];
+			bool challenged = false;
+			while (true)
+			{
+				InterleaveSlice slice;
+				while (!input.ParseData() || (slice = input.GetSlice()) == null)
+				{
+					int n = s.Receive(rx);
+					if (n == 0) return log;
+					input.AddBuffer(rx, n);
+				}
+				RTSPRequest req = sessions.Parse(slice.Buffer).Request;
+				RTSPSession session;
+				if (sessions.QualifyRequestType(req) == SessionRequestType.STATELESS)
+					session = sessions.CreateStatelessSession(req, conn);
+				else if ((session = sessions.FindSession(req)) == null)
+				{
+					session = sessions.CreateStatefulSession(req, conn);
+					sessions.AddSession(session, conn);
+				}
+				session.AddRequest(req);	// throws on a Session id mismatch
+
+				int code = 200;
+				SDPMessage sdp = null;
+				var auth = (Authorization)req.FindHeader(HeaderTypes.AUTHORIZATION);
+				if (req.MethodType == MethodTypes.DESCRIBE && !challenged)
+				{
+					challenged = true;
+					code = 401;
+				}
+				else if (req.MethodType == MethodTypes.DESCRIBE)
+				{
+					string ha2 = Md5("DESCRIBE:" + auth.URI);
+					log.Add("auth " + (auth.Response == Md5(Md5("user:test:pass") + ":n0nce:" + ha2)) + " " + auth.URI);
+					sdp = new SDPMessage();
+					sdp.Parse(Sdp);
+				}
+				else if (req.MethodType == MethodTypes.PLAY)
+				{
+					log.Add("play session " + (session.SessionID == ((Session)req.FindHeader(HeaderTypes.SESSION)).SessionID_Int));
+				}
+				RTSPResponse resp = session.CreateResponse(req, code, sdp);
+				if (code == 401)
+				{
+					var challenge = new WwwAuth();
+					challenge.AuthenticationType = AuthenticationTypes.DIGEST;
+					challenge.Realm = "test";
+					challenge.Nonce = "n0nce";
+					resp.AddBaseHeader(challenge);
+				}
+				if (sdp != null)
+				{
+					var cb = new ContentBase();
+					cb.Url = new URL(baseUrl);
+					resp.AddBaseHeader(cb);
+				}
+				s.Send(Encoding.ASCII.GetBytes(resp.ToString()));
+				if (req.MethodType == MethodTypes.PLAY)	// an empty frame, then one of 4 bytes
+					s.Send(new byte[] { (byte)'$', 0, 0, 0, (byte)'$', 0, 0, 4, 0x80, 0x60, 0, 1 });
+			}
+		}
+
+		[Fact]
+		public void PlaysFromLoopbackPeerWithDigestRetryAndInterleavedData()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			string baseUrl = "rtsp://127.0.0.1:" + port + "/media/";
+			Task<List<string>> peer = Task.Run(() => Serve(listener, baseUrl));
+
+			var responses = new BlockingCollection<RTSPResponse>();
+			var data = new BlockingCollection<InterleaveSlice>();
+			var mgr = new RTSPManager();	// no using: a Stop that hangs must fail the test, not block it
+			mgr.OnResponseReceived = r => responses.Add(r);
+			mgr.OnInterleaveData = sl => data.Add(sl);
+			Assert.True(mgr.Init("127.0.0.1", 0, "rtsp://127.0.0.1:" + port + "/media"), mgr.LastError);
+			mgr.SetCredentials("user", "pass");
+			mgr.Start();
+
+			mgr.SendOptions();
+			Assert.Equal(200, Next(responses).ResponseLine.ResponseCode);
+			mgr.SendDescribe();
+			Assert.Equal(401, Next(responses).ResponseLine.ResponseCode);
+			Assert.Equal(200, Next(responses).ResponseLine.ResponseCode);	// the automatic retry
+			Assert.Equal(1, mgr.AuthenticationAttempts);
+
+			Assert.Equal(2u, mgr.GetTrackCount());
+			Assert.Equal(baseUrl + "trackID=1", mgr.GetTrackInfo(0).trackURL.ToString());
+			Assert.Equal(baseUrl + "trackID=2", mgr.GetTrackInfo(1).trackURL.ToString());
+			Assert.Equal("97 MPEG4-GENERIC/44100/2", mgr.GetTrackInfo(1).mediaAttribute.FindAttribute("rtpmap").KeyValue.Value);
+
+			mgr.Send(mgr.CreateInterleaveSetup(mgr.GetTrackInfo(0), 0));
+			Assert.Equal(200, Next(responses).ResponseLine.ResponseCode);
+			mgr.Send(mgr.CreatePlay(0, 0));
+			Assert.Equal(200, Next(responses).ResponseLine.ResponseCode);
+
+			InterleaveSlice first, second;
+			Assert.True(data.TryTake(out first, 5000));
+			Assert.True(data.TryTake(out second, 5000));
+			Assert.Empty(first.Buffer);
+			Assert.Equal(new byte[] { 0x80, 0x60, 0, 1 }, second.Buffer);
+
+			mgr.Send(mgr.CreateTeardown());
+			Assert.Equal(200, Next(responses).ResponseLine.ResponseCode);
+			Assert.True(Task.Run(mgr.Stop).Wait(5000), "Stop did not return");
+			mgr.Dispose();
+			Assert.True(peer.Wait(5000));
+			Assert.Equal(new[] { "auth True rtsp://127.0.0.1:" + port + "/media", "play session True" }, peer.Result);
+			listener.Stop();
+		}
+
+		[Fact]
+		public void UdpModeExchangesAndStops()
+		{
+			using var peer = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+			peer.Client.ReceiveTimeout = 5000;
+			int port = ((IPEndPoint)peer.Client.LocalEndPoint).Port;
+			var responses = new BlockingCollection<RTSPResponse>();
+			var mgr = new RTSPManager();
+			mgr.OnResponseReceived = r => responses.Add(r);
+			mgr.Init("127.0.0.1", 0, "rtspu://127.0.0.1:" + port + "/media");
+			mgr.Start();
+			mgr.SendOptions();
+
+			IPEndPoint from = null;
+			RTSPRequest req = new RTSPSessionManager().Parse(peer.Receive(ref from)).Request;
+			Assert.Equal(MethodTypes.OPTIONS, req.MethodType);
+			byte[] reply = Encoding.ASCII.GetBytes(new RTSPSession().CreateResponse(req, 200, null).ToString());
+			peer.Send(reply, reply.Length, from);
+			Assert.Equal(200, Next(responses).ResponseLine.ResponseCode);
+
+			Assert.True(Task.Run(mgr.Stop).Wait(5000), "Stop did not return");
+			mgr.Dispose();
+		}
+	}
+}
