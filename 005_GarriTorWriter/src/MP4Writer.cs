@@ -4,7 +4,7 @@ using GarriTor;
 
 namespace GarriTor.Writer
 {
-    public class MP4Writer : Writer
+    public partial class MP4Writer : Writer
     {
         private bool compatibilityMode;
         private unsafe global::Writer.MP4Writer* writer;

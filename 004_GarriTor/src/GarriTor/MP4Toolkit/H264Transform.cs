@@ -78,7 +78,7 @@ namespace GarriTor.MP4Toolkit
 						{
 							if (currentOffset == bufferSize - 3)
 								currentOffset += 3;
-							else
+							else if (mp.Buffer[currentOffset - 1] == 0)
 								currentOffset--;
 
 							lastOffset += 3;
