@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using GarriTor;
 using GarriTor.MP4Toolkit;
 using GarriTor.RTSP;
@@ -105,8 +106,13 @@ namespace GarriTor.Example
 		static int Describe(string url)
 		{
 			using (RTSPManager manager = new RTSPManager())
+			using (AutoResetEvent replied = new AutoResetEvent(false))
 			{
-				manager.OnResponseReceived = response => Console.WriteLine(response.ToString().Split('\r', '\n')[0]);
+				manager.OnResponseReceived = response =>
+				{
+					Console.WriteLine(response.ToString().Split('\r', '\n')[0]);
+					replied.Set();
+				};
 				if (!manager.Init("0.0.0.0", 0, url))
 				{
 					Console.Error.WriteLine("cannot connect to {0}: {1}", url, manager.LastError);
@@ -114,14 +120,19 @@ namespace GarriTor.Example
 				}
 				manager.Start();
 				manager.SendOptions();
+				replied.WaitOne(5000);
 				manager.SendDescribe();
+				replied.WaitOne(5000);
 				for (uint i = 0; i < manager.GetTrackCount(); i++)
 				{
 					GarriTor.RTSP.TrackInfo track = manager.GetTrackInfo(i);
 					Console.WriteLine("track {0}: {1}", i, track.trackURL);
 				}
 				if (manager.GetTrackCount() > 0)
+				{
 					manager.Send(manager.CreateTeardown());
+					replied.WaitOne(5000);
+				}
 				manager.Stop();
 			}
 			return 0;
