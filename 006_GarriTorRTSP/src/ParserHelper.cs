@@ -92,6 +92,15 @@ namespace GarriTor.RTSP {
         }
 
 		/// <summary>
+		/// Reads an HTTP date such as "Sun, 06 Nov 1994 08:49:37 GMT" as UTC; text that is not a
+		/// date gives false.
+		/// </summary>
+		public static bool ParseHttpDate(string text, out DateTime time) {
+			return DateTime.TryParse(text, System.Globalization.CultureInfo.InvariantCulture,
+				System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal, out time);
+		}
+
+		/// <summary>
 		/// Cuts the string at the first CR or LF, whichever comes first, and drops everything after
 		/// it.
 		/// </summary>

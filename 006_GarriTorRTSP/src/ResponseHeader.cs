@@ -366,14 +366,9 @@ namespace GarriTor.RTSP
             HeaderType = HeaderTypes.DATE;
         }
 
-        /// <summary>
-        /// Reads an HTTP date such as "Sun, 06 Nov 1994 08:49:37 GMT" as UTC; text that is not a
-        /// date fails the parse.
-        /// </summary>
         public override bool Parse(string line)
         {
-            return DateTime.TryParse(line, System.Globalization.CultureInfo.InvariantCulture,
-                System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal, out httpTime_);
+            return ParserHelper.ParseHttpDate(line, out httpTime_);
         }
 
         public override string ToString()
@@ -405,8 +400,7 @@ namespace GarriTor.RTSP
 
         public override bool Parse(string line)
         {
-            return DateTime.TryParse(line, System.Globalization.CultureInfo.InvariantCulture,
-                System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal, out httpTime_);
+            return ParserHelper.ParseHttpDate(line, out httpTime_);
         }
 
         public override string ToString()
@@ -436,8 +430,7 @@ namespace GarriTor.RTSP
 
         public override bool Parse(string line)
         {
-            return DateTime.TryParse(line, System.Globalization.CultureInfo.InvariantCulture,
-                System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal, out httpTime_);
+            return ParserHelper.ParseHttpDate(line, out httpTime_);
         }
 
         public override string ToString()
@@ -761,8 +754,7 @@ namespace GarriTor.RTSP
 
         public override bool Parse(string line)
         {
-            return DateTime.TryParse(line, System.Globalization.CultureInfo.InvariantCulture,
-                System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal, out httpTime_);
+            return ParserHelper.ParseHttpDate(line, out httpTime_);
         }
 
         public override string ToString()
