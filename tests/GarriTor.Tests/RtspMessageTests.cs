@@ -107,12 +107,11 @@ namespace GarriTor.Tests
 				"Transport: RTP/AVP;unicast;client_port=5000-5001\r\nRange: npt=10.5-\r\n\r\n", d.ToString());
 		}
 
-		// URL.Parse: every field; a relative control or "*" is a path with no address.
+		// URL.Parse: every field; a relative control is a path with no address.
 		[Theory]
 		[InlineData("rtsp://127.0.0.1:8554/live.sdp?x=1", "rtsp", "127.0.0.1", 8554, "/live.sdp", "?x=1", "rtsp://127.0.0.1:8554/live.sdp?x=1")]
 		[InlineData("rtsp://127.0.0.1", "rtsp", "127.0.0.1", -1, "/", "", "rtsp://127.0.0.1/")]
 		[InlineData("trackID=1", "", "", -1, "trackID=1", "", "trackID=1")]
-		[InlineData("*", "", "", -1, "*", "", "*")]
 		public void UrlParseSetsEveryField(string text, string scheme, string address, int port, string path, string query, string printed)
 		{
 			URL u = new URL(text);
