@@ -41,9 +41,9 @@ namespace GarriTor.RTSP {
 			StringBuilder sb;
 			if (AuthType_ == AuthenticationTypes.BASIC) {
                 sb = new StringBuilder("Authorization: ");
- 				// For Basic, the credentials themselves are encoded by GenerateResponse on every
- 				// call.
- 				sb.AppendFormat("{0} {1}{2}", "Basic", GenerateResponse(), ParserHelper.CarriageReturnLineFeed);
+ 				// For Basic, the parsed credentials are printed as they came; otherwise
+ 				// GenerateResponse encodes them.
+ 				sb.AppendFormat("{0} {1}{2}", "Basic", response_ ?? GenerateResponse(), ParserHelper.CarriageReturnLineFeed);
 				return sb.ToString();
 			}
             sb = new StringBuilder("Authorization: ");
@@ -56,9 +56,9 @@ namespace GarriTor.RTSP {
 			sb.AppendFormat("nonce={0}, ", RTSP.ParserHelper.Quote(value1));
 			string value = this.uri_;
 			sb.AppendFormat("uri={0}, ", RTSP.ParserHelper.Quote(value));
-			// The response is always computed fresh from the stored fields. A parsed Response
-			// value is not used here.
-			sb.AppendFormat("response={0}", RTSP.ParserHelper.Quote(GenerateResponse()));
+			// A parsed response is printed as it came; one built from a challenge is computed
+			// fresh from the stored fields.
+			sb.AppendFormat("response={0}", RTSP.ParserHelper.Quote(response_ ?? GenerateResponse()));
 			sb.AppendFormat("{0}", ParserHelper.CarriageReturnLineFeed);
 			return sb.ToString();
 		}

@@ -232,8 +232,10 @@ namespace GarriTor.RTSP
 								{
 									// The copy still carries the old CSeq. Replacing it lets the
 									// retry's reply match the retry rather than the first request.
+									// An earlier retry's Authorization is replaced the same way.
 									newRequest.DeleteHeader(HeaderTypes.CSEQ);
 									newRequest.AddBaseHeader(GetNewSequence());
+									newRequest.DeleteHeader(HeaderTypes.AUTHORIZATION);
 									AddAuthorization(newRequest, newRequest);
 									Send(newRequest);
 									authenticationAttempts++;
@@ -492,10 +494,10 @@ namespace GarriTor.RTSP
 			else
 			{
 				udpSocket = new UDPSocket(localEndpoint);
+				return true;	// no connection to wait for: the socket is ready
 			}
 
-			// For TCP this is true only if OnCMConnected ran before Connect returned. The UDP
-			// branch never changes the state.
+			// For TCP this is true only if OnCMConnected ran before Connect returned.
 			return (this.ConnectionState == ConnectionState.CONNECTED);
 		}
 		/// <summary>

@@ -761,7 +761,7 @@ namespace GarriTor.RTSP
         {
             DateTime httpTime = httpTime_;
 
-            return string.Format("IfModifiedSince: {0}{1}",
+            return string.Format("If-Modified-Since: {0}{1}",
                 httpTime.ToString("R"),
                 ParserHelper.CarriageReturnLineFeed);
         }

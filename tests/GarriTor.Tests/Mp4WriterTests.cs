@@ -48,12 +48,12 @@ namespace GarriTor.Tests
 				using (GarriTor.Writer.MP4Writer writer = new GarriTor.Writer.MP4Writer())
 				{
 					writer.Filename = path;
-					TrackInfo v = writer.AddTrack(new TrackInfo { TrackCategory = TrackCategories.Video, TrackType = TrackTypes.H264, Video = new VideoTrack { Width = 320, Height = 240, Framerate = 25 } });
+					TrackInfo v = writer.AddTrack(new TrackInfo { TrackCategory = TrackCategories.Video, TrackType = TrackTypes.H264, Video = new VideoTrack { Width = 320, Height = 240, Framerate = 30 } });
 					TrackInfo a = writer.AddTrack(new TrackInfo { TrackCategory = TrackCategories.Audio, TrackType = TrackTypes.AAC, Audio = new AudioTrack { Channels = 2, SampleFrequency = 44100, BitsPerSample = 16 } });
 					Assert.True(writer.Init());
 					for (int i = 0; i < 4; i++)
 					{
-						Assert.Equal(i > 0, writer.WriteTrack(v, new MediaPackage { Buffer = video[i], startTime = i * 0.04, endTime = 0.04 }, i == 1));
+						Assert.Equal(i > 0, writer.WriteTrack(v, new MediaPackage { Buffer = video[i], startTime = i / 30.0, endTime = 1 / 30.0 }, i == 1));
 						Assert.Equal(i > 0, writer.WriteTrack(a, new MediaPackage { Buffer = audio[i], startTime = i * 1024 / 44100.0, endTime = 1024 / 44100.0 }));
 					}
 					writer.EndTrack(v);
@@ -80,6 +80,9 @@ namespace GarriTor.Tests
 				for (MediaPackage mp; (mp = vt.GetNextSample()) != null; )
 					frames.Add(mp);
 				Assert.Equal(3, frames.Count);
+				// Three samples of 1/30 s: mdhd holds 3 units of 1/30 s and tkhd 100 ms, neither truncated.
+				Assert.Equal(TimeSpan.FromSeconds(0.1), traks[0].FindChildFull<MediaHeaderBox>().Duration);
+				Assert.Equal(TimeSpan.FromSeconds(0.1), traks[0].FindChildFull<TrackHeaderBox>().Duration);
 				Assert.Equal(Cat(new byte[] { 0, 0, 0, 5 }, Idr), frames[0].Buffer);
 				Assert.Equal(new byte[] { 0, 0, 0, 4, 0x41, 0x9A, 0x04, 0x80, 0, 0, 0, 3, 0x41, 0x1A, 0x05 }, frames[2].Buffer);
 

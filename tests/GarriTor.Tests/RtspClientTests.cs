@@ -42,7 +42,6 @@ namespace GarriTor.Tests
 			var conn = new ConnectionInfo();
 			var input = new InterleaveBuffer(4096, 4096);
 			var rx = new byte[4096];
-			bool challenged = false;
 			while (true)
 			{
 				InterleaveSlice slice;
@@ -53,6 +52,7 @@ namespace GarriTor.Tests
 					input.AddBuffer(rx, n);
 				}
 				RTSPRequest req = sessions.Parse(slice.Buffer).Request;
+				int authHeaders = Encoding.ASCII.GetString(slice.Buffer).Split("Authorization:").Length - 1;
 				RTSPSession session;
 				if (sessions.QualifyRequestType(req) == SessionRequestType.STATELESS)
 					session = sessions.CreateStatelessSession(req, conn);
@@ -66,17 +66,17 @@ namespace GarriTor.Tests
 				int code = 200;
 				SDPMessage sdp = null;
 				var auth = (Authorization)req.FindHeader(HeaderTypes.AUTHORIZATION);
-				if (req.MethodType == MethodTypes.DESCRIBE && !challenged)
+				if (req.MethodType == MethodTypes.DESCRIBE)
 				{
-					challenged = true;
-					code = 401;
-				}
-				else if (req.MethodType == MethodTypes.DESCRIBE)
-				{
-					string ha2 = Md5("DESCRIBE:" + auth.URI);
-					log.Add("auth " + (auth.Response == Md5(Md5("user:test:pass") + ":n0nce:" + ha2)) + " " + auth.URI);
-					sdp = new SDPMessage();
-					sdp.Parse(Sdp);
+					bool valid = auth != null && auth.Response == Md5(Md5("user:test:pass") + ":n0nce:" + Md5("DESCRIBE:" + auth.URI));
+					log.Add("describe " + authHeaders + " " + valid + (auth == null ? "" : " " + auth.URI));
+					if (valid)
+					{
+						sdp = new SDPMessage();
+						sdp.Parse(Sdp);
+					}
+					else
+						code = 401;
 				}
 				else if (req.MethodType == MethodTypes.PLAY)
 				{
@@ -104,7 +104,7 @@ namespace GarriTor.Tests
 		}
 
 		[Fact]
-		public void PlaysFromLoopbackPeerWithDigestRetryAndInterleavedData()
+		public void PlaysFromLoopbackPeerAfterDigestRetriesWithInterleavedData()
 		{
 			var listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
@@ -118,15 +118,18 @@ namespace GarriTor.Tests
 			mgr.OnResponseReceived = r => responses.Add(r);
 			mgr.OnInterleaveData = sl => data.Add(sl);
 			Assert.True(mgr.Init("127.0.0.1", 0, "rtsp://127.0.0.1:" + port + "/media"), mgr.LastError);
-			mgr.SetCredentials("user", "pass");
+			mgr.SetCredentials("user", "wrong");
 			mgr.Start();
 
 			mgr.SendOptions();
 			Assert.Equal(200, Next(responses).ResponseLine.ResponseCode);
 			mgr.SendDescribe();
-			Assert.Equal(401, Next(responses).ResponseLine.ResponseCode);
-			Assert.Equal(200, Next(responses).ResponseLine.ResponseCode);	// the automatic retry
-			Assert.Equal(1, mgr.AuthenticationAttempts);
+			for (int i = 0; i < 3; i++)	// the first answer, then the two automatic retries'
+				Assert.Equal(401, Next(responses).ResponseLine.ResponseCode);
+			Assert.Equal(2, mgr.AuthenticationAttempts);
+			mgr.SetCredentials("user", "pass");
+			mgr.SendDescribe();
+			Assert.Equal(200, Next(responses).ResponseLine.ResponseCode);
 
 			Assert.Equal(2u, mgr.GetTrackCount());
 			Assert.Equal(baseUrl + "trackID=1", mgr.GetTrackInfo(0).trackURL.ToString());
@@ -149,7 +152,8 @@ namespace GarriTor.Tests
 			Assert.True(Task.Run(mgr.Stop).Wait(5000), "Stop did not return");
 			mgr.Dispose();
 			Assert.True(peer.Wait(5000));
-			Assert.Equal(new[] { "auth True rtsp://127.0.0.1:" + port + "/media", "play session True" }, peer.Result);
+			string url = " rtsp://127.0.0.1:" + port + "/media";	// each retry carries one Authorization
+			Assert.Equal(new[] { "describe 0 False", "describe 1 False" + url, "describe 1 False" + url, "describe 1 True" + url, "play session True" }, peer.Result);
 			listener.Stop();
 		}
 
@@ -162,7 +166,7 @@ namespace GarriTor.Tests
 			var responses = new BlockingCollection<RTSPResponse>();
 			var mgr = new RTSPManager();
 			mgr.OnResponseReceived = r => responses.Add(r);
-			mgr.Init("127.0.0.1", 0, "rtspu://127.0.0.1:" + port + "/media");
+			Assert.True(mgr.Init("127.0.0.1", 0, "rtspu://127.0.0.1:" + port + "/media"));
 			mgr.Start();
 			mgr.SendOptions();
 

@@ -56,7 +56,8 @@ namespace GarriTor.Tests
 
 			// Lines ending in LF alone are accepted; the print-back uses CRLF.
 			string setup = "SETUP rtsp://127.0.0.1:8554/live.sdp/trackID=1 RTSP/1.0\nCSeq: 3\n" +
-				"Transport: RTP/AVP;unicast;client_port=5000-5001\nSession: 12345678;timeout=60\n\n";
+				"Transport: RTP/AVP;unicast;client_port=5000-5001\nSession: 12345678;timeout=60\n" +
+				"If-Modified-Since: Sat, 12 Dec 2026 10:00:00 GMT\nAuthorization: Basic YWxpY2U6c2VjcmV0\n\n";
 			RTSPMessage msg = Parse(setup);
 			Assert.Equal(MessageTypes.REQUEST, msg.MessageType);
 			RTSPSetup req = Assert.IsType<RTSPSetup>(msg.Request);
@@ -211,6 +212,7 @@ namespace GarriTor.Tests
 			describe.AddBaseHeader(auth);
 			Authorization parsed = (Authorization)Parse(describe.ToString()).Request.FindHeader(HeaderTypes.AUTHORIZATION);
 			Assert.Equal(expected, parsed.Response);
+			Assert.Equal(line, parsed.ToString());
 			Assert.Equal("rtsp://127.0.0.1:8554/live.sdp", parsed.URI);
 
 			WwwAuth basic = (WwwAuth)Parse("RTSP/1.0 401 Unauthorized\r\nCSeq: 3\r\nWWW-Authenticate: Basic realm=\"GarriTor\"\r\n\r\n")

@@ -93,7 +93,7 @@ namespace GarriTor.MP4Toolkit
         }
         public static ulong Uint64FromTimeSpan(TimeSpan span, uint Scale)
         {
-            return (ulong)((span.TotalMilliseconds * Scale) / 1000);
+            return (ulong)Math.Round(span.TotalMilliseconds * Scale / 1000);
         }
 
         public static T CreateBoxInstance<T>(Box paramBox) where T : Box, new()
