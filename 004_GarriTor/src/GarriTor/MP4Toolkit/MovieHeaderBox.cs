@@ -61,14 +61,14 @@ namespace GarriTor.MP4Toolkit
                 writer.WriteUint(TimeScale);
                 // Duration is converted to TimeScale units: 2.5 s at 1000 gives 2500. Version 0
                 // narrows it to 32 bits.
-                writer.WriteUint64((ulong)Math.Round(Duration.TotalSeconds * TimeScale));
+                writer.WriteUint64(Utility.Uint64FromTimeSpan(Duration, TimeScale));
             }
             else
             {
                 writer.WriteUint((uint)Utility.SecondsSince1904(CreationTime));
                 writer.WriteUint((uint)Utility.SecondsSince1904(ModificationTime));
                 writer.WriteUint(TimeScale);
-                writer.WriteUint((uint)Math.Round(Duration.TotalSeconds * TimeScale));
+                writer.WriteUint((uint)Utility.Uint64FromTimeSpan(Duration, TimeScale));
             }
             // Rate is 16.16 fixed point (1.0 gives 0x00010000). Volume is 8.8 fixed point (1.0
             // gives 0x0100).
