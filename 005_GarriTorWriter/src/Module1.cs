@@ -161,9 +161,7 @@ public static unsafe class Module1
         {
             track.WriteFinal(moov);
         }
-        s.writer.WriteUint(8 + (uint)moov.BytesWritten);
-        s.writer.WriteString("moov", 4);
-        s.writer.ReadFrom(moov);
+        s.writer.ReadFrom(new Box(BoxType.moov).WriteBox(moov));
 
         s.fs.Close();
         s.fs = null;
