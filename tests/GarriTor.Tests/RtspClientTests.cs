@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
 using GarriTor.RTSP;
@@ -18,11 +17,6 @@ namespace GarriTor.Tests
 		const string Sdp = "v=0\r\no=- 1 1 IN IP4 127.0.0.1\r\ns=t\r\nt=0 0\r\na=control:*\r\n" +
 			"m=audio 0 RTP/AVP 97\r\na=rtpmap:97 MPEG4-GENERIC/44100/2\r\na=control:trackID=2\r\n" +
 			"m=video 0 RTP/AVP 96\r\na=rtpmap:96 H264/90000\r\na=control:trackID=1\r\n";
-
-		static string Md5(string s)
-		{
-			return Convert.ToHexString(MD5.HashData(Encoding.ASCII.GetBytes(s))).ToLowerInvariant();
-		}
 
 		static RTSPResponse Next(BlockingCollection<RTSPResponse> responses)
 		{
@@ -68,7 +62,7 @@ namespace GarriTor.Tests
 				var auth = (Authorization)req.FindHeader(HeaderTypes.AUTHORIZATION);
 				if (req.MethodType == MethodTypes.DESCRIBE)
 				{
-					bool valid = auth != null && auth.Response == Md5(Md5("user:test:pass") + ":n0nce:" + Md5("DESCRIBE:" + auth.URI));
+					bool valid = auth != null && auth.Response == RtspMessageTests.Md5(RtspMessageTests.Md5("user:test:pass") + ":n0nce:" + RtspMessageTests.Md5("DESCRIBE:" + auth.URI));
 					log.Add("describe " + authHeaders + " " + valid + (auth == null ? "" : " " + auth.URI));
 					if (valid)
 					{

@@ -188,7 +188,7 @@ namespace GarriTor.Tests
 			Assert.True(part.Active);
 		}
 
-		static string Md5(string s)
+		internal static string Md5(string s)
 		{
 			return Convert.ToHexString(MD5.HashData(Encoding.ASCII.GetBytes(s))).ToLowerInvariant();
 		}
