@@ -129,9 +129,12 @@ namespace GarriTor.Tests
 				w.WriteTrack(v, Package(AnnexB(Idr), 0, 0.25), true);
 				w.WriteTrack(a, Package(aac, 0.125, 0.125));
 				w.WriteTrack(v, Package(AnnexB(Slice), 0.25, 0.25));
+				// Audio written after the video track has ended follows the media data.
+				w.EndTrack(v);
+				w.WriteTrack(a, Package(aac, 0.25, 0.125));
 			}, VideoInfo(), AudioInfo(TrackTypes.AAC));
 
-			Assert.Equal(new[] { 0x12, 9, 8, 9, 8, 9 }, tags.Select(t => t.type));
+			Assert.Equal(new[] { 0x12, 9, 8, 9, 8, 9, 8 }, tags.Select(t => t.type));
 			var meta = Metadata(tags[0].body);
 			Assert.Equal(320.0, meta["width"]);
 			Assert.Equal(240.0, meta["height"]);

@@ -140,13 +140,15 @@ namespace GarriTor.Writer
                 if (IsSeekable == true)
                 {
                     // Seek back to our metadata position.
+                    long position = m_fs.Position;
                     m_fs.Position = m_metadataTagStart;
 
                     // Update our duration.
                     m_metadataParams["duration"] = m_timeForKeyframe;
 
-                    // Rewrite our metadata tag.
+                    // Rewrite our metadata tag, then return to the end so later tags follow the media data.
                     EncodeMetadataTags();
+                    m_fs.Position = position;
                 }
             }
         }
@@ -446,7 +448,7 @@ namespace GarriTor.Writer
 
                 if (fv == true)
                 {
-                    // Drops the byte just before the next start code, so a following four-byte
+                    // Drops the zero byte just before the next start code, so a following four-byte
                     // code 00 00 00 01 leaves none of its zeros in the result. With four-byte
                     // codes at offsets 0 and 10, the unit is bytes 4 to 9, six bytes.
                     if (package[endIndex - 1] == 0)
