@@ -136,6 +136,23 @@ namespace GarriTor.Tests
 		}
 
 		[Fact]
+		public void ExplicitSlConfigReadsItsLengthWordAndStartTimestamps()
+		{
+			// Preset 0x00 with timestamps on; the length word 0x0217 holds AU sequence number
+			// length 4 and packet sequence number length 5. It writes back the same bytes.
+			byte[] lengths = { 6, 16, 0, 0xE4, 0, 1, 0x5F, 0x90, 0, 0, 0, 0, 32, 0, 0, 0, 0x02, 0x17 };
+			SLConfigDescriptor sl = new SLConfigDescriptor(new BaseDescriptor(new MP4StreamReader(new MemoryStream(lengths))));
+			Assert.Equal(4, sl.AUSeqNumLength);
+			Assert.Equal(5, sl.PacketSeqNumLength);
+			Assert.Equal(lengths, ((MemoryStream)sl.WriteDescriptor(new MP4StreamWriter()).stream).ToArray());
+
+			// Timestamps off with 16-bit timestamps: the descriptor ends with the two of them.
+			MemoryStream timestamps = new MemoryStream(new byte[] { 6, 20, 0, 0xE0, 0, 1, 0x5F, 0x90, 0, 0, 0, 0, 16, 0, 0, 0, 0, 3, 0, 10, 0, 20 });
+			new SLConfigDescriptor(new BaseDescriptor(new MP4StreamReader(timestamps)));
+			Assert.Equal(timestamps.Length, timestamps.Position);
+		}
+
+		[Fact]
 		public void ConstantSampleSizeGivesOneEntryPerSample()
 		{
 			MP4StreamWriter payload = new MP4StreamWriter();

@@ -114,10 +114,11 @@ namespace GarriTor.MP4Toolkit
                 InstantBitRateLength = ch.ReadByte();
                 tmp2 = ch.ReadUShort();
                 // The top four bits of the 16-bit word hold the degradation priority length, e.g.
-                // 0x3000 gives 3.
+                // 0x3000 gives 3; the next five the AU sequence number length, then five for the
+                // packet sequence number length, above two reserved bits.
                 DegradationPriorityLength = (byte)(tmp2 >> 12);
-                AUSeqNumLength = (byte)(tmp >> 6);
-                PacketSeqNumLength = (byte)((tmp >> 2) & 0x1f);
+                AUSeqNumLength = (byte)((tmp2 >> 7) & 0x1f);
+                PacketSeqNumLength = (byte)((tmp2 >> 2) & 0x1f);
                 // The duration fields are present only when DurationFlag is set. The writer uses
                 // the same condition, so byte positions stay aligned on a round trip.
                 if (DurationFlag)
@@ -136,7 +137,8 @@ namespace GarriTor.MP4Toolkit
                     }
                     else
                     {
-                        Int32 bytesToRead = (Int32)(Size - Size_BoxHeader());
+                        // Two timestamps of TimeStampLength bits each, in whole bytes.
+                        Int32 bytesToRead = (2 * TimeStampLength + 7) >> 3;
                         ch.ReadBuffer(bytesToRead);
                     }
                 }
@@ -176,8 +178,8 @@ namespace GarriTor.MP4Toolkit
 
                 UInt16 tmp2 = 0;
                 tmp2 |= (UInt16)(DegradationPriorityLength << 12);
-                tmp2 |= (UInt16)(AUSeqNumLength << 6);
-                tmp2 |= (UInt16)(PacketSeqNumLength & 0x1f);
+                tmp2 |= (UInt16)(AUSeqNumLength << 7);
+                tmp2 |= (UInt16)((PacketSeqNumLength & 0x1f) << 2);
                 // The two lowest bits are written as ones.
                 tmp2 |= 0x3;
 
@@ -199,7 +201,7 @@ namespace GarriTor.MP4Toolkit
                     }
                     else
                     {
-                        dataWriter.FillBytes((int)(TimeStampLength >> 3), 0);
+                        dataWriter.FillBytes((2 * TimeStampLength + 7) >> 3, 0);
                     }
                 }
             }
