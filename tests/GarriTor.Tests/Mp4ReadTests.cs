@@ -136,6 +136,18 @@ namespace GarriTor.Tests
 		}
 
 		[Fact]
+		public void Utf16CopyrightNoticeIsWrittenBackAsTheSameText()
+		{
+			byte[] versionAndLanguage = { 0, 0, 0, 0, 0x15, 0xC7 };
+			byte[] cprt = BoxBytes("cprt", versionAndLanguage, Encoding.BigEndianUnicode.GetBytes("\uFEFF\u00A9 2024 GarriTor\0"));
+
+			RootBox root = new RootBox(new MP4StreamReader(new MemoryStream(cprt)));
+			MP4StreamWriter written = root.Children[0].WriteBox(new MP4StreamWriter());
+
+			Assert.Equal(BoxBytes("cprt", versionAndLanguage, Encoding.UTF8.GetBytes("\u00A9 2024 GarriTor\0")), ((MemoryStream)written.stream).ToArray());
+		}
+
+		[Fact]
 		public void ExplicitSlConfigReadsItsLengthWordAndStartTimestamps()
 		{
 			// Preset 0x00 with timestamps on; the length word 0x0217 holds AU sequence number

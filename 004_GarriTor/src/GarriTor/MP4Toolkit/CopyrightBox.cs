@@ -22,14 +22,16 @@ namespace GarriTor.MP4Toolkit
 			: base(box)
 		{
 			Language = sr.ReadUShort();
-			byte[] buf = sr.ReadZeroTerminatedByteArraySafe((int)(SizeWithoutHeader - LocalReaderBytesRead));
+			// The notice ends at its terminator: one zero byte in UTF-8, two in UTF-16, which
+			// starts with the big-endian byte order mark.
+			byte[] buf = sr.ReadBuffer(SizeWithoutHeader - LocalReaderBytesRead);
 			if (buf[0] == 0xFE && buf[1] == 0xFF)
 			{
-				Notice = System.Text.Encoding.Unicode.GetString(buf, 2, buf.Length - 2);
+				Notice = System.Text.Encoding.BigEndianUnicode.GetString(buf, 2, buf.Length - 2).Split('\0')[0];
 			}
 			else
 			{
-				Notice = System.Text.UTF8Encoding.UTF8.GetString(buf);
+				Notice = System.Text.UTF8Encoding.UTF8.GetString(buf).Split('\0')[0];
 			}
 		}
 
