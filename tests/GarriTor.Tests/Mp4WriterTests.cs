@@ -101,5 +101,17 @@ namespace GarriTor.Tests
 				File.Delete(path);
 			}
 		}
+
+		[Fact]
+		public void TimeToSampleBoxBuiltWithAddSampleKnowsItsSamples()
+		{
+			TimeToSampleBox stts = new TimeToSampleBox(0);
+			stts.AddSample(10);
+			stts.AddSample(10);
+			stts.AddSample(20);
+
+			Assert.True(stts.IsValidSampleNumber(2));
+			Assert.False(stts.IsValidSampleNumber(3));
+		}
 	}
 }

@@ -6,8 +6,8 @@ using System.Linq;
 namespace GarriTor.MP4Toolkit
 {
     /// <summary>
-    /// Time-to-sample table: runs of samples that share one duration. The totals are filled in only
-    /// while parsing.
+    /// Time-to-sample table: runs of samples that share one duration. The totals are filled in
+    /// while parsing and by AddSample.
     /// </summary>
     public class TimeToSampleBox : FullBox
     {
@@ -33,7 +33,7 @@ namespace GarriTor.MP4Toolkit
                 tmp_TimeToSampleEntry.SampleDelta = cm.ReadUint();
 
                 TotalSampleCount += tmp_TimeToSampleEntry.SampleCount;
-                TotalDuration += tmp_TimeToSampleEntry.SampleCount * tmp_TimeToSampleEntry.SampleDelta;
+                TotalDuration += (UInt64)tmp_TimeToSampleEntry.SampleCount * tmp_TimeToSampleEntry.SampleDelta;
 
                 TimeToSampleEntries.Add(tmp_TimeToSampleEntry);
             }
@@ -72,7 +72,7 @@ namespace GarriTor.MP4Toolkit
             {
                 TimeToSampleEntry tmp_tse = TimeToSampleEntries[i];
                 tmp.SampleCount += tmp_tse.SampleCount;
-                tmp.Dts += tmp_tse.SampleCount * tmp_tse.SampleDelta;
+                tmp.Dts += (UInt64)tmp_tse.SampleCount * tmp_tse.SampleDelta;
                 tmp.Index = i;
                 if (tmp.SampleCount > SampleNumber)
                 {
@@ -100,6 +100,8 @@ namespace GarriTor.MP4Toolkit
         /// </summary>
         public void AddSample(UInt32 delta)
         {
+            TotalSampleCount++;
+            TotalDuration += delta;
             if (TimeToSampleEntries.LongCount() == 0)
             {
                 TimeToSampleEntries.Add(new TimeToSampleEntry() { SampleCount = 1, SampleDelta = delta });
@@ -125,7 +127,7 @@ namespace GarriTor.MP4Toolkit
             UInt64 totalCurrentTimeOffset = 0;
             foreach (TimeToSampleEntry CurrentTimeToSampleEntry in TimeToSampleEntries)
             {
-                currentChunkTimeOffset = CurrentTimeToSampleEntry.SampleCount * CurrentTimeToSampleEntry.SampleDelta;
+                currentChunkTimeOffset = (UInt64)CurrentTimeToSampleEntry.SampleCount * CurrentTimeToSampleEntry.SampleDelta;
 
                 if ((totalCurrentTimeOffset + currentChunkTimeOffset) >= TimeOffset)
                 {
@@ -137,7 +139,7 @@ namespace GarriTor.MP4Toolkit
                 else
                 {
                     totalChunkCount += CurrentTimeToSampleEntry.SampleCount;
-                    totalCurrentTimeOffset += (CurrentTimeToSampleEntry.SampleCount * CurrentTimeToSampleEntry.SampleDelta);
+                    totalCurrentTimeOffset += ((UInt64)CurrentTimeToSampleEntry.SampleCount * CurrentTimeToSampleEntry.SampleDelta);
                 }
             }
 
