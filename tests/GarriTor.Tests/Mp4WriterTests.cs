@@ -32,12 +32,12 @@ namespace GarriTor.Tests
 		{
 			// The first video package holds only SPS and PPS (four-byte start codes, PPS last);
 			// the next ones repeat them in band before a slice, with three- and four-byte start codes;
-			// the last holds two slices.
+			// the last holds two slices and an SPS, last in the package.
 			byte[][] video = {
 				Cat(Start4, Sps, Start4, Pps),
 				Cat(Start3, Sps, Start3, Pps, Start3, Idr),
 				Cat(Start4, Pps, Start4, new byte[] { 0x41, 0x9A, 0x02 }),
-				Cat(Start4, new byte[] { 0x41, 0x9A, 0x04, 0x80 }, Start3, new byte[] { 0x41, 0x1A, 0x05 }),
+				Cat(Start4, new byte[] { 0x41, 0x9A, 0x04, 0x80 }, Start3, new byte[] { 0x41, 0x1A, 0x05 }, Start4, Sps),
 			};
 			// The first ADTS frame only gives the decoder configuration.
 			byte[][] audio = { Adts(1, 2, 3), Adts(4, 5, 6, 7), Adts(8, 9), Adts(10, 11, 12) };

@@ -59,15 +59,15 @@ namespace Mp4Boxes
                 if (nalType == H264NalType.NAL_UT_SPS || nalType == H264NalType.NAL_UT_SPS_EX)
                 {
                     // offset equal to dataLength - 3 means there is no later start code, so the
-                    // unit runs to the end of the buffer. Otherwise back up one byte before the
-                    // next start code.
+                    // unit runs to the end of the buffer. Otherwise back up to the unit's last byte,
+                    // before the next start code and the leading zero of a 00 00 00 01 one.
                     if (offset != dataLength - 3)
                     {
-                        offset--;
+                        offset -= package.Buffer[offset - 1] == 0 ? 2 : 1;
                     }
                     else
                     {
-                        offset += 3;
+                        offset += 2;
                     }
 
                     // The three start code bytes are left out of the stored SPS.
@@ -81,11 +81,11 @@ namespace Mp4Boxes
                 {
                     if (offset != dataLength - 3)
                     {
-                        offset--;
+                        offset -= package.Buffer[offset - 1] == 0 ? 2 : 1;
                     }
                     else
                     {
-                        offset += 3;
+                        offset += 2;
                     }
 
                     nalStart += 3;
@@ -102,7 +102,7 @@ namespace Mp4Boxes
                     // code. At the end, offset moves to dataLength.
                     if (offset != dataLength - 3)
                     {
-                        offset--;
+                        offset -= package.Buffer[offset - 1] == 0 ? 1 : 0;
                     }
                     else
                     {
