@@ -222,7 +222,7 @@ namespace GarriTor.MP4Toolkit
                 outMemoryStream.Close();
                 inMemoryStream.Close();
             }
-            return outMemoryStream.GetBuffer();
+            return outMemoryStream.ToArray();
         }
     }
 

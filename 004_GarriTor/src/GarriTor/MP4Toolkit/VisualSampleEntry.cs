@@ -80,7 +80,7 @@ namespace GarriTor.MP4Toolkit
             writer.WriteUint((uint)(VerticalResolution * 0x10000));
             writer.WriteUint(0);
             writer.WriteUShort(FrameCount);
-            writer.FillBytes(32,0);
+            writer.WriteBuffer(Encoding.ASCII.GetBytes((CompressorName ?? "").PadRight(32, '\0')), 0, 32);
             writer.WriteUShort(Depth);
             writer.WriteUShort(0xFFFF);
             writer.ReadFrom(hostWriter);
