@@ -30,10 +30,11 @@ namespace GarriTor.RTSP
 
 			url_ = url;
 
-			// An unparsable URL leaves Url null, yet Parse still returns true.
+			// An unparsable URL leaves Url null and fails the parse.
 			if(!url.Parse(value))
 			{
 				url_ = null;
+				return false;
 			}
 
 			return true;

@@ -60,8 +60,8 @@ namespace GarriTor.RTSP {
         /// <summary>
         /// Looks for "key=" from offset and returns its value up to terminatedBy. For example, with
         /// "timeout=60;x" and key "timeout", the '=' is at index 7, so the value "60" is read from
-        /// index 8 and offset ends at 11. Any miss, or a key not followed directly by '=', gives an
-        /// empty string.
+        /// index 8 and offset ends at 11. Any miss, or a key not followed directly by '=' (also one
+        /// that ends the string), gives an empty string.
         /// </summary>
         public static String FindKeyValue(String stringToSearch, ref Int32 offset, String key, String terminatedBy) {
             String result;
@@ -76,7 +76,7 @@ namespace GarriTor.RTSP {
             // The key is found as a plain substring, so it also matches inside a longer name that
             // ends with the same letters.
             Int32 separatorIndex = stringToSearch.IndexOf(key, offset);
-            if (separatorIndex == -1 || separatorIndex + 1 == stringToSearch.Length) {
+            if (separatorIndex == -1 || separatorIndex + key.Length == stringToSearch.Length) {
                 return "";
             }
 
@@ -182,14 +182,15 @@ namespace GarriTor.RTSP {
 		}
 
 		/// <summary>
-		/// Hashes the bytes of the input in the system default encoding.
+		/// Hashes the bytes of the input in the system default encoding. Each of the 16 digest
+		/// bytes becomes the one character of the same value, so the digest comes back whole.
 		/// </summary>
 		public static string ToMD5(string str) {
             MD5 encoder = MD5.Create();
 
 			byte[] resultBuffer = encoder.ComputeHash(Encoding.Default.GetBytes(str));
 
-			return Encoding.ASCII.GetString(resultBuffer);
+			return Encoding.Latin1.GetString(resultBuffer);
 		}
 
 		/// <summary>

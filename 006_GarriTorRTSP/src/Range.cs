@@ -21,16 +21,16 @@ namespace GarriTor.RTSP {
 		/// <returns>The <see cref="String"/>.</returns>
 		public override string ToString() {
 			StringBuilder sb = new StringBuilder("Range: ");
-			// Each part is written only if it is non-empty. The npt part comes first and carries
-			// no leading ';'.
+			// Each part is written only if it is non-empty. The first part written carries no
+			// leading ';'.
 			if (npt_ != "") {
 				sb.AppendFormat("npt={0}", npt_);
 			}
 			if (clock_ != "") {
-				sb.AppendFormat(";clock={0}", clock_);
+				sb.AppendFormat("{0}clock={1}", npt_ != "" ? ";" : "", clock_);
 			}
 			if (time_ != "") {
-				sb.AppendFormat(";time={0}", time_);
+				sb.AppendFormat("{0}time={1}", npt_ != "" || clock_ != "" ? ";" : "", time_);
 			}
             sb.AppendFormat("{0}", ParserHelper.CarriageReturnLineFeed);
 

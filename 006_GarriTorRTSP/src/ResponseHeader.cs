@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 namespace GarriTor.RTSP
 {
     // RTSP Response header
@@ -214,10 +215,11 @@ namespace GarriTor.RTSP
             url_ = url;
 
             // The new URL is stored first and dropped again if it fails to parse, so after a bad
-            // value Url is null while Parse still returns true.
+            // value Url is null and Parse returns false.
             if (!url.Parse(valueLine))
             {
                 url_ = null;
+                return false;
             }
 
             return true;
@@ -341,10 +343,11 @@ namespace GarriTor.RTSP
 
             url_ = url;
 
-            // A failed URL parse leaves Url null while Parse still returns true.
+            // A failed URL parse leaves Url null and Parse returns false.
             if (!url.Parse(valueLine))
             {
                 url_ = null;
+                return false;
             }
 
             return true;
@@ -691,9 +694,9 @@ namespace GarriTor.RTSP
             double delay = delay_;
             double time = time_;
 
-            // N1 rounds to one decimal and adds group separators from the current culture, e.g.
-            // 1234.56 becomes "1,234.6" in en-US.
-            return string.Format("Timestamp: {0:N1} {1:N1}{2}",
+            // Written in full with '.' for decimals whatever the culture, so an echoed value
+            // matches the one sent, e.g. 1234.56 stays "1234.56".
+            return string.Format(CultureInfo.InvariantCulture, "Timestamp: {0} {1}{2}",
                                         time,
                                         delay,
                                         ParserHelper.CarriageReturnLineFeed);
@@ -716,8 +719,9 @@ namespace GarriTor.RTSP
                 return false;
             }
 
-            // Double.Parse uses the current culture and throws on text it cannot read.
-            time_ = Double.Parse(timeStringValue);
+            // Read with '.' for decimals whatever the culture; Double.Parse throws on text it
+            // cannot read.
+            time_ = Double.Parse(timeStringValue, CultureInfo.InvariantCulture);
 
             delayStringValue = ParserHelper.NextStringByToken(line, ref from, "\r");
 
@@ -726,7 +730,7 @@ namespace GarriTor.RTSP
                 return true;
             }
 
-            delay_ = Double.Parse(delayStringValue);
+            delay_ = Double.Parse(delayStringValue, CultureInfo.InvariantCulture);
             return true;
         }
 

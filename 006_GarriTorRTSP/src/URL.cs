@@ -128,6 +128,7 @@ namespace GarriTor.RTSP {
 					path_ = element;
 					return;
 				}
+				element = element.TrimStart('/');
 				var lastCharOfPath = path_[path_.Length - 1];
 				if (lastCharOfPath == '/') {
 					path_ += element;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
@@ -30,6 +31,15 @@ namespace GarriTor.Tests
 			SDPMessage sdp = new SDPMessage();
 			Assert.True(sdp.Parse(Body));
 			return sdp;
+		}
+
+		// Runs f in de-DE, where ',' is the decimal separator.
+		internal static T InGerman<T>(Func<T> f)
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try { return f(); }
+			finally { CultureInfo.CurrentCulture = culture; }
 		}
 
 		// (a) a DESCRIBE reply with an SDP body and a SETUP request: typed headers, body, print-back.
@@ -69,6 +79,15 @@ namespace GarriTor.Tests
 			Assert.Equal("5000-5001", ((Transport)req.FindHeader(HeaderTypes.TRANSPORT)).Client_port);
 			Assert.Equal("/live.sdp/trackID=1", req.RequestLine.RequestURL.Path);
 			Assert.Equal(setup.Replace("\n", "\r\n"), msg.ToString());
+
+			// A key that ends the header with no value reads as empty.
+			Transport flag = new Transport();
+			Assert.True(flag.Parse("RTP/AVP;multicast;destination"));
+			Assert.Equal("", flag.Destination);
+
+			// A header whose URL does not parse fails, so the message drops it.
+			Assert.False(new Location().Parse(""));
+			Assert.Equal("RTSP/1.0 200 OK\r\nCSeq: 2\r\n\r\n", Parse("RTSP/1.0 200 OK\r\nCSeq: 2\r\nContent-Base: \r\nContent-Location: \r\n\r\n").Response.ToString());
 		}
 
 		// A request body follows one blank line, so it still matches its Content-Length; ANNOUNCE and
@@ -84,10 +103,11 @@ namespace GarriTor.Tests
 			string text = copy.ToString();
 			Assert.Equal(Body.Length, text.Length - text.IndexOf("\r\n\r\n") - 4);
 
-			string play = "PLAY rtsp://127.0.0.1/live.sdp?token=1 RTSP/1.0\r\nCSeq: 5\r\nRange: npt=0-\r\n\r\n";
-			RTSPPlay p = Assert.IsType<RTSPPlay>(Parse(play).Request);
+			// The timestamp reads and prints back unchanged in a culture with ',' decimals.
+			string play = "PLAY rtsp://127.0.0.1/live.sdp?token=1 RTSP/1.0\r\nCSeq: 5\r\nRange: npt=0-\r\nTimestamp: 1234.567 0.25\r\n\r\n";
+			RTSPPlay p = InGerman(() => Assert.IsType<RTSPPlay>(Parse(play).Request));
 			Assert.Equal("0-", ((Range)p.FindHeader(HeaderTypes.RANGE)).Npt);
-			Assert.Equal(play, p.ToString());
+			Assert.Equal(play, InGerman(p.ToString));
 			p.Dispose();
 			new RTSPPlay(new URL("rtsp://127.0.0.1/x")).Dispose();
 		}
@@ -223,6 +243,9 @@ namespace GarriTor.Tests
 			Assert.Equal("GarriTor", again.Realm);
 			Assert.Equal("Authorization: Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("user:pass")) + "\r\n",
 				new Authorization(again, describe.RequestLine, "user", "pass").ToString());
+
+			// ToMD5 keeps each digest byte, also those above 127.
+			Assert.Equal(MD5.HashData(Encoding.ASCII.GetBytes("user:pass")), Encoding.Latin1.GetBytes(ParserHelper.ToMD5("user:pass")));
 		}
 	}
 }
