@@ -6,6 +6,7 @@ using System.Threading;
 using System.Net;
 using System.Net.Sockets;
 using System.Diagnostics;
+using System.Globalization;
 using GarriTor;
 using GarriTor.SDP;
 using GarriTor.Network;
@@ -123,7 +124,7 @@ namespace GarriTor.RTSP
 		/// <summary>
 		/// Producer loop. For TCP it polls the queue filled by OnCMPacketReceived; for UDP it
 		/// blocks in Receive on the reused 5000-byte buffer. The bytes feed the interleave buffer,
-		/// and every slice it yields is parsed as an RTSP message and queued for the dispatcher.
+		/// and every text slice it yields is parsed as an RTSP message and queued for the dispatcher.
 		/// </summary>
 		private void ReceiverRun()
 		{
@@ -165,8 +166,7 @@ namespace GarriTor.RTSP
 					{
 						while (slice != null)
 						{
-							// DATA slices go to OnInterleaveData and are then also decoded as text
-							// below.
+							// DATA slices go to OnInterleaveData only; they are not RTSP text.
 							if (slice.SliceType == InterleaveContentType.DATA)
 							{
 								if (OnInterleaveData != null)
@@ -176,7 +176,7 @@ namespace GarriTor.RTSP
 							}
 
 							String message = asciiEncoder.GetString(slice.Buffer, 0, slice.Buffer.Length);
-							if (message.Length > 0)
+							if (message.Length > 0 && slice.SliceType != InterleaveContentType.DATA)
 							{
 								RTSPMessage request = new RTSPMessage();
 								request.Parse(message);
@@ -589,14 +589,15 @@ namespace GarriTor.RTSP
 			RTSPPlay play = new RTSPPlay( SessionInfo.aggregateURL );
 			AddBaseHeaders(play);
 			Range range = new Range();
-			// timeTo 0 means open-ended: from 10.5 gives "10.5-", while 0 to 20 gives "0-20".
+			// timeTo 0 means open-ended: from 10.5 gives "10.5-", while 0 to 20 gives "0-20". npt
+			// always uses '.' for decimals, whatever the culture.
 			if (timeTo == 0d)
 			{
-				range.Npt = String.Format("{0}-", timeFrom);
+				range.Npt = String.Format(CultureInfo.InvariantCulture, "{0}-", timeFrom);
 			}
 			else
 			{
-				range.Npt = String.Format("{0}-{1}", timeFrom, timeTo );
+				range.Npt = String.Format(CultureInfo.InvariantCulture, "{0}-{1}", timeFrom, timeTo );
 			}
 			
 			play.AddBaseHeader(range);
@@ -673,10 +674,14 @@ namespace GarriTor.RTSP
 		[return: MarshalAs(UnmanagedType.U1)]
 		public virtual bool Send(BaseMessage msg)
 		{
-			// Sent requests are kept for FindRequest's CSeq matching until dispose.
+			// Sent requests are kept for FindRequest's CSeq matching until dispose. The lock keeps
+			// the add from racing FindRequest on the dispatcher thread.
 			if (msg.MessageType == MessageTypes.REQUEST)
 			{
-				requestList.Add((RTSPRequest)msg);
+				lock (receiveMutex)
+				{
+					requestList.Add((RTSPRequest)msg);
+				}
 			}
 			
 			string message = msg.ToString();
@@ -729,12 +734,15 @@ namespace GarriTor.RTSP
 				return null;
 			}
 
-			foreach (RTSPRequest request in requestList)
+			lock (receiveMutex)
 			{
-				m = request;
-				CSeq mcseq = m.GetCSeq();
-				if (mcseq != null && mcseq.SequenceNumber == seq.SequenceNumber)
-					return m;
+				foreach (RTSPRequest request in requestList)
+				{
+					m = request;
+					CSeq mcseq = m.GetCSeq();
+					if (mcseq != null && mcseq.SequenceNumber == seq.SequenceNumber)
+						return m;
+				}
 			}
 
 			return null;
@@ -749,12 +757,15 @@ namespace GarriTor.RTSP
 			CSeq seq = msg.GetCSeq();
 			if (seq == null)
 				return null;
-			foreach (RTSPResponse response in responseList)
+			lock (receiveMutex)
 			{
-				m = response;
-				CSeq mcseq = m.GetCSeq();
-				if (mcseq != null && mcseq.SequenceNumber == seq.SequenceNumber)
-					return m;
+				foreach (RTSPResponse response in responseList)
+				{
+					m = response;
+					CSeq mcseq = m.GetCSeq();
+					if (mcseq != null && mcseq.SequenceNumber == seq.SequenceNumber)
+						return m;
+				}
 			}
 			return null;
 		}

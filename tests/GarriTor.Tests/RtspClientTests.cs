@@ -9,6 +9,7 @@ using GarriTor.RTSP;
 using GarriTor.SDP;
 using Xunit;
 using Authorization = GarriTor.RTSP.Authorization;
+using Range = GarriTor.RTSP.Range;
 
 namespace GarriTor.Tests
 {
@@ -92,8 +93,11 @@ namespace GarriTor.Tests
 					resp.AddBaseHeader(cb);
 				}
 				s.Send(Encoding.ASCII.GetBytes(resp.ToString()));
-				if (req.MethodType == MethodTypes.PLAY)	// an empty frame, then one of 4 bytes
-					s.Send(new byte[] { (byte)'$', 0, 0, 0, (byte)'$', 0, 0, 4, 0x80, 0x60, 0, 1 });
+				if (req.MethodType == MethodTypes.PLAY)	// an empty frame, one of 4 bytes, one of text
+				{
+					s.Send(new byte[] { (byte)'$', 0, 0, 0, (byte)'$', 0, 0, 4, 0x80, 0x60, 0, 1, (byte)'$', 0, 0, 28 });
+					s.Send(Encoding.ASCII.GetBytes("RTSP/1.0 200 OK\r\nCSeq: 1\r\n\r\n"));
+				}
 			}
 		}
 
@@ -132,7 +136,9 @@ namespace GarriTor.Tests
 
 			mgr.Send(mgr.CreateInterleaveSetup(mgr.GetTrackInfo(0), 0));
 			Assert.Equal(200, Next(responses).ResponseLine.ResponseCode);
-			mgr.Send(mgr.CreatePlay(0, 0));
+			RTSPPlay play = RtspMessageTests.InGerman(() => mgr.CreatePlay(10.5, 0));
+			Assert.Equal("10.5-", ((Range)play.FindHeader(HeaderTypes.RANGE)).Npt);
+			mgr.Send(play);
 			Assert.Equal(200, Next(responses).ResponseLine.ResponseCode);
 
 			InterleaveSlice first, second;
@@ -141,8 +147,9 @@ namespace GarriTor.Tests
 			Assert.Empty(first.Buffer);
 			Assert.Equal(new byte[] { 0x80, 0x60, 0, 1 }, second.Buffer);
 
-			mgr.Send(mgr.CreateTeardown());
-			Assert.Equal(200, Next(responses).ResponseLine.ResponseCode);
+			RTSPTeardown teardown = mgr.CreateTeardown();	// the next reply is its own: data frames are no replies
+			mgr.Send(teardown);
+			Assert.Equal(teardown.GetCSeq().SequenceNumber, Next(responses).GetCSeq().SequenceNumber);
 			Assert.True(Task.Run(mgr.Stop).Wait(5000), "Stop did not return");
 			mgr.Dispose();
 			Assert.True(peer.Wait(5000));
