@@ -17,9 +17,8 @@ namespace GarriTor.RTSP {
 		/// </summary>
 		/// <returns>The <see cref="String"/>.</returns>
 		public override string ToString() {
-			string token = content;
             // The value is written back exactly as parsed, followed by CRLF.
-            return string.Format("Accept: {0}{1}", token, ParserHelper.CarriageReturnLineFeed);
+            return string.Format("Accept: {0}{1}", content, ParserHelper.CarriageReturnLineFeed);
 		}
 
 		/// <summary>

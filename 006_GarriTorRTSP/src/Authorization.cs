@@ -48,14 +48,10 @@ namespace GarriTor.RTSP {
 			}
             sb = new StringBuilder("Authorization: ");
 			sb.AppendFormat("{0} ", "Digest");
-            string value3 = this.username_;
-            sb.AppendFormat("username={0}, ", RTSP.ParserHelper.Quote(value3));
-			string value2 = this.realm_;
-			sb.AppendFormat("realm={0}, ", RTSP.ParserHelper.Quote(value2));
-			string value1 = this.nonce_;
-			sb.AppendFormat("nonce={0}, ", RTSP.ParserHelper.Quote(value1));
-			string value = this.uri_;
-			sb.AppendFormat("uri={0}, ", RTSP.ParserHelper.Quote(value));
+            sb.AppendFormat("username={0}, ", RTSP.ParserHelper.Quote(this.username_));
+			sb.AppendFormat("realm={0}, ", RTSP.ParserHelper.Quote(this.realm_));
+			sb.AppendFormat("nonce={0}, ", RTSP.ParserHelper.Quote(this.nonce_));
+			sb.AppendFormat("uri={0}, ", RTSP.ParserHelper.Quote(this.uri_));
 			// A parsed response is printed as it came; one built from a challenge is computed
 			// fresh from the stored fields.
 			sb.AppendFormat("response={0}", RTSP.ParserHelper.Quote(response_ ?? GenerateResponse()));
@@ -70,25 +66,15 @@ namespace GarriTor.RTSP {
 		/// </summary>
 		public string GenerateResponse() {
 			if (AuthType_ == AuthenticationTypes.BASIC) {
-            	string userValue = this.username_;
-				string passValue = this.password_;
-				return RTSP.ParserHelper.EncodeTo64(String.Format("{0}:{1}", userValue, passValue));
+				return RTSP.ParserHelper.EncodeTo64(String.Format("{0}:{1}", this.username_, this.password_));
 			}
 
-			string value2 = this.password_;
-			string value3 = this.realm_;
-			string temp = this.username_;
-			string temp1 = String.Format("{0}:{1}:{2}", temp, value3, value2);
-			string value4 = this.uri_;
-			string value5 = this.method_;
-			string temp2 = String.Format("{0}:{1}", value5, value4);
-			string value1 = this.nonce_;
+			string temp1 = String.Format("{0}:{1}:{2}", this.username_, this.realm_, this.password_);
+			string temp2 = String.Format("{0}:{1}", this.method_, this.uri_);
 			// The parts are joined with colons in this exact order, which the digest scheme
 			// requires.
-			string htmp3 = String.Format("{0}:{1}:{2}", RTSP.ParserHelper.ToMD5Hex(temp1), value1, RTSP.ParserHelper.ToMD5Hex(temp2));
-			string value = RTSP.ParserHelper.ToMD5Hex(htmp3);
-			
-            return value;
+			string htmp3 = String.Format("{0}:{1}:{2}", RTSP.ParserHelper.ToMD5Hex(temp1), this.nonce_, RTSP.ParserHelper.ToMD5Hex(temp2));
+			return RTSP.ParserHelper.ToMD5Hex(htmp3);
 		}
 
 		/// <summary>
@@ -103,11 +89,6 @@ namespace GarriTor.RTSP {
 
 			int offset = 0;
             string name = RTSP.ParserHelper.NextStringByToken(strippedLine, ref offset, seperator);
-            string value;
-			string value1;
-			string value2;
-            string value3;
-			string value4;
 
 			if (name.ToUpper() == "BASIC") {
 				AuthType_ = AuthenticationTypes.BASIC;
@@ -131,39 +112,29 @@ namespace GarriTor.RTSP {
 			offset = 0;
             string divider = ",";
 
- 			value = RTSP.ParserHelper.FindKeyValue(strippedLine, ref offset, "realm", divider);
-			realm_ = value;
-			if (value == null) return false;
-            string temp = realm_;
-			realm_ = RTSP.ParserHelper.TrimBy(temp, "\"");
+ 			realm_ = RTSP.ParserHelper.FindKeyValue(strippedLine, ref offset, "realm", divider);
+			if (realm_ == null) return false;
+			realm_ = RTSP.ParserHelper.TrimBy(realm_, "\"");
 
 			offset = 0;
-			value1 = RTSP.ParserHelper.FindKeyValue(strippedLine, ref offset, "nonce", divider);
-			nonce_ = value1;
-			if (value1 == null) return false;
-            string temp1 = nonce_;
-			nonce_ = RTSP.ParserHelper.TrimBy(temp1, "\"");
+			nonce_ = RTSP.ParserHelper.FindKeyValue(strippedLine, ref offset, "nonce", divider);
+			if (nonce_ == null) return false;
+			nonce_ = RTSP.ParserHelper.TrimBy(nonce_, "\"");
 
 			offset = 0;
-			value2 = RTSP.ParserHelper.FindKeyValue(strippedLine, ref offset, "uri", divider);
-			uri_ = value2;
-			if (value2 == null) return false;
-            string temp2 = uri_;
-			uri_ = RTSP.ParserHelper.TrimBy(temp2, "\"");
+			uri_ = RTSP.ParserHelper.FindKeyValue(strippedLine, ref offset, "uri", divider);
+			if (uri_ == null) return false;
+			uri_ = RTSP.ParserHelper.TrimBy(uri_, "\"");
 
 			offset = 0;
-			value3 = RTSP.ParserHelper.FindKeyValue(strippedLine, ref offset, "username", divider);
-			username_ = value3;
-			if (value3 == null) return false;
-            string temp3 = username_;
-			username_ = RTSP.ParserHelper.TrimBy(temp3, "\"");
+			username_ = RTSP.ParserHelper.FindKeyValue(strippedLine, ref offset, "username", divider);
+			if (username_ == null) return false;
+			username_ = RTSP.ParserHelper.TrimBy(username_, "\"");
 
 			offset = 0;
-			value4 = RTSP.ParserHelper.FindKeyValue(strippedLine, ref offset, "response", divider);
-			response_ = value4;
-			if (value4 == null) return false;
-            string temp4 = response_;
-			response_ = RTSP.ParserHelper.TrimBy(temp4, "\"");
+			response_ = RTSP.ParserHelper.FindKeyValue(strippedLine, ref offset, "response", divider);
+			if (response_ == null) return false;
+			response_ = RTSP.ParserHelper.TrimBy(response_, "\"");
 
 			return true;
 		}

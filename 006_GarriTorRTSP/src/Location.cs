@@ -13,8 +13,7 @@ namespace GarriTor.RTSP
 
 		public override string ToString()
 		{
-			URL url = url_;
-			return String.Format("Location: {0}{1}", url.ToString(),ParserHelper.CarriageReturnLineFeed);
+			return String.Format("Location: {0}{1}", url_.ToString(),ParserHelper.CarriageReturnLineFeed);
 		}
 
 		public override bool Parse(string line)

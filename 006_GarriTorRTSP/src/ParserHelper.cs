@@ -64,8 +64,6 @@ namespace GarriTor.RTSP {
         /// that ends the string), gives an empty string.
         /// </summary>
         public static String FindKeyValue(String stringToSearch, ref Int32 offset, String key, String terminatedBy) {
-            String result;
-
             if (stringToSearch == null) {
                 return "";
             }
@@ -86,9 +84,7 @@ namespace GarriTor.RTSP {
             }
 
             offset++;
-            result = RTSP.ParserHelper.NextStringByToken(stringToSearch, ref offset, terminatedBy);
-
-            return result;
+            return RTSP.ParserHelper.NextStringByToken(stringToSearch, ref offset, terminatedBy);
         }
 
 		/// <summary>
@@ -127,8 +123,7 @@ namespace GarriTor.RTSP {
 
 		public static string CarriageReturnLineFeed {
 			get {
-				string nl = "" + LineFeedChar;
-				return "" + CarriageReturnChar + nl;
+				return "" + CarriageReturnChar + LineFeedChar;
 			}
 		}
 

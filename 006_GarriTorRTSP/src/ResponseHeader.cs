@@ -197,10 +197,8 @@ namespace GarriTor.RTSP
         /// </summary>
         public override string ToString()
         {
-            URL url = url_;
-
             return string.Format("Content-Base: {0}{1}",
-                url.ToString(),
+                url_.ToString(),
                 ParserHelper.CarriageReturnLineFeed);
         }
 
@@ -275,10 +273,8 @@ namespace GarriTor.RTSP
 
         public override string ToString()
         {
-            var length = length_;
-
             return string.Format("Content-Length: {0}{1}",
-                length,
+                length_,
                 ParserHelper.CarriageReturnLineFeed);
         }
 
@@ -326,10 +322,8 @@ namespace GarriTor.RTSP
         /// </summary>
         public override string ToString()
         {
-            URL url = url_;
-
             return string.Format("Content-Location: {0}{1}",
-                url.ToString(),
+                url_.ToString(),
                 ParserHelper.CarriageReturnLineFeed);
         }
 
@@ -376,12 +370,10 @@ namespace GarriTor.RTSP
 
         public override string ToString()
         {
-            DateTime httpTime = httpTime_;
-
             // The "R" format writes the RFC 1123 form, e.g. "Sun, 06 Nov 1994 08:49:37 GMT"; it
             // does not convert to UTC, so HttpTime should already be in UTC.
             return string.Format("Date: {0}{1}",
-                httpTime.ToString("R"),
+                httpTime_.ToString("R"),
                 ParserHelper.CarriageReturnLineFeed);
         }
 
@@ -408,10 +400,8 @@ namespace GarriTor.RTSP
 
         public override string ToString()
         {
-            DateTime httpTime = httpTime_;
-
             return string.Format("Expires: {0}{1}",
-                httpTime.ToString("R"),
+                httpTime_.ToString("R"),
                 ParserHelper.CarriageReturnLineFeed);
         }
 
@@ -438,10 +428,8 @@ namespace GarriTor.RTSP
 
         public override string ToString()
         {
-            DateTime httpTime = httpTime_;
-
             return string.Format("Last-Modified: {0}{1}",
-                httpTime.ToString("R"),
+                httpTime_.ToString("R"),
                 ParserHelper.CarriageReturnLineFeed);
         }
 
@@ -495,10 +483,8 @@ namespace GarriTor.RTSP
 
         public override string ToString()
         {
-            string factor = factor_;
-
             return string.Format("Speed: {0}{1}",
-                factor,
+                factor_,
                 ParserHelper.CarriageReturnLineFeed);
         }
 
@@ -533,7 +519,6 @@ namespace GarriTor.RTSP
         public virtual bool Parse(string line)
         {
             string rtptimeValue, sequenceValue, urlValue;
-            URL streamUrl;
             int from;
 
             from = 0;
@@ -553,8 +538,7 @@ namespace GarriTor.RTSP
             // still succeed without a valid Url.
             try
             {
-                streamUrl = new URL(urlValue);
-                url_ = streamUrl;
+                url_ = new URL(urlValue);
             }
             catch (Exception)
             {
@@ -583,17 +567,8 @@ namespace GarriTor.RTSP
         /// </summary>
         public override string ToString()
         {
-            URL url;
-            int sequence;
-
-            sequence = sequence_;
-
-            url = url_;
-
-            long rtpTime = rtpTime_;
-
             return String.Format("url={0};seq={1};rtptime={2}",
-                url.ToString(), sequence, rtpTime);
+                url_.ToString(), sequence_, rtpTime_);
         }
 
         public URL Url
@@ -691,14 +666,11 @@ namespace GarriTor.RTSP
 
         public override string ToString()
         {
-            double delay = delay_;
-            double time = time_;
-
             // Written in full with '.' for decimals whatever the culture, so an echoed value
             // matches the one sent, e.g. 1234.56 stays "1234.56".
             return string.Format(CultureInfo.InvariantCulture, "Timestamp: {0} {1}{2}",
-                                        time,
-                                        delay,
+                                        time_,
+                                        delay_,
                                         ParserHelper.CarriageReturnLineFeed);
         }
 
@@ -763,10 +735,8 @@ namespace GarriTor.RTSP
 
         public override string ToString()
         {
-            DateTime httpTime = httpTime_;
-
             return string.Format("If-Modified-Since: {0}{1}",
-                httpTime.ToString("R"),
+                httpTime_.ToString("R"),
                 ParserHelper.CarriageReturnLineFeed);
         }
 
@@ -804,14 +774,12 @@ namespace GarriTor.RTSP
         public override string ToString()
         {
             System.Text.StringBuilder returnStringBuilder = new System.Text.StringBuilder("");
-            string headerValue = headerValue_;
-            string headerName = headerName_;
 
             // The name and value are joined with no added space, so a value parsed with its
             // leading space writes back unchanged.
             returnStringBuilder.AppendFormat("{0}:{1}{2}",
-                    headerName,
-                    headerValue,
+                    headerName_,
+                    headerValue_,
                     ParserHelper.CarriageReturnLineFeed);
             return returnStringBuilder.ToString();
         }

@@ -19,12 +19,10 @@ namespace GarriTor.RTSP {
 		public override string ToString() {
             // A timeout of 0 means none was given, so the ";timeout" part is left out.
             if (timeoutSeconds_ == 0) {
-				string value = sessionID_;
-				return String.Format("Session: {0}{1}", value, ParserHelper.CarriageReturnLineFeed);
+				return String.Format("Session: {0}{1}", sessionID_, ParserHelper.CarriageReturnLineFeed);
 			}
 
-			string value1 = sessionID_;
-			return String.Format("Session: {0};timeout={1}{2}", value1, timeoutSeconds_, ParserHelper.CarriageReturnLineFeed);
+			return String.Format("Session: {0};timeout={1}{2}", sessionID_, timeoutSeconds_, ParserHelper.CarriageReturnLineFeed);
 		}
 
 		/// <summary>
@@ -78,8 +76,7 @@ namespace GarriTor.RTSP {
                 return Int32.Parse(sessionID_);
  	        }
  	        set {
- 	            Int32 temp = value;
-                sessionID_ = temp.ToString();
+                sessionID_ = value.ToString();
             }
         }
 

@@ -53,9 +53,8 @@ namespace GarriTor.RTSP {
 				sb.AppendFormat("{0}", address_);
 			}
 			// A port of 0 or -1 stands for "not set" and is not written.
-			int port = this.port_;
-			if (port != 0 && port != -1) {
-				sb.AppendFormat(":{0}", port);
+			if (port_ != 0 && port_ != -1) {
+				sb.AppendFormat(":{0}", port_);
 			}
 			if (!String.IsNullOrEmpty(path_)) {
 				sb.AppendFormat("{0}", path_);
@@ -133,8 +132,7 @@ namespace GarriTor.RTSP {
 				if (lastCharOfPath == '/') {
 					path_ += element;
 				} else {
-					string path = path_ + "/";
-					path_ = path;
+					path_ += "/";
 					path_ += element;
 				}
 			}

@@ -16,8 +16,7 @@ namespace GarriTor.RTSP {
 		/// </summary>
 		/// <returns>The <see cref="String"/>.</returns>
 		public override string ToString() {
-			string token = name_;
-            return string.Format("User-Agent: {0}{1}", token, ParserHelper.CarriageReturnLineFeed);
+            return string.Format("User-Agent: {0}{1}", name_, ParserHelper.CarriageReturnLineFeed);
 		}
 
 		/// <summary>

@@ -22,18 +22,13 @@ namespace GarriTor.RTSP {
 		/// <returns>The <see cref="String"/>.</returns>
 		public override string ToString() {
 			StringBuilder sb = new StringBuilder("WWW-Authenticate: ");
-			string value;
-			string value1;
 			// Basic carries only the realm, while every other type is written in the digest form
 			// with realm and nonce.
 			if (AuthType_ == AuthenticationTypes.BASIC) {
-				value1 = realm_;
-				sb.AppendFormat("Basic realm={0}{1}", RTSP.ParserHelper.Quote(value1), ParserHelper.CarriageReturnLineFeed);
+				sb.AppendFormat("Basic realm={0}{1}", RTSP.ParserHelper.Quote(realm_), ParserHelper.CarriageReturnLineFeed);
 				return sb.ToString();
 			}
-			value1 = nonce_;
-			value = realm_;
-			sb.AppendFormat("Digest realm={0}, nonce={1}{2}", RTSP.ParserHelper.Quote(value), RTSP.ParserHelper.Quote(value1), ParserHelper.CarriageReturnLineFeed);
+			sb.AppendFormat("Digest realm={0}, nonce={1}{2}", RTSP.ParserHelper.Quote(realm_), RTSP.ParserHelper.Quote(nonce_), ParserHelper.CarriageReturnLineFeed);
 			return sb.ToString();
 		}
 
@@ -47,7 +42,6 @@ namespace GarriTor.RTSP {
 			strippedLine = strippedLine.Trim();
 
 			int offset = 0;
-			string value;
 			string name;
             string seperator = " ";
             name = RTSP.ParserHelper.NextStringByToken(strippedLine, ref offset, seperator);
@@ -66,23 +60,19 @@ namespace GarriTor.RTSP {
 			// scheme word.
 			offset = 0;
             string divider = ",";
- 			value = RTSP.ParserHelper.FindKeyValue(strippedLine, ref offset, "realm", divider);
-			realm_ = value;
-			if (value == null) return false;
+ 			realm_ = RTSP.ParserHelper.FindKeyValue(strippedLine, ref offset, "realm", divider);
+			if (realm_ == null) return false;
             
-            string temp = realm_;
 			// The surrounding quotes are removed, so the stored value is bare.
-			realm_ = RTSP.ParserHelper.TrimBy(temp, "\"");
+			realm_ = RTSP.ParserHelper.TrimBy(realm_, "\"");
 			// Basic needs only the realm, so the nonce is not looked for.
 			if (AuthType_ == AuthenticationTypes.BASIC) return true;
 
 			offset = 0;
-			string value1 = RTSP.ParserHelper.FindKeyValue(strippedLine, ref offset, "nonce", divider);
-			nonce_ = value1;
-			if (value1 == null) return false;
+			nonce_ = RTSP.ParserHelper.FindKeyValue(strippedLine, ref offset, "nonce", divider);
+			if (nonce_ == null) return false;
 
-            string temp1 = nonce_;
-			nonce_ = RTSP.ParserHelper.TrimBy(temp1, "\"");
+			nonce_ = RTSP.ParserHelper.TrimBy(nonce_, "\"");
 
 			return true;
 		}
