@@ -69,12 +69,12 @@ namespace GarriTor.RTSP {
 				return RTSP.ParserHelper.EncodeTo64(String.Format("{0}:{1}", this.username_, this.password_));
 			}
 
-			string temp1 = String.Format("{0}:{1}:{2}", this.username_, this.realm_, this.password_);
-			string temp2 = String.Format("{0}:{1}", this.method_, this.uri_);
+			string userRealmPassword = String.Format("{0}:{1}:{2}", this.username_, this.realm_, this.password_);
+			string methodUri = String.Format("{0}:{1}", this.method_, this.uri_);
 			// The parts are joined with colons in this exact order, which the digest scheme
 			// requires.
-			string htmp3 = String.Format("{0}:{1}:{2}", RTSP.ParserHelper.ToMD5Hex(temp1), this.nonce_, RTSP.ParserHelper.ToMD5Hex(temp2));
-			return RTSP.ParserHelper.ToMD5Hex(htmp3);
+			string hashesAndNonce = String.Format("{0}:{1}:{2}", RTSP.ParserHelper.ToMD5Hex(userRealmPassword), this.nonce_, RTSP.ParserHelper.ToMD5Hex(methodUri));
+			return RTSP.ParserHelper.ToMD5Hex(hashesAndNonce);
 		}
 
 		/// <summary>

@@ -21,9 +21,9 @@ namespace GarriTor.RTSP
 			int start = 0;
 
 			// The value stops at the first carriage return.
-			string right = "\r";
+			string separator = "\r";
 
-			string value = ParserHelper.NextStringByToken(line, ref start, right);
+			string value = ParserHelper.NextStringByToken(line, ref start, separator);
 
 			URL url = new URL();
 

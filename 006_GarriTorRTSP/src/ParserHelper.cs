@@ -24,7 +24,7 @@ namespace GarriTor.RTSP {
 			}
 
             Int32 separatorIndex = 0;
-            String result = null;
+            String field = null;
             
             separatorIndex = offset;
 			// An offset at or past the end means nothing is left, so an empty string comes back
@@ -36,16 +36,16 @@ namespace GarriTor.RTSP {
             separatorIndex = stringToSearch.IndexOf(token, offset);
 			if (separatorIndex == -1) {
 				separatorIndex = offset;
-                result = stringToSearch.Substring(separatorIndex, stringToSearch.Length - separatorIndex);
+                field = stringToSearch.Substring(separatorIndex, stringToSearch.Length - separatorIndex);
 				offset = stringToSearch.Length;
-				return result;
+				return field;
 			}
 
-			result = stringToSearch.Substring(offset, separatorIndex - offset);
+			field = stringToSearch.Substring(offset, separatorIndex - offset);
 			// The offset is moved by only one character, so this stepping suits single-character
 			// tokens.
 			offset = separatorIndex + 1;
-			return result;
+			return field;
 		}
 
         public static String FindKeyValue(String stringToSearch, String key) {

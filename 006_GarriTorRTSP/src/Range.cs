@@ -48,17 +48,14 @@ namespace GarriTor.RTSP {
 			string strippedLine = RTSP.ParserHelper.stripStringFromTerminationCharacters(line);
             string divider = ";";
 
-            string range = "npt";
 			int range_offset = 0;
-			npt_ = RTSP.ParserHelper.FindKeyValue(strippedLine, ref range_offset, range, divider);
+			npt_ = RTSP.ParserHelper.FindKeyValue(strippedLine, ref range_offset, "npt", divider);
 
- 			string time = "clock";
 			int clock_offset = 0;
-			clock_ = RTSP.ParserHelper.FindKeyValue(strippedLine, ref clock_offset, time, divider);
+			clock_ = RTSP.ParserHelper.FindKeyValue(strippedLine, ref clock_offset, "clock", divider);
 
- 			time = "time";
 			int time_offset = 0;
-			time_ = RTSP.ParserHelper.FindKeyValue(strippedLine, ref time_offset, time, divider);
+			time_ = RTSP.ParserHelper.FindKeyValue(strippedLine, ref time_offset, "time", divider);
 
 			return true;
 		}

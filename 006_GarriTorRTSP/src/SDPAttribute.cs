@@ -12,12 +12,12 @@ namespace GarriTor.SDP
 
 		public SDPAttribute(string line)
 		{
-			string text = line.Substring(2);
-			int colon = text.IndexOf(':');
+			string keyAndValue = line.Substring(2);
+			int colon = keyAndValue.IndexOf(':');
 			if (colon == -1)
-				keyValue_ = new KeyValuePair<string, string>(text, "");
+				keyValue_ = new KeyValuePair<string, string>(keyAndValue, "");
 			else
-				keyValue_ = new KeyValuePair<string, string>(text.Substring(0, colon), text.Substring(colon + 1));
+				keyValue_ = new KeyValuePair<string, string>(keyAndValue.Substring(0, colon), keyAndValue.Substring(colon + 1));
 		}
 
 		public KeyValuePair<string, string> KeyValue

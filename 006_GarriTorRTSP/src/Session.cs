@@ -39,9 +39,8 @@ namespace GarriTor.RTSP {
 			// from after it.
 			sessionID_ = RTSP.ParserHelper.NextStringByToken(strippedLine, ref offset, divider);
 
-			string time = "timeout";
 			// A missing or non-numeric timeout becomes 0.
-			if (!int.TryParse(RTSP.ParserHelper.FindKeyValue(strippedLine, ref offset, time, divider), out timeoutSeconds_)) {
+			if (!int.TryParse(RTSP.ParserHelper.FindKeyValue(strippedLine, ref offset, "timeout", divider), out timeoutSeconds_)) {
 				timeoutSeconds_ = 0;
 			}
 			return true;

@@ -28,8 +28,8 @@ namespace GarriTor.RTSP {
 			int offset = 0;
             string seperator = "\r";
 			// The line is cut at CR or LF first, so the whole remaining text becomes the name.
-			string temp = RTSP.ParserHelper.stripStringFromTerminationCharacters(line);
-			name_ = RTSP.ParserHelper.NextStringByToken(temp, ref offset, seperator);
+			string strippedLine = RTSP.ParserHelper.stripStringFromTerminationCharacters(line);
+			name_ = RTSP.ParserHelper.NextStringByToken(strippedLine, ref offset, seperator);
             return true;
         }
 
