@@ -13,8 +13,7 @@ namespace GarriTor.RTSP
 
 		public override string ToString()
 		{
-			URL url = url_;
-			return String.Format("Location: {0}{1}", url.ToString(),ParserHelper.CarriageReturnLineFeed);
+			return String.Format("Location: {0}{1}", url_.ToString(),ParserHelper.CarriageReturnLineFeed);
 		}
 
 		public override bool Parse(string line)
@@ -22,9 +21,9 @@ namespace GarriTor.RTSP
 			int start = 0;
 
 			// The value stops at the first carriage return.
-			string right = "\r";
+			string separator = "\r";
 
-			string value = ParserHelper.NextStringByToken(line, ref start, right);
+			string value = ParserHelper.NextStringByToken(line, ref start, separator);
 
 			URL url = new URL();
 

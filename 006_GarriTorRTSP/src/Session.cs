@@ -19,12 +19,10 @@ namespace GarriTor.RTSP {
 		public override string ToString() {
             // A timeout of 0 means none was given, so the ";timeout" part is left out.
             if (timeoutSeconds_ == 0) {
-				string value = sessionID_;
-				return String.Format("Session: {0}{1}", value, ParserHelper.CarriageReturnLineFeed);
+				return String.Format("Session: {0}{1}", sessionID_, ParserHelper.CarriageReturnLineFeed);
 			}
 
-			string value1 = sessionID_;
-			return String.Format("Session: {0};timeout={1}{2}", value1, timeoutSeconds_, ParserHelper.CarriageReturnLineFeed);
+			return String.Format("Session: {0};timeout={1}{2}", sessionID_, timeoutSeconds_, ParserHelper.CarriageReturnLineFeed);
 		}
 
 		/// <summary>
@@ -41,9 +39,8 @@ namespace GarriTor.RTSP {
 			// from after it.
 			sessionID_ = RTSP.ParserHelper.NextStringByToken(strippedLine, ref offset, divider);
 
-			string time = "timeout";
 			// A missing or non-numeric timeout becomes 0.
-			if (!int.TryParse(RTSP.ParserHelper.FindKeyValue(strippedLine, ref offset, time, divider), out timeoutSeconds_)) {
+			if (!int.TryParse(RTSP.ParserHelper.FindKeyValue(strippedLine, ref offset, "timeout", divider), out timeoutSeconds_)) {
 				timeoutSeconds_ = 0;
 			}
 			return true;
@@ -78,8 +75,7 @@ namespace GarriTor.RTSP {
                 return Int32.Parse(sessionID_);
  	        }
  	        set {
- 	            Int32 temp = value;
-                sessionID_ = temp.ToString();
+                sessionID_ = value.ToString();
             }
         }
 

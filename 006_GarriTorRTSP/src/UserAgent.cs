@@ -16,8 +16,7 @@ namespace GarriTor.RTSP {
 		/// </summary>
 		/// <returns>The <see cref="String"/>.</returns>
 		public override string ToString() {
-			string token = name_;
-            return string.Format("User-Agent: {0}{1}", token, ParserHelper.CarriageReturnLineFeed);
+            return string.Format("User-Agent: {0}{1}", name_, ParserHelper.CarriageReturnLineFeed);
 		}
 
 		/// <summary>
@@ -29,8 +28,8 @@ namespace GarriTor.RTSP {
 			int offset = 0;
             string seperator = "\r";
 			// The line is cut at CR or LF first, so the whole remaining text becomes the name.
-			string temp = RTSP.ParserHelper.stripStringFromTerminationCharacters(line);
-			name_ = RTSP.ParserHelper.NextStringByToken(temp, ref offset, seperator);
+			string strippedLine = RTSP.ParserHelper.stripStringFromTerminationCharacters(line);
+			name_ = RTSP.ParserHelper.NextStringByToken(strippedLine, ref offset, seperator);
             return true;
         }
 
