@@ -20,9 +20,7 @@ namespace GarriTor.RTSP
 
 			RequestLine.RequestURL = url;
 		
-			string rtspVersion = "RTSP/1.0";
-
-			RequestLine.Version = rtspVersion;	
+			RequestLine.Version = Constants.RTSPVersion;
 			// The method name text is set apart from MethodType and must match it.
 			RequestLine.MethodName = "DESCRIBE";
 		}
@@ -47,9 +45,7 @@ namespace GarriTor.RTSP
 
 			RequestLine.RequestURL = url;
 		
-			string rtspVersion = "RTSP/1.0";
-
-			RequestLine.Version = rtspVersion;	
+			RequestLine.Version = Constants.RTSPVersion;
 			RequestLine.MethodName = "OPTIONS";
 		}
 
@@ -72,9 +68,7 @@ namespace GarriTor.RTSP
 
 			RequestLine.RequestURL = url;
 		
-			string rtspVersion = "RTSP/1.0";
-
-			RequestLine.Version = rtspVersion;	
+			RequestLine.Version = Constants.RTSPVersion;
 			RequestLine.MethodName = "PLAY";
 
 			delManager = new DelegateManager();
@@ -130,9 +124,7 @@ namespace GarriTor.RTSP
 
 			RequestLine.RequestURL = url;
 		
-			string rtspVersion = "RTSP/1.0";
-
-			RequestLine.Version = rtspVersion;	
+			RequestLine.Version = Constants.RTSPVersion;
 			RequestLine.MethodName = "RECORD";
 		}
 
@@ -152,9 +144,7 @@ namespace GarriTor.RTSP
 
 			RequestLine.RequestURL = url;
 		
-			string rtspVersion = "RTSP/1.0";
-
-			RequestLine.Version = rtspVersion;	
+			RequestLine.Version = Constants.RTSPVersion;
 			RequestLine.MethodName = "TEARDOWN";
 		}
 
@@ -174,9 +164,7 @@ namespace GarriTor.RTSP
 
 			RequestLine.RequestURL = url;
 		
-			string rtspVersion = "RTSP/1.0";
-
-			RequestLine.Version = rtspVersion;	
+			RequestLine.Version = Constants.RTSPVersion;
 			RequestLine.MethodName = "SETUP";
 		}
 
@@ -196,9 +184,7 @@ namespace GarriTor.RTSP
 
 			RequestLine.RequestURL = url;
 		
-			string rtspVersion = "RTSP/1.0";
-
-			RequestLine.Version = rtspVersion;	
+			RequestLine.Version = Constants.RTSPVersion;
 			RequestLine.MethodName = "PAUSE";
 		}
 

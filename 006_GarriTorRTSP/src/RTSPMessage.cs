@@ -22,7 +22,7 @@ namespace GarriTor.RTSP
 
             // Any first token other than the exact version string is taken as a request method.
             // Unknown methods fail in GetMethodType.
-            if (start == "RTSP/1.0")
+            if (start == Constants.RTSPVersion)
             {
                 messageType_ = MessageTypes.RESPONSE;
             }

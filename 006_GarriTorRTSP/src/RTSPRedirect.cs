@@ -17,8 +17,7 @@ namespace GarriTor.RTSP
                 RequestLine.RequestURL = url;
                 // The version string has to match the token RTSPMessage.Parse compares against
                 // when it tells responses from requests.
-                string MethodVersion = "RTSP/1.0";
-                RequestLine.Version = MethodVersion;
+                RequestLine.Version = Constants.RTSPVersion;
                 RequestLine.MethodName = "REDIRECT";
             }
             catch
