@@ -94,28 +94,28 @@ namespace GarriTor.RTSP
 					receiveSemaphore.WaitOne();
 					if (messageList.Count > 0)
 					{
-						RTSPMessage response;
+						RTSPMessage message;
 						lock (receiveMutex)
 						{
-							response = messageList[0];
+							message = messageList[0];
 							messageList.RemoveAt(0);
 						}
 
 						// Runs before the callbacks, so a response handler already sees the CSeq
 						// match, any authenticated retry, the new tracks and the session ID.
-						ProcessMessage(response);
+						ProcessMessage(message);
 
-						if (response.MessageType == MessageTypes.REQUEST)
+						if (message.MessageType == MessageTypes.REQUEST)
 						{
 							RequestReceivedCallback callback = OnRequestReceived;
-							if (callback != null && response != null && response.Request != null)
-								callback(response.Request);
+							if (callback != null && message != null && message.Request != null)
+								callback(message.Request);
 						}
-						if (response.MessageType == MessageTypes.RESPONSE)
+						if (message.MessageType == MessageTypes.RESPONSE)
 						{
 							ResponseReceivedCallback callback = OnResponseReceived;
-							if (callback != null && response != null && response.Response != null)
-								callback(response.Response);
+							if (callback != null && message != null && message.Response != null)
+								callback(message.Response);
 						}
 					}
 				} while (isRunning == true);
@@ -178,14 +178,14 @@ namespace GarriTor.RTSP
 							String message = asciiEncoder.GetString(slice.Buffer, 0, slice.Buffer.Length);
 							if (message.Length > 0 && slice.SliceType != InterleaveContentType.DATA)
 							{
-								RTSPMessage request = new RTSPMessage();
-								request.Parse(message);
+								RTSPMessage receivedMessage = new RTSPMessage();
+								receivedMessage.Parse(message);
 
 								// Adding and releasing under one lock keeps the list count and the
 								// semaphore count in step.
 								lock (receiveMutex)
 								{
-									messageList.Add(request);
+									messageList.Add(receivedMessage);
 									receiveSemaphore.Release();
 								}
 							}

@@ -156,11 +156,11 @@ namespace GarriTor.RTSP
 		{
 			if (Buffer != null)
 			{
-				int header_size = Buffer.Length;
+				int bufferLength = Buffer.Length;
 
-				if (header_size > 0)
+				if (bufferLength > 0)
 				{
-					String message = asciiEncoder.GetString(Buffer, 0, header_size);
+					String message = asciiEncoder.GetString(Buffer, 0, bufferLength);
 					if (message.Length > 0)
 					{
 						RTSPMessage request_message = new RTSPMessage();
@@ -207,7 +207,7 @@ namespace GarriTor.RTSP
 			response = new RTSPResponse();
 			response.ResponseLine = ResponseHeader.Create(responseCode);
 
-			BaseHeader seqheader = clonedRequest.FindHeader(HeaderTypes.SESSION);
+			BaseHeader sessionHeader = clonedRequest.FindHeader(HeaderTypes.SESSION);
 			BaseHeader seqnum = clonedRequest.FindHeader(HeaderTypes.CSEQ);
 			if (seqnum == null)
 				return null;
@@ -215,9 +215,9 @@ namespace GarriTor.RTSP
 			Server serverName = new Server();
 			serverName.Content = serverAgent_;
 
-			if (seqheader != null)
+			if (sessionHeader != null)
 			{
-				response.AddBaseHeader(seqheader);
+				response.AddBaseHeader(sessionHeader);
 			}
 			else if (!isTemporary_ && sessionID_ != -1)
 			{
