@@ -60,7 +60,7 @@ namespace GarriTor.RTSP
                 slices.Clear();
                 if (sliceLock != null)
                 {
-                    ((IDisposable)sliceLock).Dispose();
+                    sliceLock.Dispose();
                 }
             }
             else

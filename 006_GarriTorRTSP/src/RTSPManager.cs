@@ -661,7 +661,7 @@ namespace GarriTor.RTSP
 			isRunning = false;
 			receiveSemaphore.Release();	// releases the dispatcher thread if it was waiting for a message that had not been received.
 			if (udpSocket != null)
-				((IDisposable)udpSocket).Dispose();	// ends a Receive the receiver thread is blocked in
+				udpSocket.Dispose();	// ends a Receive the receiver thread is blocked in
 			receiverThread.Join();		// waits for the thread to join the main thread
 			dispatcherThread.Join();
 			if (tcpSocket != null)
@@ -715,7 +715,7 @@ namespace GarriTor.RTSP
 		public virtual TrackInfo GetTrackInfo(uint index)
 		{
 			// An index at or past GetTrackCount() throws from the list indexer.
-			return (TrackInfo)trackList[(int)index];
+			return trackList[(int)index];
 		}
 		/// <summary>
 		/// Searches through the list of RTSPRequests that were sent and compares the sequence number with the given response parameter until if finds a match
@@ -959,7 +959,7 @@ namespace GarriTor.RTSP
 				}
 				finally
 				{
-					((IDisposable)delManager).Dispose();
+					delManager.Dispose();
 				}
 			}
 			else
@@ -992,14 +992,12 @@ namespace GarriTor.RTSP
 
 			if (udpSocket != null)
 			{
-				((IDisposable)udpSocket).Dispose();
+				udpSocket.Dispose();
 			}
 
 			if (tcpSocket != null)
 			{
-				IDisposable disp = tcpSocket as IDisposable;
-				if (disp != null)
-					disp.Dispose();
+				tcpSocket.Dispose();
 			}
 		}
 
