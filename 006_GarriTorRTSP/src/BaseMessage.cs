@@ -76,9 +76,7 @@ namespace GarriTor.RTSP
                     // Lines are split on LF only. A trailing CR is removed later by
                     // stripStringFromTerminationCharacters, so both CRLF and bare LF input are
                     // accepted.
-                    String s = "\n";
-
-                    String line = ParserHelper.NextStringByToken(stringToParse, ref i, s);
+                    String line = ParserHelper.NextStringByToken(stringToParse, ref i, "\n");
 
                     // A line that starts with CR is the blank line that ends the headers. It is
                     // never added to the header string list.

@@ -121,14 +121,11 @@ namespace GarriTor.RTSP
             // queues at most one piece, so call it again while it returns true.
             if (internalBuffer[Offset] == '$')
             {
-                bool gotData = ProcessSlice();
-
-                return gotData;
+                return ProcessSlice();
             }
             else
             {
-                bool gotData = ProcessMessage();
-                return gotData;
+                return ProcessMessage();
             }
         }
 
@@ -161,9 +158,7 @@ namespace GarriTor.RTSP
             // Frame prefix: '$', a channel byte, then a 16-bit big-endian length.
             const byte slicePrefixLength = 4;
 
-            int dassm = dataLength;
-
-            if (dassm < slicePrefixLength)
+            if (dataLength < slicePrefixLength)
             {
                 return false;
             }
@@ -173,9 +168,7 @@ namespace GarriTor.RTSP
 
             int so = Offset;
 
-            var d = internalBuffer;
-
-            channel = d[so + 1];
+            channel = internalBuffer[so + 1];
 
             // Example: length bytes 0x01 0x2C give 300, so the whole frame needs 304 bytes.
             sliceLength = (UInt16)((internalBuffer[so + 2] << 8) + internalBuffer[so + 3]);
@@ -184,7 +177,7 @@ namespace GarriTor.RTSP
 
             // An incomplete frame leaves the buffer untouched and returns false until AddBuffer
             // supplies the rest.
-            if (slicePacketLength > dassm)
+            if (slicePacketLength > dataLength)
             {
                 return false;
             }
@@ -193,7 +186,7 @@ namespace GarriTor.RTSP
 
             var sliceData = new byte[sliceLength];
 
-            Array.Copy(d, (so + slicePrefixLength), sliceData, 0, sliceLength);
+            Array.Copy(internalBuffer, (so + slicePrefixLength), sliceData, 0, sliceLength);
 
             AdvanceOffset(sliceLength + slicePrefixLength);
 
@@ -244,13 +237,11 @@ namespace GarriTor.RTSP
 
             do
             {
-                Byte[] internalBuffer_ = internalBuffer;
-
                 if (
-                   internalBuffer_[i] == '\r' &&
-                       internalBuffer_[x - 1] == '\n' &&
-                       internalBuffer_[x] == '\r' &&
-                       internalBuffer_[x + 1] == '\n'
+                   internalBuffer[i] == '\r' &&
+                       internalBuffer[x - 1] == '\n' &&
+                       internalBuffer[x] == '\r' &&
+                       internalBuffer[x + 1] == '\n'
                    )
                 {
                     // The header length includes the four terminator bytes. A terminator found at
@@ -258,7 +249,7 @@ namespace GarriTor.RTSP
                     messageSize = (i - startOffset) + 4;
                     data = new Byte[messageSize];
 
-                    Array.Copy(internalBuffer_, startOffset, data, 0, messageSize);
+                    Array.Copy(internalBuffer, startOffset, data, 0, messageSize);
 
                     strdata = Encoding.ASCII.GetString(data, 0, data.Length).ToUpper();
 
@@ -358,9 +349,7 @@ namespace GarriTor.RTSP
             // bytes to the front and leaves dataLength 196.
             Offset += advanceBy;
 
-            Byte[] internalBuffer_ = internalBuffer;
-
-            Array.Copy(internalBuffer_, Offset, internalBuffer_, 0, dataLength - Offset);
+            Array.Copy(internalBuffer, Offset, internalBuffer, 0, dataLength - Offset);
 
             dataLength -= Offset;
 

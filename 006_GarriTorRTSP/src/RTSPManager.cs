@@ -726,7 +726,6 @@ namespace GarriTor.RTSP
 		{
 			// Linear search that returns the first request with the same CSeq. If the response has
 			// no CSeq, it returns null and sets LastError.
-			RTSPRequest m = null;
 			CSeq seq = msg.GetCSeq();
 			if (seq == null)
 			{
@@ -738,10 +737,9 @@ namespace GarriTor.RTSP
 			{
 				foreach (RTSPRequest request in requestList)
 				{
-					m = request;
-					CSeq mcseq = m.GetCSeq();
+					CSeq mcseq = request.GetCSeq();
 					if (mcseq != null && mcseq.SequenceNumber == seq.SequenceNumber)
-						return m;
+						return request;
 				}
 			}
 
@@ -753,7 +751,6 @@ namespace GarriTor.RTSP
 		/// </summary>
 		public virtual RTSPResponse FindResponse(RTSPRequest msg)
 		{
-			RTSPResponse m = null;
 			CSeq seq = msg.GetCSeq();
 			if (seq == null)
 				return null;
@@ -761,10 +758,9 @@ namespace GarriTor.RTSP
 			{
 				foreach (RTSPResponse response in responseList)
 				{
-					m = response;
-					CSeq mcseq = m.GetCSeq();
+					CSeq mcseq = response.GetCSeq();
 					if (mcseq != null && mcseq.SequenceNumber == seq.SequenceNumber)
-						return m;
+						return response;
 				}
 			}
 			return null;

@@ -84,9 +84,7 @@ namespace GarriTor.RTSP
 		{
 			StringBuilder retValue = new StringBuilder("");
 
-			RequestHeader header = requestLine_;
-			
-			retValue.AppendFormat("{0}", header.ToString());
+			retValue.AppendFormat("{0}", requestLine_.ToString());
 
 			int num = HeaderCount;
 

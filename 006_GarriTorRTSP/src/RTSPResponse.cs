@@ -85,9 +85,7 @@ namespace GarriTor.RTSP
         public string ToString()
         {
             StringBuilder sb = new StringBuilder("");
-            ResponseHeader cpRespLine = ResponseLine;
-            
-            sb.AppendFormat("{0}", cpRespLine.ToString());
+            sb.AppendFormat("{0}", ResponseLine.ToString());
             int hdrCnt = HeaderCount;
             
             for (int i = 0; i < hdrCnt; ++i)
@@ -108,8 +106,7 @@ namespace GarriTor.RTSP
                 GarriTor.SDP.SDPMessage sdpMsg = sdp_;
                 if (sdpMsg != null)
                 {
-                    GarriTor.SDP.SDPMessage sdp = sdpMsg;
-                    sb.AppendFormat("{0}{1}", ParserHelper.CarriageReturnLineFeed, sdp.ToString());
+                    sb.AppendFormat("{0}{1}", ParserHelper.CarriageReturnLineFeed, sdpMsg.ToString());
                 }
                 else
                 {
