@@ -166,14 +166,14 @@ namespace GarriTor.RTSP
             UInt16 sliceLength;
             Byte channel;
 
-            int so = Offset;
+            int sliceStart = Offset;
 
-            channel = internalBuffer[so + 1];
+            channel = internalBuffer[sliceStart + 1];
 
             // Example: length bytes 0x01 0x2C give 300, so the whole frame needs 304 bytes.
-            sliceLength = (UInt16)((internalBuffer[so + 2] << 8) + internalBuffer[so + 3]);
+            sliceLength = (UInt16)((internalBuffer[sliceStart + 2] << 8) + internalBuffer[sliceStart + 3]);
 
-            int slicePacketLength = sliceLength + so + slicePrefixLength;
+            int slicePacketLength = sliceLength + sliceStart + slicePrefixLength;
 
             // An incomplete frame leaves the buffer untouched and returns false until AddBuffer
             // supplies the rest.
@@ -186,7 +186,7 @@ namespace GarriTor.RTSP
 
             var sliceData = new byte[sliceLength];
 
-            Array.Copy(internalBuffer, (so + slicePrefixLength), sliceData, 0, sliceLength);
+            Array.Copy(internalBuffer, (sliceStart + slicePrefixLength), sliceData, 0, sliceLength);
 
             AdvanceOffset(sliceLength + slicePrefixLength);
 
@@ -204,7 +204,7 @@ namespace GarriTor.RTSP
         {
             
             int i;
-            int y;
+            int lengthIndex;
             Byte[] data;
 
             int startOffset = Offset;
@@ -255,10 +255,10 @@ namespace GarriTor.RTSP
 
                     strtofind = "CONTENT-LENGTH:";
 
-                    y = strdata.IndexOf(strtofind);
+                    lengthIndex = strdata.IndexOf(strtofind);
 
                     // With no Content-Length, the header alone is a complete message.
-                    if (y == -1)
+                    if (lengthIndex == -1)
                     {
                         AdvanceOffset(messageSize);
 
@@ -271,9 +271,9 @@ namespace GarriTor.RTSP
                         return true;
                     }
 
-                    int r = strdata.IndexOf("\r\n", y);
+                    int lineEnd = strdata.IndexOf("\r\n", lengthIndex);
 
-                    if (r == -1)
+                    if (lineEnd == -1)
                     {
                         return false;
                     }
@@ -283,7 +283,7 @@ namespace GarriTor.RTSP
                     // NumberStyles.None allows digits only, so a signed or malformed value fails
                     // to parse. The second test stops contentLength + messageSize from
                     // overflowing. In either case only the header is queued.
-                    if (!int.TryParse(strdata.Substring(strtofind.Length + y, (r - y) - strtofind.Length).Trim(),
+                    if (!int.TryParse(strdata.Substring(strtofind.Length + lengthIndex, (lineEnd - lengthIndex) - strtofind.Length).Trim(),
                             NumberStyles.None, CultureInfo.InvariantCulture, out contentLength) ||
                         contentLength > int.MaxValue - messageSize)
                     {

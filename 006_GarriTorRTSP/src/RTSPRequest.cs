@@ -86,16 +86,16 @@ namespace GarriTor.RTSP
 
 			retValue.AppendFormat("{0}", requestLine_.ToString());
 
-			int num = HeaderCount;
+			int headerCount = HeaderCount;
 
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < headerCount; i++)
 			{
 				retValue.AppendFormat("{0}", Headers(i));
 			}
 
-			int numH = GenericHeaderCount;
+			int genericHeaderCount = GenericHeaderCount;
 
-			for (int i = 0; i < numH; i++)
+			for (int i = 0; i < genericHeaderCount; i++)
 			{
 				retValue.AppendFormat("{0}",this[i]);
 			}
