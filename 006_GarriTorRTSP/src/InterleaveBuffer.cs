@@ -60,7 +60,7 @@ namespace GarriTor.RTSP
                 slices.Clear();
                 if (sliceLock != null)
                 {
-                    ((IDisposable)sliceLock).Dispose();
+                    sliceLock.Dispose();
                 }
             }
             else
@@ -121,14 +121,11 @@ namespace GarriTor.RTSP
             // queues at most one piece, so call it again while it returns true.
             if (internalBuffer[Offset] == '$')
             {
-                bool gotData = ProcessSlice();
-
-                return gotData;
+                return ProcessSlice();
             }
             else
             {
-                bool gotData = ProcessMessage();
-                return gotData;
+                return ProcessMessage();
             }
         }
 
@@ -161,9 +158,7 @@ namespace GarriTor.RTSP
             // Frame prefix: '$', a channel byte, then a 16-bit big-endian length.
             const byte slicePrefixLength = 4;
 
-            int dassm = dataLength;
-
-            if (dassm < slicePrefixLength)
+            if (dataLength < slicePrefixLength)
             {
                 return false;
             }
@@ -171,20 +166,18 @@ namespace GarriTor.RTSP
             UInt16 sliceLength;
             Byte channel;
 
-            int so = Offset;
+            int sliceStart = Offset;
 
-            var d = internalBuffer;
-
-            channel = d[so + 1];
+            channel = internalBuffer[sliceStart + 1];
 
             // Example: length bytes 0x01 0x2C give 300, so the whole frame needs 304 bytes.
-            sliceLength = (UInt16)((internalBuffer[so + 2] << 8) + internalBuffer[so + 3]);
+            sliceLength = (UInt16)((internalBuffer[sliceStart + 2] << 8) + internalBuffer[sliceStart + 3]);
 
-            int slicePacketLength = sliceLength + so + slicePrefixLength;
+            int slicePacketLength = sliceLength + sliceStart + slicePrefixLength;
 
             // An incomplete frame leaves the buffer untouched and returns false until AddBuffer
             // supplies the rest.
-            if (slicePacketLength > dassm)
+            if (slicePacketLength > dataLength)
             {
                 return false;
             }
@@ -193,7 +186,7 @@ namespace GarriTor.RTSP
 
             var sliceData = new byte[sliceLength];
 
-            Array.Copy(d, (so + slicePrefixLength), sliceData, 0, sliceLength);
+            Array.Copy(internalBuffer, (sliceStart + slicePrefixLength), sliceData, 0, sliceLength);
 
             AdvanceOffset(sliceLength + slicePrefixLength);
 
@@ -211,7 +204,7 @@ namespace GarriTor.RTSP
         {
             
             int i;
-            int y;
+            int lengthIndex;
             Byte[] data;
 
             int startOffset = Offset;
@@ -244,13 +237,11 @@ namespace GarriTor.RTSP
 
             do
             {
-                Byte[] internalBuffer_ = internalBuffer;
-
                 if (
-                   internalBuffer_[i] == '\r' &&
-                       internalBuffer_[x - 1] == '\n' &&
-                       internalBuffer_[x] == '\r' &&
-                       internalBuffer_[x + 1] == '\n'
+                   internalBuffer[i] == '\r' &&
+                       internalBuffer[x - 1] == '\n' &&
+                       internalBuffer[x] == '\r' &&
+                       internalBuffer[x + 1] == '\n'
                    )
                 {
                     // The header length includes the four terminator bytes. A terminator found at
@@ -258,16 +249,16 @@ namespace GarriTor.RTSP
                     messageSize = (i - startOffset) + 4;
                     data = new Byte[messageSize];
 
-                    Array.Copy(internalBuffer_, startOffset, data, 0, messageSize);
+                    Array.Copy(internalBuffer, startOffset, data, 0, messageSize);
 
                     strdata = Encoding.ASCII.GetString(data, 0, data.Length).ToUpper();
 
                     strtofind = "CONTENT-LENGTH:";
 
-                    y = strdata.IndexOf(strtofind);
+                    lengthIndex = strdata.IndexOf(strtofind);
 
                     // With no Content-Length, the header alone is a complete message.
-                    if (y == -1)
+                    if (lengthIndex == -1)
                     {
                         AdvanceOffset(messageSize);
 
@@ -280,9 +271,9 @@ namespace GarriTor.RTSP
                         return true;
                     }
 
-                    int r = strdata.IndexOf("\r\n", y);
+                    int lineEnd = strdata.IndexOf("\r\n", lengthIndex);
 
-                    if (r == -1)
+                    if (lineEnd == -1)
                     {
                         return false;
                     }
@@ -292,7 +283,7 @@ namespace GarriTor.RTSP
                     // NumberStyles.None allows digits only, so a signed or malformed value fails
                     // to parse. The second test stops contentLength + messageSize from
                     // overflowing. In either case only the header is queued.
-                    if (!int.TryParse(strdata.Substring(strtofind.Length + y, (r - y) - strtofind.Length).Trim(),
+                    if (!int.TryParse(strdata.Substring(strtofind.Length + lengthIndex, (lineEnd - lengthIndex) - strtofind.Length).Trim(),
                             NumberStyles.None, CultureInfo.InvariantCulture, out contentLength) ||
                         contentLength > int.MaxValue - messageSize)
                     {
@@ -358,9 +349,7 @@ namespace GarriTor.RTSP
             // bytes to the front and leaves dataLength 196.
             Offset += advanceBy;
 
-            Byte[] internalBuffer_ = internalBuffer;
-
-            Array.Copy(internalBuffer_, Offset, internalBuffer_, 0, dataLength - Offset);
+            Array.Copy(internalBuffer, Offset, internalBuffer, 0, dataLength - Offset);
 
             dataLength -= Offset;
 

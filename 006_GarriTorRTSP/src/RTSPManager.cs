@@ -94,28 +94,28 @@ namespace GarriTor.RTSP
 					receiveSemaphore.WaitOne();
 					if (messageList.Count > 0)
 					{
-						RTSPMessage response;
+						RTSPMessage message;
 						lock (receiveMutex)
 						{
-							response = messageList[0];
+							message = messageList[0];
 							messageList.RemoveAt(0);
 						}
 
 						// Runs before the callbacks, so a response handler already sees the CSeq
 						// match, any authenticated retry, the new tracks and the session ID.
-						ProcessMessage(response);
+						ProcessMessage(message);
 
-						if (response.MessageType == MessageTypes.REQUEST)
+						if (message.MessageType == MessageTypes.REQUEST)
 						{
 							RequestReceivedCallback callback = OnRequestReceived;
-							if (callback != null && response != null && response.Request != null)
-								callback(response.Request);
+							if (callback != null && message != null && message.Request != null)
+								callback(message.Request);
 						}
-						if (response.MessageType == MessageTypes.RESPONSE)
+						if (message.MessageType == MessageTypes.RESPONSE)
 						{
 							ResponseReceivedCallback callback = OnResponseReceived;
-							if (callback != null && response != null && response.Response != null)
-								callback(response.Response);
+							if (callback != null && message != null && message.Response != null)
+								callback(message.Response);
 						}
 					}
 				} while (isRunning == true);
@@ -178,14 +178,14 @@ namespace GarriTor.RTSP
 							String message = asciiEncoder.GetString(slice.Buffer, 0, slice.Buffer.Length);
 							if (message.Length > 0 && slice.SliceType != InterleaveContentType.DATA)
 							{
-								RTSPMessage request = new RTSPMessage();
-								request.Parse(message);
+								RTSPMessage receivedMessage = new RTSPMessage();
+								receivedMessage.Parse(message);
 
 								// Adding and releasing under one lock keeps the list count and the
 								// semaphore count in step.
 								lock (receiveMutex)
 								{
-									messageList.Add(request);
+									messageList.Add(receivedMessage);
 									receiveSemaphore.Release();
 								}
 							}
@@ -661,7 +661,7 @@ namespace GarriTor.RTSP
 			isRunning = false;
 			receiveSemaphore.Release();	// releases the dispatcher thread if it was waiting for a message that had not been received.
 			if (udpSocket != null)
-				((IDisposable)udpSocket).Dispose();	// ends a Receive the receiver thread is blocked in
+				udpSocket.Dispose();	// ends a Receive the receiver thread is blocked in
 			receiverThread.Join();		// waits for the thread to join the main thread
 			dispatcherThread.Join();
 			if (tcpSocket != null)
@@ -715,7 +715,7 @@ namespace GarriTor.RTSP
 		public virtual TrackInfo GetTrackInfo(uint index)
 		{
 			// An index at or past GetTrackCount() throws from the list indexer.
-			return (TrackInfo)trackList[(int)index];
+			return trackList[(int)index];
 		}
 		/// <summary>
 		/// Searches through the list of RTSPRequests that were sent and compares the sequence number with the given response parameter until if finds a match
@@ -726,7 +726,6 @@ namespace GarriTor.RTSP
 		{
 			// Linear search that returns the first request with the same CSeq. If the response has
 			// no CSeq, it returns null and sets LastError.
-			RTSPRequest m = null;
 			CSeq seq = msg.GetCSeq();
 			if (seq == null)
 			{
@@ -738,10 +737,9 @@ namespace GarriTor.RTSP
 			{
 				foreach (RTSPRequest request in requestList)
 				{
-					m = request;
-					CSeq mcseq = m.GetCSeq();
+					CSeq mcseq = request.GetCSeq();
 					if (mcseq != null && mcseq.SequenceNumber == seq.SequenceNumber)
-						return m;
+						return request;
 				}
 			}
 
@@ -753,7 +751,6 @@ namespace GarriTor.RTSP
 		/// </summary>
 		public virtual RTSPResponse FindResponse(RTSPRequest msg)
 		{
-			RTSPResponse m = null;
 			CSeq seq = msg.GetCSeq();
 			if (seq == null)
 				return null;
@@ -761,10 +758,9 @@ namespace GarriTor.RTSP
 			{
 				foreach (RTSPResponse response in responseList)
 				{
-					m = response;
-					CSeq mcseq = m.GetCSeq();
+					CSeq mcseq = response.GetCSeq();
 					if (mcseq != null && mcseq.SequenceNumber == seq.SequenceNumber)
-						return m;
+						return response;
 				}
 			}
 			return null;
@@ -959,7 +955,7 @@ namespace GarriTor.RTSP
 				}
 				finally
 				{
-					((IDisposable)delManager).Dispose();
+					delManager.Dispose();
 				}
 			}
 			else
@@ -992,14 +988,12 @@ namespace GarriTor.RTSP
 
 			if (udpSocket != null)
 			{
-				((IDisposable)udpSocket).Dispose();
+				udpSocket.Dispose();
 			}
 
 			if (tcpSocket != null)
 			{
-				IDisposable disp = tcpSocket as IDisposable;
-				if (disp != null)
-					disp.Dispose();
+				tcpSocket.Dispose();
 			}
 		}
 
