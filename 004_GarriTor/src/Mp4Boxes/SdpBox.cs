@@ -1,7 +1,7 @@
 using GarriTor;
 using GarriTor.MP4Toolkit;
 
-namespace Checksums
+namespace Mp4Boxes
 {
     sealed class SdpBox : Box
     {
