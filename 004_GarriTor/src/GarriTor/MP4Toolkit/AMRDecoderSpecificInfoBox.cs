@@ -11,8 +11,8 @@ namespace GarriTor.MP4Toolkit
 		public AMRDecoderSpecificInfoBox(Box box)
 			: base(box)
 		{
-			uint nm = sr.ReadUint();
-			Vendor = Utility.CreateStringFromTypeValue(nm);
+			uint vendor = sr.ReadUint();
+			Vendor = Utility.CreateStringFromTypeValue(vendor);
 			DecoderVersion = sr.ReadByte();
 			ModeSet = sr.ReadUShort();
 			ModeChangePeriod = sr.ReadByte();

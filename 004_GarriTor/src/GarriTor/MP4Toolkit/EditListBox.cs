@@ -17,20 +17,20 @@ namespace GarriTor.MP4Toolkit
             uint entry_count = cm.ReadUint();
             for (int i = 0; i < entry_count; i++)
             {
-                EditListBoxEntry item = new EditListBoxEntry();
+                EditListBoxEntry entry = new EditListBoxEntry();
                 if (Version == 1)
                 {
-                    item.SegmentDuration = cm.ReadUint64();
-                    item.MediaTime = (long)cm.ReadUint64();
+                    entry.SegmentDuration = cm.ReadUint64();
+                    entry.MediaTime = (long)cm.ReadUint64();
                 }
                 else
                 {
-                    item.SegmentDuration = cm.ReadUint();
-                    item.MediaTime = cm.ReadInt();
+                    entry.SegmentDuration = cm.ReadUint();
+                    entry.MediaTime = cm.ReadInt();
                 }
-                item.MediaRateInteger = (short)cm.ReadUShort();
-                item.MediaRateFraction = (short)cm.ReadUShort();
-                EditListBoxEntries.Add(item);
+                entry.MediaRateInteger = (short)cm.ReadUShort();
+                entry.MediaRateFraction = (short)cm.ReadUShort();
+                EditListBoxEntries.Add(entry);
             }
         }
         public EditListBox(BoxType boxtype, byte Version) :
@@ -45,23 +45,23 @@ namespace GarriTor.MP4Toolkit
         {
             MP4StreamWriter writer = new MP4StreamWriter();
             writer.WriteUint((uint)EditListBoxEntries.LongCount());
-            foreach (var item in EditListBoxEntries)
+            foreach (var entry in EditListBoxEntries)
             {
                 if (Version == 1)
                 {
-                    writer.WriteUint64(item.SegmentDuration);
-                    writer.WriteInt64(item.MediaTime);
+                    writer.WriteUint64(entry.SegmentDuration);
+                    writer.WriteInt64(entry.MediaTime);
                 }
                 else
                 {
                     // Version 0 narrows duration and media time to 32 bits, so the values must fit
                     // there.
-                    writer.WriteUint((uint)item.SegmentDuration);
-                    writer.WriteInt((int)item.MediaTime);
+                    writer.WriteUint((uint)entry.SegmentDuration);
+                    writer.WriteInt((int)entry.MediaTime);
                 }
                 // Rate is written as the integer part, then the fraction part, each 16 bits.
-                writer.WriteShort(item.MediaRateInteger);
-                writer.WriteShort(item.MediaRateFraction);
+                writer.WriteShort(entry.MediaRateInteger);
+                writer.WriteShort(entry.MediaRateFraction);
             }
             writer.ReadFrom(hostWriter);
             return base.WriteBox(writer);

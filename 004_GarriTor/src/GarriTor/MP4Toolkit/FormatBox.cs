@@ -4,12 +4,12 @@ namespace GarriTor.MP4Toolkit
 {
     public class FormatBox : Box
     {
-        String Type;
+        String DataFormat;
         public FormatBox(Box box) : base(box)
         {
             // The 32-bit format code is kept only as text.
-            uint Format = cm.ReadUint();
-            Type = Utility.CreateStringFromTypeValue(Format);
+            uint format = cm.ReadUint();
+            DataFormat = Utility.CreateStringFromTypeValue(format);
         }
     }
 }

@@ -13,8 +13,8 @@ namespace GarriTor.MP4Toolkit
 			{
 				if (buffer[currentOffset] == 0 && buffer[currentOffset+1] == 0 && buffer[currentOffset+2] == 1)
 				{
-					H264NalType n = (H264NalType)(byte)(buffer[currentOffset + 3] & 0x1f);
-					return n;
+					H264NalType nalType = (H264NalType)(byte)(buffer[currentOffset + 3] & 0x1f);
+					return nalType;
 				}
 
 				currentOffset++;
@@ -31,18 +31,18 @@ namespace GarriTor.MP4Toolkit
 
 			this.currentOffset = 0; //start
 			this.bufferSize = mp.DataLength;
-			H264NalType n = FindStartCode(mp.Buffer);
+			H264NalType nalType = FindStartCode(mp.Buffer);
 			int lastOffset = 0;
 
-			while (currentOffset < bufferSize - 3 && (byte)n != 0)
+			while (currentOffset < bufferSize - 3 && (byte)nalType != 0)
 			{
-				if ((byte)n != 0)
+				if ((byte)nalType != 0)
 				{
 					lastOffset = currentOffset;
 					currentOffset++; //because zeros are common last offset stays desired value
 					FindStartCode(mp.Buffer);
 
-					if (n == H264NalType.NAL_UT_SPS || n == H264NalType.NAL_UT_SPS_EX)
+					if (nalType == H264NalType.NAL_UT_SPS || nalType == H264NalType.NAL_UT_SPS_EX)
 					{
 						if(currentOffset == bufferSize - 3)
 							currentOffset += 2;
@@ -55,9 +55,9 @@ namespace GarriTor.MP4Toolkit
 						transformPackage.sps = new byte[length];
 						Array.Copy(mp.Buffer, lastOffset, transformPackage.sps, 0, length);
 
-						n = FindStartCode(mp.Buffer);
+						nalType = FindStartCode(mp.Buffer);
 					}
-					else if (n == H264NalType.NAL_UT_PPS)
+					else if (nalType == H264NalType.NAL_UT_PPS)
 					{
 						if (currentOffset == bufferSize - 3)
 							currentOffset += 2;
@@ -70,11 +70,11 @@ namespace GarriTor.MP4Toolkit
 						transformPackage.pps = new byte[length];
 						Array.Copy(mp.Buffer, lastOffset, transformPackage.pps, 0, length);
 
-						n = FindStartCode(mp.Buffer);
+						nalType = FindStartCode(mp.Buffer);
 					}
 					else
 					{
-						if (n == H264NalType.NAL_UT_SLICE || n == H264NalType.NAL_UT_AUXILIARY || n == H264NalType.NAL_UT_IDR_SLICE)
+						if (nalType == H264NalType.NAL_UT_SLICE || nalType == H264NalType.NAL_UT_AUXILIARY || nalType == H264NalType.NAL_UT_IDR_SLICE)
 						{
 							if (currentOffset == bufferSize - 3)
 								currentOffset += 3;
@@ -90,11 +90,11 @@ namespace GarriTor.MP4Toolkit
 							writer.WriteInt(length);
 							writer.WriteBuffer(mp.Buffer, lastOffset, length);
 
-							n = FindStartCode(mp.Buffer);
+							nalType = FindStartCode(mp.Buffer);
 						}
 						else
 						{
-							n = FindStartCode(mp.Buffer);
+							nalType = FindStartCode(mp.Buffer);
 						}
 					}
 				}
