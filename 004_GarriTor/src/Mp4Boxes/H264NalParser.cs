@@ -28,7 +28,7 @@ namespace Mp4Boxes
                 {
                     // Low five bits of the byte after the start code, e.g. 0x65 & 0x1F = 5, an IDR
                     // slice.
-                    return (H264NalType)(byte)(buffer[offset + 3] & 0x1F);
+                    return (H264NalType)(buffer[offset + 3] & 0x1F);
                 }
 
                 offset++;

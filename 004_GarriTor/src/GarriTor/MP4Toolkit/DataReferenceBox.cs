@@ -42,9 +42,7 @@ namespace GarriTor.MP4Toolkit
             writer.WriteUint((uint)DataEntryBoxes.LongCount());
             foreach (DataEntryBox box in DataEntryBoxes)
             {
-                MP4StreamWriter w = new MP4StreamWriter();
-                w = box.WriteBox(null);
-                writer.ReadFrom(w);
+                writer.ReadFrom(box.WriteBox(null));
             }
             writer.ReadFrom(hostWriter);
             return base.WriteBox(writer);

@@ -20,7 +20,7 @@ namespace GarriTor.MP4Toolkit
             byte flags = ch.ReadByte();
             // Flags byte layout: stream type in bits 7-2, upstream in bit 1, specific-info flag in
             // bit 0.
-            this.StreamType = (StreamType)(byte)(flags >> 2);             // Bit 7-2
+            this.StreamType = (StreamType)(flags >> 2);             // Bit 7-2
             UpStream = ((flags >> 1) & 0x1) == 1;                // Bit 1
             SpecificInfoFlag = (flags & 0x1) == 1;                    // Bit 0
             BufferSizeDB = ch.ReadUint24();

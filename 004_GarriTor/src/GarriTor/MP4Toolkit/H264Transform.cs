@@ -13,8 +13,7 @@ namespace GarriTor.MP4Toolkit
 			{
 				if (buffer[currentOffset] == 0 && buffer[currentOffset+1] == 0 && buffer[currentOffset+2] == 1)
 				{
-					H264NalType nalType = (H264NalType)(byte)(buffer[currentOffset + 3] & 0x1f);
-					return nalType;
+					return (H264NalType)(buffer[currentOffset + 3] & 0x1f);
 				}
 
 				currentOffset++;
