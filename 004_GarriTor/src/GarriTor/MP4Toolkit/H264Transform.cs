@@ -33,9 +33,9 @@ namespace GarriTor.MP4Toolkit
 			H264NalType nalType = FindStartCode(mp.Buffer);
 			int lastOffset = 0;
 
-			while (currentOffset < bufferSize - 3 && (byte)nalType != 0)
+			while (currentOffset < bufferSize - 3 && nalType != H264NalType.NAL_UT_RESERVED)
 			{
-				if ((byte)nalType != 0)
+				if (nalType != H264NalType.NAL_UT_RESERVED)
 				{
 					lastOffset = currentOffset;
 					currentOffset++; //because zeros are common last offset stays desired value
