@@ -37,14 +37,14 @@ namespace GarriTor.MP4Toolkit
             if (Buffer.Count > 0)
                 WriteChunk(writer);
         }
-        internal void FlushIfFull(MP4StreamWriter MP4StreamWriter)
+        internal void FlushIfFull(MP4StreamWriter writer)
         {
             if (Buffer.Count >= SamplesPerChunk)
             {
-                WriteChunk(MP4StreamWriter);
+                WriteChunk(writer);
             }
         }
-        internal void WriteChunk(MP4StreamWriter MP4StreamWriter)
+        internal void WriteChunk(MP4StreamWriter writer)
         {
             TrackHeaderBox thd = trak.FindChildFull<TrackHeaderBox>();
             SampleDescriptionBox stsd = trak.FindChildFull<SampleDescriptionBox>();
@@ -56,7 +56,7 @@ namespace GarriTor.MP4Toolkit
             stsc.AddChunk((uint)Buffer.Count, SampleEntryDescriptionIndex);
             // The offset is taken before any sample bytes are written, so it points at the chunk's
             // first sample.
-            stco.ChunkOffsets.Add((uint)MP4StreamWriter.stream.Position);
+            stco.ChunkOffsets.Add((uint)writer.stream.Position);
             foreach (var mp in Buffer)
             {
                 TimeSpan timedelta = TimeSpan.FromSeconds(mp.endTime);
@@ -68,7 +68,7 @@ namespace GarriTor.MP4Toolkit
                 // Only DataLength bytes of the buffer are written, matching the size recorded
                 // here.
                 stsz.AddSample((uint)mp.DataLength);
-                MP4StreamWriter.WriteBuffer(mp.Buffer, 0, mp.DataLength);
+                writer.WriteBuffer(mp.Buffer, 0, mp.DataLength);
             }
             chunksWritten++;
             Buffer.Clear();

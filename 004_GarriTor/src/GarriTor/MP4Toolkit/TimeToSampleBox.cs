@@ -19,7 +19,7 @@ namespace GarriTor.MP4Toolkit
             : base(box)
         {
             ReadDebugData();
-            TimeToSampleEntry tmp_TimeToSampleEntry = new TimeToSampleEntry();
+            TimeToSampleEntry entry = new TimeToSampleEntry();
             UInt32 entry_count = cm.ReadUint();
             // Each entry takes 8 bytes, so a count larger than the payload can hold is rejected
             // before the loop. The product is taken in 64 bits so it cannot wrap; e.g. a 16-byte
@@ -28,14 +28,14 @@ namespace GarriTor.MP4Toolkit
                 throw new InvalidDataException("Entry count exceeds the size of the stts box");
             for (Int32 i = 0; i < entry_count; i++)
             {
-                tmp_TimeToSampleEntry = new TimeToSampleEntry();
-                tmp_TimeToSampleEntry.SampleCount = cm.ReadUint();
-                tmp_TimeToSampleEntry.SampleDelta = cm.ReadUint();
+                entry = new TimeToSampleEntry();
+                entry.SampleCount = cm.ReadUint();
+                entry.SampleDelta = cm.ReadUint();
 
-                TotalSampleCount += tmp_TimeToSampleEntry.SampleCount;
-                TotalDuration += (UInt64)tmp_TimeToSampleEntry.SampleCount * tmp_TimeToSampleEntry.SampleDelta;
+                TotalSampleCount += entry.SampleCount;
+                TotalDuration += (UInt64)entry.SampleCount * entry.SampleDelta;
 
-                TimeToSampleEntries.Add(tmp_TimeToSampleEntry);
+                TimeToSampleEntries.Add(entry);
             }
             VerifyDebugData();
         }
@@ -50,10 +50,10 @@ namespace GarriTor.MP4Toolkit
             MP4StreamWriter dataWriter = new MP4StreamWriter();
 
             dataWriter.WriteUint((UInt32)TimeToSampleEntries.Count);
-            foreach (TimeToSampleEntry tmp in TimeToSampleEntries)
+            foreach (TimeToSampleEntry entry in TimeToSampleEntries)
             {
-                dataWriter.WriteUint(tmp.SampleCount);
-                dataWriter.WriteUint(tmp.SampleDelta);
+                dataWriter.WriteUint(entry.SampleCount);
+                dataWriter.WriteUint(entry.SampleDelta);
             }
 
             dataWriter.ReadFrom(hostWriter);
@@ -67,26 +67,26 @@ namespace GarriTor.MP4Toolkit
         /// </summary>
         public TimeToSamplePoint GetSample(UInt64 SampleNumber)
         {
-            TimeToSamplePoint tmp = new TimeToSamplePoint();
+            TimeToSamplePoint point = new TimeToSamplePoint();
             for (Int32 i = 0; i < TimeToSampleEntries.Count; i++)
             {
-                TimeToSampleEntry tmp_tse = TimeToSampleEntries[i];
-                tmp.SampleCount += tmp_tse.SampleCount;
-                tmp.Dts += (UInt64)tmp_tse.SampleCount * tmp_tse.SampleDelta;
-                tmp.Index = i;
-                if (tmp.SampleCount > SampleNumber)
+                TimeToSampleEntry entry = TimeToSampleEntries[i];
+                point.SampleCount += entry.SampleCount;
+                point.Dts += (UInt64)entry.SampleCount * entry.SampleDelta;
+                point.Index = i;
+                if (point.SampleCount > SampleNumber)
                 {
-                    UInt64 Offset = tmp.SampleCount - SampleNumber;
-                    tmp.SampleCount -= Offset;
-                    tmp.Dts -= Offset * (UInt64)tmp_tse.SampleDelta;
-                    tmp.Offset = (UInt64)tmp_tse.SampleCount - Offset;
-                    tmp.Duration = tmp_tse.SampleDelta;
-                    return tmp;
+                    UInt64 surplus = point.SampleCount - SampleNumber;
+                    point.SampleCount -= surplus;
+                    point.Dts -= surplus * (UInt64)entry.SampleDelta;
+                    point.Offset = (UInt64)entry.SampleCount - surplus;
+                    point.Duration = entry.SampleDelta;
+                    return point;
                 }
             }
             // A SampleNumber past the last run returns the whole table's totals, with Duration
             // left at 0.
-            return tmp;
+            return point;
         }
 
         public Boolean IsValidSampleNumber(UInt64 SampleNumber)
@@ -122,24 +122,24 @@ namespace GarriTor.MP4Toolkit
         /// </summary>
         public UInt64 GetSampleNumberByTime(UInt64 TimeOffset)
         {
-            UInt64 currentChunkTimeOffset = 0;
-            UInt64 totalChunkCount = 0;
-            UInt64 totalCurrentTimeOffset = 0;
-            foreach (TimeToSampleEntry CurrentTimeToSampleEntry in TimeToSampleEntries)
+            UInt64 runDuration = 0;
+            UInt64 samplesBefore = 0;
+            UInt64 timeBefore = 0;
+            foreach (TimeToSampleEntry entry in TimeToSampleEntries)
             {
-                currentChunkTimeOffset = (UInt64)CurrentTimeToSampleEntry.SampleCount * CurrentTimeToSampleEntry.SampleDelta;
+                runDuration = (UInt64)entry.SampleCount * entry.SampleDelta;
 
-                if ((totalCurrentTimeOffset + currentChunkTimeOffset) >= TimeOffset)
+                if ((timeBefore + runDuration) >= TimeOffset)
                 {
-                    // need to calculate how far in the chunk we are
-                    UInt64 distanceOfCurrentChunkTimeOffsetFromTimeOffset = currentChunkTimeOffset - (TimeOffset - totalCurrentTimeOffset);
-                    UInt64 RemainingSampleNumber = (currentChunkTimeOffset - distanceOfCurrentChunkTimeOffsetFromTimeOffset) / CurrentTimeToSampleEntry.SampleDelta;
-                    return totalChunkCount + RemainingSampleNumber;
+                    // need to calculate how far in the run we are
+                    UInt64 timeLeftInRun = runDuration - (TimeOffset - timeBefore);
+                    UInt64 samplesIntoRun = (runDuration - timeLeftInRun) / entry.SampleDelta;
+                    return samplesBefore + samplesIntoRun;
                 }
                 else
                 {
-                    totalChunkCount += CurrentTimeToSampleEntry.SampleCount;
-                    totalCurrentTimeOffset += ((UInt64)CurrentTimeToSampleEntry.SampleCount * CurrentTimeToSampleEntry.SampleDelta);
+                    samplesBefore += entry.SampleCount;
+                    timeBefore += ((UInt64)entry.SampleCount * entry.SampleDelta);
                 }
             }
 

@@ -19,9 +19,9 @@ namespace GarriTor.MP4Toolkit
         public override MP4StreamWriter WriteBox(MP4StreamWriter hostWriter)
         {
             MP4StreamWriter dataWriter = new MP4StreamWriter();
-            foreach (UInt32 tmp in TrackIDs)
+            foreach (UInt32 trackID in TrackIDs)
             {
-                dataWriter.WriteUint(tmp);
+                dataWriter.WriteUint(trackID);
             }
             dataWriter.ReadFrom(hostWriter);
             return base.WriteBox(dataWriter);

@@ -41,12 +41,12 @@ namespace GarriTor.MP4Toolkit
                 throw new InvalidDataException("Sample count exceeds the size of the trun box");
             for (Int64 i = 0; i < SampleCount; i++)
             {
-                TrackRunSampleEntry EntryBuffer = new TrackRunSampleEntry();
-                if (Utility.IsMaskPresent(Flags, 0x000100)) EntryBuffer.SampleDuration = cm.ReadUint();
-                if (Utility.IsMaskPresent(Flags, 0x000200)) EntryBuffer.SampleSize = cm.ReadUint();
-                if (Utility.IsMaskPresent(Flags, 0x000400)) EntryBuffer.SampleFlags = cm.ReadUint();
-                if (Utility.IsMaskPresent(Flags, 0x000800)) EntryBuffer.SampleCompositionTimeOffset = cm.ReadUint();
-                TrackRunSampleEntries.Add(EntryBuffer);
+                TrackRunSampleEntry entry = new TrackRunSampleEntry();
+                if (Utility.IsMaskPresent(Flags, 0x000100)) entry.SampleDuration = cm.ReadUint();
+                if (Utility.IsMaskPresent(Flags, 0x000200)) entry.SampleSize = cm.ReadUint();
+                if (Utility.IsMaskPresent(Flags, 0x000400)) entry.SampleFlags = cm.ReadUint();
+                if (Utility.IsMaskPresent(Flags, 0x000800)) entry.SampleCompositionTimeOffset = cm.ReadUint();
+                TrackRunSampleEntries.Add(entry);
             }
         }
     }

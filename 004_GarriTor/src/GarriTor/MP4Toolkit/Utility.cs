@@ -38,29 +38,29 @@ namespace GarriTor.MP4Toolkit
         }
 
 
-        public static bool IsBitSet(byte val, int bitnum)
+        public static bool IsBitSet(byte value, int bitnum)
         {
-            int shiftval = 1 << bitnum;
-            return ((val & shiftval) == shiftval);
+            int mask = 1 << bitnum;
+            return ((value & mask) == mask);
         }
-        public static bool IsBitSet(uint val, int bitnum)
+        public static bool IsBitSet(uint value, int bitnum)
         {
-            int shiftval = 1 << bitnum;
-            return ((val & shiftval) == shiftval);
+            int mask = 1 << bitnum;
+            return ((value & mask) == mask);
         }
-        public static bool IsMaskPresent(uint val, int mask)
+        public static bool IsMaskPresent(uint value, int mask)
         {
-            return ((val & mask) == mask);
-        }
-
-        public static void SetBit(ref byte val, int bitnum, bool variable)
-        {
-            val |= (byte) ((variable ? 1 : 0) << bitnum);
+            return ((value & mask) == mask);
         }
 
-        public static void SetBit(ref uint val, int bitnum, bool variable)
+        public static void SetBit(ref byte value, int bitnum, bool isSet)
         {
-            val |= (uint)((variable ? 1 : 0) << bitnum);
+            value |= (byte) ((isSet ? 1 : 0) << bitnum);
+        }
+
+        public static void SetBit(ref uint value, int bitnum, bool isSet)
+        {
+            value |= (uint)((isSet ? 1 : 0) << bitnum);
         }
 
         public static int GetUTF8Length(string str)
