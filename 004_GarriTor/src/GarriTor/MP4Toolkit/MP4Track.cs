@@ -42,13 +42,13 @@ namespace GarriTor.MP4Toolkit
 		/// </summary>
 		public uint BoxFlags;
 
-		private TrackBox tracksb;
+		private TrackBox trackBox;
 
 		private ChunkOffsetBox chunkOffsetBox;
 
-		private TimeToSampleBox tdSampleBox;
+		private TimeToSampleBox timeToSampleBox;
 
-		private SampleToChunkBox sdSampleBox;
+		private SampleToChunkBox sampleToChunkBox;
 
 		private SampleSizeBox sizeSampleBox;
 
@@ -89,13 +89,13 @@ namespace GarriTor.MP4Toolkit
 		public MP4Track(TrackBox track, uint TrackNumber, MP4StreamReader sr)
 		{
 			this.TrackNumber = TrackNumber;
-			this.tracksb = track;
+			this.trackBox = track;
 			this.sr = sr;
 
 			sampleDescriptionEntry = track.FindChildFullSubClassed<SampleEntry>();
 			chunkOffsetBox = track.FindChildFull<ChunkOffsetBox>();
-			tdSampleBox = track.FindChildFull<TimeToSampleBox>();
-			sdSampleBox = track.FindChildFull<SampleToChunkBox>();
+			timeToSampleBox = track.FindChildFull<TimeToSampleBox>();
+			sampleToChunkBox = track.FindChildFull<SampleToChunkBox>();
 			sizeSampleBox = track.FindChildFull<SampleSizeBox>();
 			FillTrackInfo();
 		}
@@ -110,7 +110,7 @@ namespace GarriTor.MP4Toolkit
 			{
 				trackInfo = new TrackInfo();
 				trackInfo.TrackNumber = TrackNumber;
-				TrackHeaderBox thd = tracksb.FindChildFull<TrackHeaderBox>();
+				TrackHeaderBox thd = trackBox.FindChildFull<TrackHeaderBox>();
 
 				switch (sampleDescriptionEntry.Type)
 				{
@@ -159,7 +159,7 @@ namespace GarriTor.MP4Toolkit
 						trackInfo.Video.Bitrate = 0;
 						trackInfo.Video.Width = (int)mp4vsv.Width;
 						trackInfo.Video.Height = (int)mp4vsv.Height;
-						SampleSizeBox stsz_2 = tracksb.FindChildFull<SampleSizeBox>();
+						SampleSizeBox stsz_2 = trackBox.FindChildFull<SampleSizeBox>();
 						trackInfo.Video.Framerate = (double)stsz_2.EntrySize.LongCount() / thd.Duration.TotalSeconds;
 						trackInfo.Video.Duration = thd.Duration.TotalSeconds;
 
@@ -181,7 +181,7 @@ namespace GarriTor.MP4Toolkit
 						trackInfo.Video.Bitrate = 0;
 						trackInfo.Video.Width = (int)s263.Width;
 						trackInfo.Video.Height = (int)s263.Height;
-						SampleSizeBox stsz_3 = tracksb.FindChildFull<SampleSizeBox>();
+						SampleSizeBox stsz_3 = trackBox.FindChildFull<SampleSizeBox>();
 						trackInfo.Video.Framerate = (double)stsz_3.EntrySize.LongCount() / thd.Duration.TotalSeconds;
 						trackInfo.Video.Duration = thd.Duration.TotalSeconds;
 
@@ -195,7 +195,7 @@ namespace GarriTor.MP4Toolkit
 						trackInfo.Video.Width = (int)avc1.Width;
 						trackInfo.Video.Height = (int)avc1.Height;
 						
-						SampleSizeBox stsz_4 = tracksb.FindChildFull<SampleSizeBox>();
+						SampleSizeBox stsz_4 = trackBox.FindChildFull<SampleSizeBox>();
 						trackInfo.Video.Framerate = (double)stsz_4.EntrySize.LongCount() / thd.Duration.TotalSeconds;
 						trackInfo.Video.Duration = thd.Duration.TotalSeconds;
 
@@ -261,13 +261,13 @@ namespace GarriTor.MP4Toolkit
 		/// <returns>The next sample.</returns>
 		public MediaPackage GetNextSample()
 		{
-			if (tdSampleBox.IsValidSampleNumber(CurrentSampleNumber))
+			if (timeToSampleBox.IsValidSampleNumber(CurrentSampleNumber))
 			{
 				ulong currSampleNumber = CurrentSampleNumber++;
-				MediaHeaderBox mdhd = tracksb.FindChildFull<MediaHeaderBox>();
+				MediaHeaderBox mdhd = trackBox.FindChildFull<MediaHeaderBox>();
 
-				TimeToSamplePoint tdp = tdSampleBox.GetSample(currSampleNumber);
-				SampleToChunkPoint sdp = sdSampleBox.GetChunk(currSampleNumber);
+				TimeToSamplePoint tdp = timeToSampleBox.GetSample(currSampleNumber);
+				SampleToChunkPoint sdp = sampleToChunkBox.GetChunk(currSampleNumber);
 
 				uint chunkOffset = chunkOffsetBox.GetOffset((uint)sdp.Chunk);
 				uint offsetInChunk = sizeSampleBox.GetOffsetInChunk(currSampleNumber, sdp.SampleOffset);
@@ -398,7 +398,7 @@ namespace GarriTor.MP4Toolkit
 		}
 	
 		/// <summary>
-		/// Creates the m p4 v track.
+		/// Creates the H.264 video track.
 		/// </summary>
 		/// <returns> MP4 video track box.</returns>
 		/// <param name="trackInfo"> Track info.</param>
@@ -531,8 +531,8 @@ namespace GarriTor.MP4Toolkit
 
 			stsd.AddChild(h263);
 
-			H263DecoderSpecificInfoBox d265 = new H263DecoderSpecificInfoBox();
-			sampleDescriptionEntry.AddChild(d265);
+			H263DecoderSpecificInfoBox d263 = new H263DecoderSpecificInfoBox();
+			sampleDescriptionEntry.AddChild(d263);
 
 			return track;
 		}
@@ -638,10 +638,10 @@ namespace GarriTor.MP4Toolkit
 				}
 			}
 
-			this.tracksb = track;
+			this.trackBox = track;
 			chunk = new MP4Chunk(track, 1, 1);
 
-			return this.tracksb;
+			return this.trackBox;
 		}
 	
 		/// <summary>
@@ -780,7 +780,7 @@ namespace GarriTor.MP4Toolkit
 		/// <param name="writer">Writer.</param>
 		public void WriteFinal(MP4StreamWriter writer)
 		{
-			MP4StreamWriter trackWriter = this.tracksb.WriteBox(new MP4StreamWriter());
+			MP4StreamWriter trackWriter = this.trackBox.WriteBox(new MP4StreamWriter());
 
 			writer.ReadFrom(trackWriter);
 		}
@@ -791,12 +791,12 @@ namespace GarriTor.MP4Toolkit
 		/// <param name="position">Position.</param>
 		public void SeekToTimePosition(double position)
 		{
-			MediaHeaderBox mdhd = tracksb.FindChildFull<MediaHeaderBox>();
+			MediaHeaderBox mdhd = trackBox.FindChildFull<MediaHeaderBox>();
       
 			ulong stamp = (ulong)(position * (double)mdhd.TimeScale);
 
-			CurrentSampleNumber = this.tdSampleBox.GetSampleNumberByTime(stamp);
-			this.tdSampleBox.GetSample(CurrentSampleNumber);
+			CurrentSampleNumber = this.timeToSampleBox.GetSampleNumberByTime(stamp);
+			this.timeToSampleBox.GetSample(CurrentSampleNumber);
 		}
 
 		/// <summary>
@@ -805,7 +805,7 @@ namespace GarriTor.MP4Toolkit
 		/// <returns>The track duration.</returns>
 		public TimeSpan GetTrackDuration()
 		{
-			TrackHeaderBox thd = tracksb.FindChild<TrackHeaderBox>();
+			TrackHeaderBox thd = trackBox.FindChild<TrackHeaderBox>();
 			return thd.Duration;
 		}
 	}
