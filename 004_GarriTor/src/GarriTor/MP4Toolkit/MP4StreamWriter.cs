@@ -57,7 +57,7 @@ namespace GarriTor.MP4Toolkit
 
         public void WriteShort(short value)
         {
-            WriteBigEndian((ulong)(ushort)value, 2);
+            WriteBigEndian((ushort)value, 2);
         }
 
         public void WriteUShort(ushort value)
@@ -72,7 +72,7 @@ namespace GarriTor.MP4Toolkit
 
         public void WriteInt(int value)
         {
-            WriteBigEndian((ulong)(uint)value, 4);
+            WriteBigEndian((uint)value, 4);
         }
 
         public void WriteUint(uint value)

@@ -157,10 +157,10 @@ namespace GarriTor.MP4Toolkit
 						MP4VisualSampleEntry mp4vsv = sampleDescriptionEntry as MP4VisualSampleEntry;
 						trackInfo.TrackType = TrackTypes.MP4V;
 						trackInfo.Video.Bitrate = 0;
-						trackInfo.Video.Width = (int)mp4vsv.Width;
-						trackInfo.Video.Height = (int)mp4vsv.Height;
+						trackInfo.Video.Width = mp4vsv.Width;
+						trackInfo.Video.Height = mp4vsv.Height;
 						SampleSizeBox stsz_2 = trackBox.FindChildFull<SampleSizeBox>();
-						trackInfo.Video.Framerate = (double)stsz_2.EntrySize.LongCount() / thd.Duration.TotalSeconds;
+						trackInfo.Video.Framerate = stsz_2.EntrySize.LongCount() / thd.Duration.TotalSeconds;
 						trackInfo.Video.Duration = thd.Duration.TotalSeconds;
 
 						ESDBox esDescBox2 = mp4vsv.FindChild<ESDBox>();
@@ -179,10 +179,10 @@ namespace GarriTor.MP4Toolkit
 						H263VisualSampleEntry s263 = sampleDescriptionEntry as H263VisualSampleEntry;
 						trackInfo.TrackType = TrackTypes.H263;
 						trackInfo.Video.Bitrate = 0;
-						trackInfo.Video.Width = (int)s263.Width;
-						trackInfo.Video.Height = (int)s263.Height;
+						trackInfo.Video.Width = s263.Width;
+						trackInfo.Video.Height = s263.Height;
 						SampleSizeBox stsz_3 = trackBox.FindChildFull<SampleSizeBox>();
-						trackInfo.Video.Framerate = (double)stsz_3.EntrySize.LongCount() / thd.Duration.TotalSeconds;
+						trackInfo.Video.Framerate = stsz_3.EntrySize.LongCount() / thd.Duration.TotalSeconds;
 						trackInfo.Video.Duration = thd.Duration.TotalSeconds;
 
 						break;
@@ -192,11 +192,11 @@ namespace GarriTor.MP4Toolkit
 						AVC1VisualSampleEntry   avc1 = sampleDescriptionEntry as AVC1VisualSampleEntry;
 						trackInfo.TrackType = TrackTypes.H264;
 						trackInfo.Video.Bitrate = 0;
-						trackInfo.Video.Width = (int)avc1.Width;
-						trackInfo.Video.Height = (int)avc1.Height;
+						trackInfo.Video.Width = avc1.Width;
+						trackInfo.Video.Height = avc1.Height;
 						
 						SampleSizeBox stsz_4 = trackBox.FindChildFull<SampleSizeBox>();
-						trackInfo.Video.Framerate = (double)stsz_4.EntrySize.LongCount() / thd.Duration.TotalSeconds;
+						trackInfo.Video.Framerate = stsz_4.EntrySize.LongCount() / thd.Duration.TotalSeconds;
 						trackInfo.Video.Duration = thd.Duration.TotalSeconds;
 
 						AVCConfigurationBox cfg = avc1.FindChild<AVCConfigurationBox>();
@@ -276,9 +276,9 @@ namespace GarriTor.MP4Toolkit
 
 				return new MediaPackage()
 				{
-					Buffer = sr.GetSample((long)chunkOffset + (long)offsetInChunk, sampleSize),
-					startTime = (double)tdp.Dts / (double)mdhd.TimeScale,
-					endTime = (double)tdp.Duration / (double)mdhd.TimeScale,
+					Buffer = sr.GetSample((long)chunkOffset + offsetInChunk, sampleSize),
+					startTime = (double)tdp.Dts / mdhd.TimeScale,
+					endTime = (double)tdp.Duration / mdhd.TimeScale,
 				};
 			}
 			else
@@ -793,7 +793,7 @@ namespace GarriTor.MP4Toolkit
 		{
 			MediaHeaderBox mdhd = trackBox.FindChildFull<MediaHeaderBox>();
       
-			ulong stamp = (ulong)(position * (double)mdhd.TimeScale);
+			ulong stamp = (ulong)(position * mdhd.TimeScale);
 
 			CurrentSampleNumber = this.timeToSampleBox.GetSampleNumberByTime(stamp);
 			this.timeToSampleBox.GetSample(CurrentSampleNumber);

@@ -59,7 +59,7 @@ namespace GarriTor.MP4Toolkit
 
         public uint GetOffset(uint chunk)
         {
-            if (ChunkOffsets.Count <= (long)chunk)
+            if (ChunkOffsets.Count <= chunk)
                 throw new Exception("Chunk index out of range.");
 
 			return ChunkOffsets[(int)chunk];
@@ -238,7 +238,7 @@ namespace GarriTor.MP4Toolkit
             if (CompressionId.ToUpper() != "ZLIB")
                 throw new NotSupportedException("don't no what this is");
 
-            byte[] data = ism.ReadBuffer(GetRemainingSize());
+            ism.ReadBuffer(GetRemainingSize());
         }
     }
 

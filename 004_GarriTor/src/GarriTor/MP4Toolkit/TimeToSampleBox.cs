@@ -19,7 +19,7 @@ namespace GarriTor.MP4Toolkit
             : base(box)
         {
             ReadDebugData();
-            TimeToSampleEntry entry = new TimeToSampleEntry();
+            TimeToSampleEntry entry;
             UInt32 entry_count = cm.ReadUint();
             // Each entry takes 8 bytes, so a count larger than the payload can hold is rejected
             // before the loop. The product is taken in 64 bits so it cannot wrap; e.g. a 16-byte
@@ -78,8 +78,8 @@ namespace GarriTor.MP4Toolkit
                 {
                     UInt64 surplus = point.SampleCount - SampleNumber;
                     point.SampleCount -= surplus;
-                    point.Dts -= surplus * (UInt64)entry.SampleDelta;
-                    point.Offset = (UInt64)entry.SampleCount - surplus;
+                    point.Dts -= surplus * entry.SampleDelta;
+                    point.Offset = entry.SampleCount - surplus;
                     point.Duration = entry.SampleDelta;
                     return point;
                 }

@@ -73,7 +73,7 @@ namespace GarriTor.MP4Toolkit
         }
 
         public TrackHeaderBox()
-            : base(BoxType.tkhd, (Byte)0, 0)
+            : base(BoxType.tkhd, 0, 0)
         {
             
         }

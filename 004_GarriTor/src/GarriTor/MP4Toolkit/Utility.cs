@@ -14,12 +14,10 @@ namespace GarriTor.MP4Toolkit
 
         public static uint CreateType(char c1, char c2, char c3, char c4)
         {
-            uint retValue = 0;
-            retValue = (uint)ToByte(c1) << 24 |
+            return (uint)ToByte(c1) << 24 |
             (uint)ToByte(c2) << 16 |
             (uint)ToByte(c3) << 8 |
             ToByte(c4);
-            return retValue;
         }
 
         public static char[] CreateCharFromTypeValue(uint value)
