@@ -47,8 +47,8 @@ namespace GarriTor.MP4Toolkit
         public SLConfigDescriptor(BaseDescriptor bd)
             : base(bd)
         {
-            Byte tmp;
-            UInt16 tmp2;
+            Byte flags;
+            UInt16 lengths;
 
             // The preset byte decides how much follows. Only 0x00 reads further bytes; any other
             // value leaves every field at its default.
@@ -97,28 +97,28 @@ namespace GarriTor.MP4Toolkit
             {
                 // Flag byte, most significant bit first: bit 7 is UseAccessUnitStartFlag, down to
                 // bit 0 for DurationFlag. The writer packs the bits in the same order.
-                tmp = ch.ReadByte();
-                UseAccessUnitStartFlag = Utility.IsBitSet(tmp, 7);
-                UseAccessUnitEndFlag = Utility.IsBitSet(tmp, 6);
-                UseRandomAccesssPointFlag = Utility.IsBitSet(tmp, 5);
-                hasRandomAccessUnitsOnlyFlag = Utility.IsBitSet(tmp, 4);
-                UsePaddingFlag = Utility.IsBitSet(tmp, 3);
-                UseTimeStampsFlag = Utility.IsBitSet(tmp, 2);
-                UseIdleFlag = Utility.IsBitSet(tmp, 1);
-                DurationFlag = Utility.IsBitSet(tmp, 0);
+                flags = ch.ReadByte();
+                UseAccessUnitStartFlag = Utility.IsBitSet(flags, 7);
+                UseAccessUnitEndFlag = Utility.IsBitSet(flags, 6);
+                UseRandomAccesssPointFlag = Utility.IsBitSet(flags, 5);
+                hasRandomAccessUnitsOnlyFlag = Utility.IsBitSet(flags, 4);
+                UsePaddingFlag = Utility.IsBitSet(flags, 3);
+                UseTimeStampsFlag = Utility.IsBitSet(flags, 2);
+                UseIdleFlag = Utility.IsBitSet(flags, 1);
+                DurationFlag = Utility.IsBitSet(flags, 0);
                 TimeStampResolution = ch.ReadUint();
                 OCRResolution = ch.ReadUint();
                 TimeStampLength = ch.ReadByte();
                 OCRLength = ch.ReadByte();
                 AULength = ch.ReadByte();
                 InstantBitRateLength = ch.ReadByte();
-                tmp2 = ch.ReadUShort();
+                lengths = ch.ReadUShort();
                 // The top four bits of the 16-bit word hold the degradation priority length, e.g.
                 // 0x3000 gives 3; the next five the AU sequence number length, then five for the
                 // packet sequence number length, above two reserved bits.
-                DegradationPriorityLength = (byte)(tmp2 >> 12);
-                AUSeqNumLength = (byte)((tmp2 >> 7) & 0x1f);
-                PacketSeqNumLength = (byte)((tmp2 >> 2) & 0x1f);
+                DegradationPriorityLength = (byte)(lengths >> 12);
+                AUSeqNumLength = (byte)((lengths >> 7) & 0x1f);
+                PacketSeqNumLength = (byte)((lengths >> 2) & 0x1f);
                 // The duration fields are present only when DurationFlag is set. The writer uses
                 // the same condition, so byte positions stay aligned on a round trip.
                 if (DurationFlag)
@@ -157,17 +157,17 @@ namespace GarriTor.MP4Toolkit
             // Presets other than 0x00 write only the preset byte.
             if (Predefined == 0)
             {
-                Byte tmp;
-                tmp = 0;
-                Utility.SetBit(ref tmp, 7, UseAccessUnitStartFlag);
-                Utility.SetBit(ref tmp, 6, UseAccessUnitEndFlag);
-                Utility.SetBit(ref tmp, 5, UseRandomAccesssPointFlag);
-                Utility.SetBit(ref tmp, 4, hasRandomAccessUnitsOnlyFlag);
-                Utility.SetBit(ref tmp, 3, UsePaddingFlag);
-                Utility.SetBit(ref tmp, 2, UseTimeStampsFlag);
-                Utility.SetBit(ref tmp, 1, UseIdleFlag);
-                Utility.SetBit(ref tmp, 0, DurationFlag);
-                dataWriter.WriteByte(tmp);
+                Byte flags;
+                flags = 0;
+                Utility.SetBit(ref flags, 7, UseAccessUnitStartFlag);
+                Utility.SetBit(ref flags, 6, UseAccessUnitEndFlag);
+                Utility.SetBit(ref flags, 5, UseRandomAccesssPointFlag);
+                Utility.SetBit(ref flags, 4, hasRandomAccessUnitsOnlyFlag);
+                Utility.SetBit(ref flags, 3, UsePaddingFlag);
+                Utility.SetBit(ref flags, 2, UseTimeStampsFlag);
+                Utility.SetBit(ref flags, 1, UseIdleFlag);
+                Utility.SetBit(ref flags, 0, DurationFlag);
+                dataWriter.WriteByte(flags);
 
                 dataWriter.WriteUint(TimeStampResolution);
                 dataWriter.WriteUint(OCRResolution);
@@ -176,14 +176,14 @@ namespace GarriTor.MP4Toolkit
                 dataWriter.WriteByte(AULength);
                 dataWriter.WriteByte(InstantBitRateLength);
 
-                UInt16 tmp2 = 0;
-                tmp2 |= (UInt16)(DegradationPriorityLength << 12);
-                tmp2 |= (UInt16)(AUSeqNumLength << 7);
-                tmp2 |= (UInt16)((PacketSeqNumLength & 0x1f) << 2);
+                UInt16 lengths = 0;
+                lengths |= (UInt16)(DegradationPriorityLength << 12);
+                lengths |= (UInt16)(AUSeqNumLength << 7);
+                lengths |= (UInt16)((PacketSeqNumLength & 0x1f) << 2);
                 // The two lowest bits are written as ones.
-                tmp2 |= 0x3;
+                lengths |= 0x3;
 
-                dataWriter.WriteUShort(tmp2);
+                dataWriter.WriteUShort(lengths);
 
                 if (DurationFlag)
                 {
