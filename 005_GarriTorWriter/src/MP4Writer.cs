@@ -45,11 +45,11 @@ namespace GarriTor.Writer
             }
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        public new virtual bool WriteTrack(TrackInfo track, MediaPackage mediaPack, [MarshalAs(UnmanagedType.U1)] bool isKeyFrame)
+        public virtual bool WriteTrack(TrackInfo track, MediaPackage mediaPack, [MarshalAs(UnmanagedType.U1)] bool isKeyFrame)
         {
             return WriteTrack(track, mediaPack);
         }
-        public new virtual unsafe void EndTrack(TrackInfo track)
+        public virtual unsafe void EndTrack(TrackInfo track)
         {
             global::Module1.ei(writer, track.TrackNumber);
         }
@@ -65,11 +65,11 @@ namespace GarriTor.Writer
             }
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        public new virtual unsafe bool Init()
+        public virtual unsafe bool Init()
         {
             return global::Module1.en(writer);
         }
-        protected new virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             if (disposing) {
                 global::Writer.MP4Writer* native = writer;
