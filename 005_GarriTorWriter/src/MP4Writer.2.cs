@@ -10,21 +10,21 @@ namespace GarriTor.Writer
         public unsafe string Filename
         {
             get {
-                return global::Module1.eg(writer);
+                return global::MP4WriterCore.GetFilename(writer);
             }
             set {
-                global::Module1.ef(writer, value);
+                global::MP4WriterCore.SetFilename(writer, value);
             }
         }
         // Adds a track before Init; its number follows the order of AddTrack calls, starting at 1.
         public unsafe TrackInfo AddTrack(TrackInfo track)
         {
-            return global::Module1.ea(writer, track);
+            return global::MP4WriterCore.AddTrack(writer, track);
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public override unsafe bool WriteTrack(TrackInfo track, MediaPackage mediaPack)
         {
-            return global::Module1.ew(writer, track.TrackNumber, mediaPack);
+            return global::MP4WriterCore.WritePackage(writer, track.TrackNumber, mediaPack);
         }
     }
 }

@@ -10,18 +10,18 @@ namespace GarriTor.Writer
         private unsafe global::Writer.MP4Writer* writer;
         public unsafe MP4Writer()
         {
-            global::Writer.MP4Writer* memory = (global::Writer.MP4Writer*)global::Module1.@new(2264ul);
+            global::Writer.MP4Writer* memory = (global::Writer.MP4Writer*)global::MP4WriterCore.@new(2264ul);
             bool constructed = false;
             global::Writer.MP4Writer* created;
             // If the constructor call throws, the raw allocation is freed here; once it returns,
             // ownership passes to writer.
             try {
                 // A null allocation leaves writer null, and the release steps then skip it.
-                created = memory != null ? global::Module1.em(memory) : null;
+                created = memory != null ? global::MP4WriterCore.Construct(memory) : null;
                 constructed = true;
             } finally {
                 if (!constructed) {
-                    global::Module1.delete(memory);
+                    global::MP4WriterCore.delete(memory);
                 }
             }
             writer = created;
@@ -37,8 +37,8 @@ namespace GarriTor.Writer
         {
             global::Writer.MP4Writer* native = writer;
             if (native != null) {
-                global::Module1.el(native);
-                global::Module1.delete(native);
+                global::MP4WriterCore.Destroy(native);
+                global::MP4WriterCore.delete(native);
                 // Clearing the pointer makes any later Dispose or finalizer call skip the release,
                 // so the native object is freed at most once.
                 writer = null;
@@ -51,7 +51,7 @@ namespace GarriTor.Writer
         }
         public virtual unsafe void EndTrack(TrackInfo track)
         {
-            global::Module1.ei(writer, track.TrackNumber);
+            global::MP4WriterCore.EndTrack(writer, track.TrackNumber);
         }
         public virtual bool CompatibilityMode
         {
@@ -67,15 +67,15 @@ namespace GarriTor.Writer
         [return: MarshalAs(UnmanagedType.U1)]
         public virtual unsafe bool Init()
         {
-            return global::Module1.en(writer);
+            return global::MP4WriterCore.Init(writer);
         }
         protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             if (disposing) {
                 global::Writer.MP4Writer* native = writer;
                 if (native != null) {
-                    global::Module1.el(native);
-                    global::Module1.delete(native);
+                    global::MP4WriterCore.Destroy(native);
+                    global::MP4WriterCore.delete(native);
                     writer = null;
                 }
                 return;

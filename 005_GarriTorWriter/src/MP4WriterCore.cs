@@ -28,10 +28,10 @@ namespace Writer
     }
 }
 
-// Entry points of the writer core: new/delete allocate its memory, em/el construct and destroy it,
-// en initializes the file, ei ends a track; ef/eg set and get the filename, ea adds a track and ew
-// writes a package.
-public static unsafe class Module1
+// Entry points of the writer core: new/delete allocate its memory, Construct/Destroy construct and
+// destroy it, Init initializes the file, EndTrack ends a track; SetFilename/GetFilename set and get
+// the filename, AddTrack adds a track and WritePackage writes a package.
+public static unsafe class MP4WriterCore
 {
     public static void* @new(ulong size)
     {
@@ -48,31 +48,31 @@ public static unsafe class Module1
         return (Writer.MP4WriterState)GCHandle.FromIntPtr(writer->state).Target;
     }
 
-    public static Writer.MP4Writer* em(Writer.MP4Writer* writer)
+    public static Writer.MP4Writer* Construct(Writer.MP4Writer* writer)
     {
         writer->state = GCHandle.ToIntPtr(GCHandle.Alloc(new Writer.MP4WriterState()));
         return writer;
     }
 
     // Finishes a file still open, then frees the state.
-    public static void el(Writer.MP4Writer* writer)
+    public static void Destroy(Writer.MP4Writer* writer)
     {
         Finish(State(writer));
         GCHandle.FromIntPtr(writer->state).Free();
         writer->state = IntPtr.Zero;
     }
 
-    public static void ef(Writer.MP4Writer* writer, string filename)
+    public static void SetFilename(Writer.MP4Writer* writer, string filename)
     {
         State(writer).filename = filename;
     }
 
-    public static string eg(Writer.MP4Writer* writer)
+    public static string GetFilename(Writer.MP4Writer* writer)
     {
         return State(writer).filename;
     }
 
-    public static TrackInfo ea(Writer.MP4Writer* writer, TrackInfo track)
+    public static TrackInfo AddTrack(Writer.MP4Writer* writer, TrackInfo track)
     {
         Writer.MP4WriterState s = State(writer);
         s.trackInfos.Add(track);
@@ -82,7 +82,7 @@ public static unsafe class Module1
 
     // Creates the file: ftyp, the mdat header (its size is patched at the end) and a track for each
     // added track.
-    public static bool en(Writer.MP4Writer* writer)
+    public static bool Init(Writer.MP4Writer* writer)
     {
         Writer.MP4WriterState s = State(writer);
         s.fs = new FileStream(s.filename, FileMode.Create);
@@ -111,14 +111,14 @@ public static unsafe class Module1
         return true;
     }
 
-    public static bool ew(Writer.MP4Writer* writer, uint trackNumber, MediaPackage mediaPack)
+    public static bool WritePackage(Writer.MP4Writer* writer, uint trackNumber, MediaPackage mediaPack)
     {
         Writer.MP4WriterState s = State(writer);
         return s.tracks[(int)trackNumber - 1].WriteSample(s.writer, mediaPack);
     }
 
     // Writes the track's remaining samples; once every track has ended the file is finished.
-    public static void ei(Writer.MP4Writer* writer, uint trackNumber)
+    public static void EndTrack(Writer.MP4Writer* writer, uint trackNumber)
     {
         Writer.MP4WriterState s = State(writer);
         s.tracks[(int)trackNumber - 1].CommitRemainingSamples(s.writer);
