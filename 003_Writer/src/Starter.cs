@@ -116,9 +116,9 @@ internal static class ByteWriter
 
 	public static void WriteDouble(byte[] buffer, ref uint offset, double value)
 	{
-		long num = BitConverter.DoubleToInt64Bits(value);
-		WriteUInt32(buffer, ref offset, (int)(num >> 32));
-		WriteUInt32(buffer, ref offset, (int)num);
+		long bits = BitConverter.DoubleToInt64Bits(value);
+		WriteUInt32(buffer, ref offset, (int)(bits >> 32));
+		WriteUInt32(buffer, ref offset, (int)bits);
 	}
 
 	public static void WriteInt32(byte[] buffer, ref uint offset, int value)
@@ -128,10 +128,9 @@ internal static class ByteWriter
 
 	public static void WriteChars(byte[] buffer, ref uint offset, string value)
 	{
-		string text = value;
-		for (int i = 0; i < text.Length; i++)
+		for (int i = 0; i < value.Length; i++)
 		{
-			WriteChar(buffer, ref offset, text[i]);
+			WriteChar(buffer, ref offset, value[i]);
 		}
 	}
 

@@ -16,23 +16,23 @@ namespace GarriTor.Writer
 
 		public byte[] CompileBuffer()
 		{
-			byte[] array = new byte[13];
+			byte[] buffer = new byte[13];
 			uint offset = 0u;
-			byte val = 0;
+			byte flags = 0;
 			if (hasAudio)
 			{
-				val |= 4;
+				flags |= 4;
 			}
 			if (hasVideo)
 			{
-				val |= 1;
+				flags |= 1;
 			}
-			ByteWriter.WriteChars(array, ref offset, signature);
-			ByteWriter.WriteByte(array, ref offset, Version);
-			ByteWriter.WriteByte(array, ref offset, val);
-			ByteWriter.WriteInt32(array, ref offset, DataOffset);
-			ByteWriter.WriteInt32(array, ref offset, PreviousTag);
-			return array;
+			ByteWriter.WriteChars(buffer, ref offset, signature);
+			ByteWriter.WriteByte(buffer, ref offset, Version);
+			ByteWriter.WriteByte(buffer, ref offset, flags);
+			ByteWriter.WriteInt32(buffer, ref offset, DataOffset);
+			ByteWriter.WriteInt32(buffer, ref offset, PreviousTag);
+			return buffer;
 		}
 	}
 }

@@ -36,9 +36,9 @@ namespace GarriTor.Writer
         public static void Write(byte[] buffer, ref uint index, double token)
         {
             // High 32 bits go first, giving the IEEE 754 double in big-endian order.
-            long num = BitConverter.DoubleToInt64Bits(token);
-            Write32(buffer, ref index, (int)(num >> 0x20));
-            Write32(buffer, ref index, (int)num);
+            long bits = BitConverter.DoubleToInt64Bits(token);
+            Write32(buffer, ref index, (int)(bits >> 0x20));
+            Write32(buffer, ref index, (int)bits);
         }
 
         public static void Write(byte[] buffer, ref uint index, int token)

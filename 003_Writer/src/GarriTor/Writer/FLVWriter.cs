@@ -434,38 +434,38 @@ namespace GarriTor.Writer
                 // Look for the start code of the next NAL unit.
                 int endIndex = r + 3;
                 m_foundNalStart = endIndex;
-                bool fv = false;
+                bool foundNext = false;
                 while (endIndex < package.Length - 2)
                 {
                     if (package[endIndex] == 0 && package[endIndex + 1] == 0 && package[endIndex + 2] == 1)
                     {
-                        fv = true;
+                        foundNext = true;
                         break;
                     }
 
                     endIndex++;
                 }
 
-                if (fv == true)
+                if (foundNext == true)
                 {
                     // Drops the zero byte just before the next start code, so a following four-byte
                     // code 00 00 00 01 leaves none of its zeros in the result. With four-byte
                     // codes at offsets 0 and 10, the unit is bytes 4 to 9, six bytes.
                     if (package[endIndex - 1] == 0)
                         endIndex--;
-                    byte[] newV = new byte[endIndex - r - 3];
+                    byte[] unit = new byte[endIndex - r - 3];
 
-                    System.Array.Copy(package, r + 3, newV, 0, endIndex - r - 3);
+                    System.Array.Copy(package, r + 3, unit, 0, endIndex - r - 3);
 
-                    return newV;
+                    return unit;
                 }
 
                 // Without a following start code the unit runs to the end of the package.
-                byte[] newV2 = new byte[package.Length - r - 3];
+                byte[] lastUnit = new byte[package.Length - r - 3];
 
-                System.Array.Copy(package, r + 3, newV2, 0, package.Length - r - 3);
+                System.Array.Copy(package, r + 3, lastUnit, 0, package.Length - r - 3);
 
-                return newV2;
+                return lastUnit;
             }
 
             // Null means no matching unit; callers treat it as a failed search or as the end of
@@ -653,19 +653,19 @@ namespace GarriTor.Writer
         {
             // Only strings, booleans and doubles are encoded; any other type writes no bytes,
             // which is why Init converts numbers to double.
-            Type inp = param.GetType();
+            Type valueType = param.GetType();
 
-            if (inp == typeof(string))
+            if (valueType == typeof(string))
             {
                 ByteWriter.WriteStringWithType(buffer, ref writeOut, (string)param);
             }
             else
-                if (inp == typeof(bool))
+                if (valueType == typeof(bool))
                 {
                     ByteWriter.WriteBoolean(buffer, ref writeOut, (bool)param);
                 }
                 else
-                    if (inp == typeof(double))
+                    if (valueType == typeof(double))
                     {
                         ByteWriter.WriteNumber(buffer, ref writeOut, (double)param);
                     }
@@ -690,11 +690,11 @@ namespace GarriTor.Writer
             ByteWriter.WriteUInt32(buffer, ref writeOut, param.Count);
 
             // Write our ECMA pairs.
-            foreach (KeyValuePair<string, object> xx in param)
+            foreach (KeyValuePair<string, object> pair in param)
             {
                 // Pairs follow dictionary enumeration order; their number must equal the count
                 // written above.
-                EncodeKeyframeValues(buffer, ref writeOut, xx);
+                EncodeKeyframeValues(buffer, ref writeOut, pair);
             }
 
             // Write the object end marker.
