@@ -33,7 +33,7 @@ namespace GarriTor.Writer
         uint m_positionInEncodeBuffer;
 
         // The accumulated duration of the video packages.
-        double m_timeForKeyframe;
+        double m_videoDuration;
 
         // Where the metadata tag begins.
         long m_metadataTagStart;
@@ -51,7 +51,7 @@ namespace GarriTor.Writer
         // A boolean value that denotes if we will write in compatibility mode.
         bool m_fWriteDurationInCompatibilityMode;
 
-        // Where the NAL unit last returned by FindSPS begins in its package.
+        // Where the NAL unit last returned by FindNalUnit begins in its package.
         int m_foundNalStart;
 
         // FLV Constructor.
@@ -144,7 +144,7 @@ namespace GarriTor.Writer
                     m_fs.Position = m_metadataTagStart;
 
                     // Update our duration.
-                    m_metadataParams["duration"] = m_timeForKeyframe;
+                    m_metadataParams["duration"] = m_videoDuration;
 
                     // Rewrite our metadata tag, then return to the end so later tags follow the media data.
                     EncodeMetadataTags();
@@ -413,7 +413,7 @@ namespace GarriTor.Writer
 
         // Finds a NAL unit of the given type in the package, starting at the given index. A type of zero
         // finds any NAL unit with a non-zero type. Returns the NAL unit without its start code.
-        private byte[] FindSPS(byte[] package, int incomingStartIndex, byte foundNalID)
+        private byte[] FindNalUnit(byte[] package, int incomingStartIndex, byte foundNalID)
         {
             // Stopping three bytes short keeps package[r + 3], the NAL header byte, in range. A
             // four-byte start code is matched through its last three bytes.
@@ -487,7 +487,7 @@ namespace GarriTor.Writer
             m_positionInEncodeBuffer = 0;
 
             // Accumulate the duration of the video.
-            m_timeForKeyframe += mediaPack.endTime;
+            m_videoDuration += mediaPack.endTime;
 
             // The 32 spare bytes cover the 11-byte tag header, five bytes of video header and the
             // four-byte trailing size. NAL units and configuration records grow the buffer again
@@ -533,8 +533,8 @@ namespace GarriTor.Writer
             if (packetType == 0)
             {
                 // The sequence header needs the SPS and PPS.
-                byte[] SPS = FindSPS(mediaPack.Buffer, 0, 7);
-                byte[] PPS = FindSPS(mediaPack.Buffer, 0, 8);
+                byte[] SPS = FindNalUnit(mediaPack.Buffer, 0, 7);
+                byte[] PPS = FindNalUnit(mediaPack.Buffer, 0, 8);
 
                 // Is our search variable valid?
                 if (SPS == null)
@@ -563,7 +563,7 @@ namespace GarriTor.Writer
                 int searchPosition = 0;
                 while (searchPosition < mediaPack.Buffer.Length)
                 {
-                    byte[] nalUnit = FindSPS(mediaPack.Buffer, searchPosition, 0);
+                    byte[] nalUnit = FindNalUnit(mediaPack.Buffer, searchPosition, 0);
                     if (nalUnit == null)
                         break;
 
@@ -649,7 +649,7 @@ namespace GarriTor.Writer
         }
 
         // This function encodes a metadata value into the buffer.
-        void EncodeKeyframes(byte[] buffer, ref uint writeOut, object param)
+        void EncodeMetadataValue(byte[] buffer, ref uint writeOut, object param)
         {
             // Only strings, booleans and doubles are encoded; any other type writes no bytes,
             // which is why Init converts numbers to double.
@@ -672,16 +672,16 @@ namespace GarriTor.Writer
         }
 
         // This function encodes a key-value pair into the metadata ECMA array.
-        void EncodeKeyframeValues(byte[] buffer, ref uint writeOut, KeyValuePair<string, object> param)
+        void EncodeMetadataPair(byte[] buffer, ref uint writeOut, KeyValuePair<string, object> param)
         {
             // Keys inside the ECMA array carry no type marker, unlike values.
             ByteWriter.WriteString(buffer, ref writeOut, param.Key);
 
-            EncodeKeyframes(buffer, ref writeOut, param.Value);
+            EncodeMetadataValue(buffer, ref writeOut, param.Value);
         }
 
         // This function encodes the ECMA array of metadata elements.
-        void EncodeKeyframes(byte[] buffer, ref uint writeOut, Dictionary<string, object> param)
+        void EncodeMetadataArray(byte[] buffer, ref uint writeOut, Dictionary<string, object> param)
         {
             // write our ECMA header.
             ByteWriter.WriteByte(buffer, ref writeOut, (byte)8);
@@ -694,7 +694,7 @@ namespace GarriTor.Writer
             {
                 // Pairs follow dictionary enumeration order; their number must equal the count
                 // written above.
-                EncodeKeyframeValues(buffer, ref writeOut, pair);
+                EncodeMetadataPair(buffer, ref writeOut, pair);
             }
 
             // Write the object end marker.
@@ -728,7 +728,7 @@ namespace GarriTor.Writer
             ByteWriter.WriteStringWithType(buffer, ref writeOut, (string)"onMetaData");
 
             // Write our metadata parameters.
-            EncodeKeyframes(buffer, ref writeOut, m_metadataParams);
+            EncodeMetadataArray(buffer, ref writeOut, m_metadataParams);
 
             // Write the length of the metadata tag.
             uint tempWriteOut = 1;
