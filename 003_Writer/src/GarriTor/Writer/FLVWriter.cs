@@ -302,7 +302,7 @@ namespace GarriTor.Writer
             // The 32 spare bytes cover the 11-byte tag header, two AAC bytes and the four-byte
             // trailing size.
             EnsureEncodeBufferCapacity((long)mediaPack.Buffer.Length + 32);
-            ByteWriter.WriteByte(m_encodeBuffer, ref m_positionInEncodeBuffer, (byte)0x8); // Flash Audio 
+            ByteWriter.WriteByte(m_encodeBuffer, ref m_positionInEncodeBuffer, 0x8); // Flash Audio 
             // Remembered so the data size can be patched once the body is written; the value
             // written next is only a placeholder.
             lengthPosition = m_positionInEncodeBuffer;
@@ -345,8 +345,8 @@ namespace GarriTor.Writer
 
             // Encode the audio format. This is our frame information
             // and should be within the first byte of the datapacket.
-            ByteWriter.WriteByte(m_encodeBuffer, ref m_positionInEncodeBuffer, (byte)audioByte);
-            byte packetType = (byte)1;
+            ByteWriter.WriteByte(m_encodeBuffer, ref m_positionInEncodeBuffer, audioByte);
+            byte packetType = 1;
 
 
             // Begin packages are sent as the AAC sequence header, type 0; all others as raw
@@ -494,7 +494,7 @@ namespace GarriTor.Writer
             // as they are written.
             EnsureEncodeBufferCapacity((long)mediaPack.Buffer.Length + 32);
 
-            ByteWriter.WriteByte(m_encodeBuffer, ref m_positionInEncodeBuffer, (byte)0x9); // Flash Video 
+            ByteWriter.WriteByte(m_encodeBuffer, ref m_positionInEncodeBuffer, 0x9); // Flash Video 
             lengthPosition = m_positionInEncodeBuffer;
             ByteWriter.WriteUInt24(m_encodeBuffer, ref m_positionInEncodeBuffer, mediaPack.Buffer.Length); // datalength 
             // Same timestamp layout as for audio. Only the low 24 bits of the milliseconds
@@ -519,13 +519,13 @@ namespace GarriTor.Writer
             ByteWriter.WriteByte(m_encodeBuffer, ref m_positionInEncodeBuffer, videoByte);
 
             // The packet type is 0 for the sequence header and 1 for NAL units.
-            byte packetType = (byte)1;
+            byte packetType = 1;
 
             if (mediaPack.PackageType == MediaPackage.PackageTypes.MediaPackage_Begin)
                 packetType = 0;
 
             // Write our packetType and the composition time.
-            ByteWriter.WriteByte(m_encodeBuffer, ref m_positionInEncodeBuffer, (byte)packetType);
+            ByteWriter.WriteByte(m_encodeBuffer, ref m_positionInEncodeBuffer, packetType);
             // The composition time offset is always zero, so presentation time equals the tag
             // timestamp.
             ByteWriter.WriteUInt24(m_encodeBuffer, ref m_positionInEncodeBuffer, 0);
@@ -684,7 +684,7 @@ namespace GarriTor.Writer
         void EncodeMetadataArray(byte[] buffer, ref uint writeOut, Dictionary<string, object> param)
         {
             // write our ECMA header.
-            ByteWriter.WriteByte(buffer, ref writeOut, (byte)8);
+            ByteWriter.WriteByte(buffer, ref writeOut, 8);
 
             // write the number of entries in the ECMA.
             ByteWriter.WriteUInt32(buffer, ref writeOut, param.Count);
@@ -712,7 +712,7 @@ namespace GarriTor.Writer
             uint writeOut = 0;
 
             // Write the metadata tag.
-            ByteWriter.WriteByte(buffer, ref writeOut, (byte)0x12);
+            ByteWriter.WriteByte(buffer, ref writeOut, 0x12);
 
             // Leaves room for the three-byte data size, filled in once the body length is known.
             writeOut += 3;
@@ -725,7 +725,7 @@ namespace GarriTor.Writer
             uint totalLength = writeOut;
 
             // Write our onmetadata tag.
-            ByteWriter.WriteStringWithType(buffer, ref writeOut, (string)"onMetaData");
+            ByteWriter.WriteStringWithType(buffer, ref writeOut, "onMetaData");
 
             // Write our metadata parameters.
             EncodeMetadataArray(buffer, ref writeOut, m_metadataParams);
