@@ -1,5 +1,4 @@
 using System.Text;
-using GarriTor.Encoder;
 
 namespace GarriTor.Encoder
 {
