@@ -33,7 +33,7 @@ namespace GarriTor.Writer
         uint m_positionInEncodeBuffer;
 
         // The accumulated duration of the video packages.
-        double m_timeForKeyframe;
+        double m_videoDuration;
 
         // Where the metadata tag begins.
         long m_metadataTagStart;
@@ -51,7 +51,7 @@ namespace GarriTor.Writer
         // A boolean value that denotes if we will write in compatibility mode.
         bool m_fWriteDurationInCompatibilityMode;
 
-        // Where the NAL unit last returned by FindSPS begins in its package.
+        // Where the NAL unit last returned by FindNalUnit begins in its package.
         int m_foundNalStart;
 
         // FLV Constructor.
@@ -144,7 +144,7 @@ namespace GarriTor.Writer
                     m_fs.Position = m_metadataTagStart;
 
                     // Update our duration.
-                    m_metadataParams["duration"] = m_timeForKeyframe;
+                    m_metadataParams["duration"] = m_videoDuration;
 
                     // Rewrite our metadata tag, then return to the end so later tags follow the media data.
                     EncodeMetadataTags();
@@ -302,7 +302,7 @@ namespace GarriTor.Writer
             // The 32 spare bytes cover the 11-byte tag header, two AAC bytes and the four-byte
             // trailing size.
             EnsureEncodeBufferCapacity((long)mediaPack.Buffer.Length + 32);
-            ByteWriter.WriteByte(m_encodeBuffer, ref m_positionInEncodeBuffer, (byte)0x8); // Flash Audio 
+            ByteWriter.WriteByte(m_encodeBuffer, ref m_positionInEncodeBuffer, 0x8); // Flash Audio 
             // Remembered so the data size can be patched once the body is written; the value
             // written next is only a placeholder.
             lengthPosition = m_positionInEncodeBuffer;
@@ -345,8 +345,8 @@ namespace GarriTor.Writer
 
             // Encode the audio format. This is our frame information
             // and should be within the first byte of the datapacket.
-            ByteWriter.WriteByte(m_encodeBuffer, ref m_positionInEncodeBuffer, (byte)audioByte);
-            byte packetType = (byte)1;
+            ByteWriter.WriteByte(m_encodeBuffer, ref m_positionInEncodeBuffer, audioByte);
+            byte packetType = 1;
 
 
             // Begin packages are sent as the AAC sequence header, type 0; all others as raw
@@ -413,7 +413,7 @@ namespace GarriTor.Writer
 
         // Finds a NAL unit of the given type in the package, starting at the given index. A type of zero
         // finds any NAL unit with a non-zero type. Returns the NAL unit without its start code.
-        private byte[] FindSPS(byte[] package, int incomingStartIndex, byte foundNalID)
+        private byte[] FindNalUnit(byte[] package, int incomingStartIndex, byte foundNalID)
         {
             // Stopping three bytes short keeps package[r + 3], the NAL header byte, in range. A
             // four-byte start code is matched through its last three bytes.
@@ -434,38 +434,38 @@ namespace GarriTor.Writer
                 // Look for the start code of the next NAL unit.
                 int endIndex = r + 3;
                 m_foundNalStart = endIndex;
-                bool fv = false;
+                bool foundNext = false;
                 while (endIndex < package.Length - 2)
                 {
                     if (package[endIndex] == 0 && package[endIndex + 1] == 0 && package[endIndex + 2] == 1)
                     {
-                        fv = true;
+                        foundNext = true;
                         break;
                     }
 
                     endIndex++;
                 }
 
-                if (fv == true)
+                if (foundNext == true)
                 {
                     // Drops the zero byte just before the next start code, so a following four-byte
                     // code 00 00 00 01 leaves none of its zeros in the result. With four-byte
                     // codes at offsets 0 and 10, the unit is bytes 4 to 9, six bytes.
                     if (package[endIndex - 1] == 0)
                         endIndex--;
-                    byte[] newV = new byte[endIndex - r - 3];
+                    byte[] unit = new byte[endIndex - r - 3];
 
-                    System.Array.Copy(package, r + 3, newV, 0, endIndex - r - 3);
+                    System.Array.Copy(package, r + 3, unit, 0, endIndex - r - 3);
 
-                    return newV;
+                    return unit;
                 }
 
                 // Without a following start code the unit runs to the end of the package.
-                byte[] newV2 = new byte[package.Length - r - 3];
+                byte[] lastUnit = new byte[package.Length - r - 3];
 
-                System.Array.Copy(package, r + 3, newV2, 0, package.Length - r - 3);
+                System.Array.Copy(package, r + 3, lastUnit, 0, package.Length - r - 3);
 
-                return newV2;
+                return lastUnit;
             }
 
             // Null means no matching unit; callers treat it as a failed search or as the end of
@@ -487,14 +487,14 @@ namespace GarriTor.Writer
             m_positionInEncodeBuffer = 0;
 
             // Accumulate the duration of the video.
-            m_timeForKeyframe += mediaPack.endTime;
+            m_videoDuration += mediaPack.endTime;
 
             // The 32 spare bytes cover the 11-byte tag header, five bytes of video header and the
             // four-byte trailing size. NAL units and configuration records grow the buffer again
             // as they are written.
             EnsureEncodeBufferCapacity((long)mediaPack.Buffer.Length + 32);
 
-            ByteWriter.WriteByte(m_encodeBuffer, ref m_positionInEncodeBuffer, (byte)0x9); // Flash Video 
+            ByteWriter.WriteByte(m_encodeBuffer, ref m_positionInEncodeBuffer, 0x9); // Flash Video 
             lengthPosition = m_positionInEncodeBuffer;
             ByteWriter.WriteUInt24(m_encodeBuffer, ref m_positionInEncodeBuffer, mediaPack.Buffer.Length); // datalength 
             // Same timestamp layout as for audio. Only the low 24 bits of the milliseconds
@@ -519,13 +519,13 @@ namespace GarriTor.Writer
             ByteWriter.WriteByte(m_encodeBuffer, ref m_positionInEncodeBuffer, videoByte);
 
             // The packet type is 0 for the sequence header and 1 for NAL units.
-            byte packetType = (byte)1;
+            byte packetType = 1;
 
             if (mediaPack.PackageType == MediaPackage.PackageTypes.MediaPackage_Begin)
                 packetType = 0;
 
             // Write our packetType and the composition time.
-            ByteWriter.WriteByte(m_encodeBuffer, ref m_positionInEncodeBuffer, (byte)packetType);
+            ByteWriter.WriteByte(m_encodeBuffer, ref m_positionInEncodeBuffer, packetType);
             // The composition time offset is always zero, so presentation time equals the tag
             // timestamp.
             ByteWriter.WriteUInt24(m_encodeBuffer, ref m_positionInEncodeBuffer, 0);
@@ -533,8 +533,8 @@ namespace GarriTor.Writer
             if (packetType == 0)
             {
                 // The sequence header needs the SPS and PPS.
-                byte[] SPS = FindSPS(mediaPack.Buffer, 0, 7);
-                byte[] PPS = FindSPS(mediaPack.Buffer, 0, 8);
+                byte[] SPS = FindNalUnit(mediaPack.Buffer, 0, 7);
+                byte[] PPS = FindNalUnit(mediaPack.Buffer, 0, 8);
 
                 // Is our search variable valid?
                 if (SPS == null)
@@ -563,7 +563,7 @@ namespace GarriTor.Writer
                 int searchPosition = 0;
                 while (searchPosition < mediaPack.Buffer.Length)
                 {
-                    byte[] nalUnit = FindSPS(mediaPack.Buffer, searchPosition, 0);
+                    byte[] nalUnit = FindNalUnit(mediaPack.Buffer, searchPosition, 0);
                     if (nalUnit == null)
                         break;
 
@@ -649,52 +649,52 @@ namespace GarriTor.Writer
         }
 
         // This function encodes a metadata value into the buffer.
-        void EncodeKeyframes(byte[] buffer, ref uint writeOut, object param)
+        void EncodeMetadataValue(byte[] buffer, ref uint writeOut, object param)
         {
             // Only strings, booleans and doubles are encoded; any other type writes no bytes,
             // which is why Init converts numbers to double.
-            Type inp = param.GetType();
+            Type valueType = param.GetType();
 
-            if (inp == typeof(string))
+            if (valueType == typeof(string))
             {
                 ByteWriter.WriteStringWithType(buffer, ref writeOut, (string)param);
             }
             else
-                if (inp == typeof(bool))
+                if (valueType == typeof(bool))
                 {
                     ByteWriter.WriteBoolean(buffer, ref writeOut, (bool)param);
                 }
                 else
-                    if (inp == typeof(double))
+                    if (valueType == typeof(double))
                     {
                         ByteWriter.WriteNumber(buffer, ref writeOut, (double)param);
                     }
         }
 
         // This function encodes a key-value pair into the metadata ECMA array.
-        void EncodeKeyframeValues(byte[] buffer, ref uint writeOut, KeyValuePair<string, object> param)
+        void EncodeMetadataPair(byte[] buffer, ref uint writeOut, KeyValuePair<string, object> param)
         {
             // Keys inside the ECMA array carry no type marker, unlike values.
             ByteWriter.WriteString(buffer, ref writeOut, param.Key);
 
-            EncodeKeyframes(buffer, ref writeOut, param.Value);
+            EncodeMetadataValue(buffer, ref writeOut, param.Value);
         }
 
         // This function encodes the ECMA array of metadata elements.
-        void EncodeKeyframes(byte[] buffer, ref uint writeOut, Dictionary<string, object> param)
+        void EncodeMetadataArray(byte[] buffer, ref uint writeOut, Dictionary<string, object> param)
         {
             // write our ECMA header.
-            ByteWriter.WriteByte(buffer, ref writeOut, (byte)8);
+            ByteWriter.WriteByte(buffer, ref writeOut, 8);
 
             // write the number of entries in the ECMA.
             ByteWriter.WriteUInt32(buffer, ref writeOut, param.Count);
 
             // Write our ECMA pairs.
-            foreach (KeyValuePair<string, object> xx in param)
+            foreach (KeyValuePair<string, object> pair in param)
             {
                 // Pairs follow dictionary enumeration order; their number must equal the count
                 // written above.
-                EncodeKeyframeValues(buffer, ref writeOut, xx);
+                EncodeMetadataPair(buffer, ref writeOut, pair);
             }
 
             // Write the object end marker.
@@ -712,7 +712,7 @@ namespace GarriTor.Writer
             uint writeOut = 0;
 
             // Write the metadata tag.
-            ByteWriter.WriteByte(buffer, ref writeOut, (byte)0x12);
+            ByteWriter.WriteByte(buffer, ref writeOut, 0x12);
 
             // Leaves room for the three-byte data size, filled in once the body length is known.
             writeOut += 3;
@@ -725,10 +725,10 @@ namespace GarriTor.Writer
             uint totalLength = writeOut;
 
             // Write our onmetadata tag.
-            ByteWriter.WriteStringWithType(buffer, ref writeOut, (string)"onMetaData");
+            ByteWriter.WriteStringWithType(buffer, ref writeOut, "onMetaData");
 
             // Write our metadata parameters.
-            EncodeKeyframes(buffer, ref writeOut, m_metadataParams);
+            EncodeMetadataArray(buffer, ref writeOut, m_metadataParams);
 
             // Write the length of the metadata tag.
             uint tempWriteOut = 1;
