@@ -11,12 +11,12 @@ namespace GarriTor.MP4Toolkit
 		public AMRDecoderSpecificInfoBox(Box box)
 			: base(box)
 		{
-			uint vendor = sr.ReadUint();
+			uint vendor = reader.ReadUint();
 			Vendor = Utility.CreateStringFromTypeValue(vendor);
-			DecoderVersion = sr.ReadByte();
-			ModeSet = sr.ReadUShort();
-			ModeChangePeriod = sr.ReadByte();
-			FramesPerSample = sr.ReadByte();
+			DecoderVersion = reader.ReadByte();
+			ModeSet = reader.ReadUShort();
+			ModeChangePeriod = reader.ReadByte();
+			FramesPerSample = reader.ReadByte();
 		}
 
 		public AMRDecoderSpecificInfoBox()

@@ -11,8 +11,8 @@ namespace GarriTor.MP4Toolkit
         public AMRWPDecoderSpecificInfoBox(Box box)
             : base(box)
         {
-            Vendor = Utility.CreateStringFromTypeValue(cm.ReadUint());
-            DecoderVersion = cm.ReadByte();
+            Vendor = Utility.CreateStringFromTypeValue(reader.ReadUint());
+            DecoderVersion = reader.ReadByte();
         }
     }
 }

@@ -23,7 +23,7 @@ namespace GarriTor.MP4Toolkit
         public AVCConfigurationBox(Box box)
             : base(box)
         {
-            AVCConfig.Data = cm.ReadBuffer(RemainingBytes());
+            AVCConfig.Data = reader.ReadBuffer(RemainingBytes());
 
             // version, profile, compatibility, level and the NAL length size come first; then the
             // count of SPS in the low five bits, each SPS with a 16-bit length; then the PPS.

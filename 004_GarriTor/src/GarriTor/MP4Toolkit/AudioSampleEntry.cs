@@ -13,11 +13,11 @@ namespace GarriTor.MP4Toolkit
         public AudioSampleEntry(Box box)
             : base(box)
         {
-            cm.ReadUintBuffer(2);
-            ChannelCount = cm.ReadUShort();
-            SampleSize = cm.ReadUShort();
-            cm.ReadUint();
-            SampleRate = cm.ReadUint() >> 16;
+            reader.ReadUintBuffer(2);
+            ChannelCount = reader.ReadUShort();
+            SampleSize = reader.ReadUShort();
+            reader.ReadUint();
+            SampleRate = reader.ReadUint() >> 16;
         }
 
         public AudioSampleEntry(BoxType boxtype)

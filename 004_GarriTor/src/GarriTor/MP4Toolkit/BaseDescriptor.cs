@@ -41,7 +41,7 @@ namespace GarriTor.MP4Toolkit
         public BaseDescriptor Parent;
         public List<BaseDescriptor> Children = new List<BaseDescriptor>();
 
-        protected MP4StreamReader ch;
+        protected MP4StreamReader reader;
 
         private long startPosition;
         private int headerSize;
@@ -57,7 +57,7 @@ namespace GarriTor.MP4Toolkit
         /// </summary>
         public BaseDescriptor(MP4StreamReader reader)
         {
-            ch = reader;
+            this.reader = reader;
             long start = reader.Position;
             Tag = (DescriptorTag)reader.ReadByte();
             byte b;
@@ -79,7 +79,7 @@ namespace GarriTor.MP4Toolkit
             Tag = bd.Tag;
             Size = bd.Size;
             Parent = bd.Parent;
-            ch = bd.ch;
+            reader = bd.reader;
             startPosition = bd.startPosition;
             headerSize = bd.headerSize;
             debugPosition = bd.debugPosition;
@@ -95,7 +95,7 @@ namespace GarriTor.MP4Toolkit
 
         public long RemainingBytes()
         {
-            return Size - (ch.Position - startPosition);
+            return Size - (reader.Position - startPosition);
         }
 
         /// <summary>
@@ -106,7 +106,7 @@ namespace GarriTor.MP4Toolkit
         {
             while (RemainingBytes() >= 2)
             {
-                BaseDescriptor header = new BaseDescriptor(ch);
+                BaseDescriptor header = new BaseDescriptor(reader);
                 header.Parent = this;
                 long end = header.startPosition + header.Size;
                 Type t;
@@ -116,7 +116,7 @@ namespace GarriTor.MP4Toolkit
                     child = Utility.CreateDescriptor(t, header);
                     child.Parse();
                 }
-                ch.Position = end;
+                reader.Position = end;
                 AddChild(child);
             }
             return true;
@@ -175,7 +175,7 @@ namespace GarriTor.MP4Toolkit
 
         public void ReadDebugData()
         {
-            debugPosition = ch.Position;
+            debugPosition = reader.Position;
         }
 
         /// <summary>
@@ -186,7 +186,7 @@ namespace GarriTor.MP4Toolkit
             if (RemainingBytes() != 0)
             {
                 Debug.WriteLine(String.Format("{0}: read {1} bytes from {2}, {3} left in the descriptor",
-                    GetType().Name, ch.Position - debugPosition, debugPosition, RemainingBytes()));
+                    GetType().Name, reader.Position - debugPosition, debugPosition, RemainingBytes()));
             }
         }
     }

@@ -12,9 +12,9 @@ namespace GarriTor.MP4Toolkit
         public BitRateBox(Box box)
             : base(box)
         {
-            BufferSizeDB = cm.ReadUint();
-            MaxBitrate = cm.ReadUint();
-            AvgBitrate = cm.ReadUint();
+            BufferSizeDB = reader.ReadUint();
+            MaxBitrate = reader.ReadUint();
+            AvgBitrate = reader.ReadUint();
         }
 
         public override MP4StreamWriter WriteBox(MP4StreamWriter hostWriter)

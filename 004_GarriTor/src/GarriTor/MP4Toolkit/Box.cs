@@ -37,13 +37,9 @@ namespace GarriTor.MP4Toolkit
         public Box Parent;
         public List<Box> Children = new List<Box>();
 
-        protected MP4StreamReader cm;
+        protected MP4StreamReader reader;
 
         private long debugPosition;
-
-        protected MP4StreamReader sr { get { return cm; } }
-
-        protected MP4StreamReader ism { get { return cm; } set { cm = value; } }
 
         public BoxType Type
         {
@@ -75,7 +71,7 @@ namespace GarriTor.MP4Toolkit
             SizeWithoutHeader = box.SizeWithoutHeader;
             startPosition = box.startPosition;
             Parent = box.Parent;
-            cm = box.cm;
+            reader = box.reader;
             debugPosition = startPosition;
         }
 
@@ -86,7 +82,7 @@ namespace GarriTor.MP4Toolkit
         /// </summary>
         protected Box(MP4StreamReader reader, Box parent)
         {
-            cm = reader;
+            this.reader = reader;
             Parent = parent;
             long boxStart = reader.Position;
             long size = reader.ReadUint();
@@ -105,7 +101,7 @@ namespace GarriTor.MP4Toolkit
 
         public long LocalReaderBytesRead
         {
-            get { return cm.Position - startPosition; }
+            get { return reader.Position - startPosition; }
         }
 
         public long RemainingBytes()
@@ -152,7 +148,7 @@ namespace GarriTor.MP4Toolkit
         /// </summary>
         protected Box ReadChildBox()
         {
-            Box header = new Box(cm, this);
+            Box header = new Box(reader, this);
             long end = header.startPosition + header.SizeWithoutHeader;
             try
             {
@@ -162,7 +158,7 @@ namespace GarriTor.MP4Toolkit
             }
             finally
             {
-                cm.Position = end;
+                reader.Position = end;
             }
         }
 
@@ -266,7 +262,7 @@ namespace GarriTor.MP4Toolkit
         /// </summary>
         public void ReadDebugData()
         {
-            debugPosition = cm.Position;
+            debugPosition = reader.Position;
         }
 
         public void VerifyDebugData()
@@ -282,7 +278,7 @@ namespace GarriTor.MP4Toolkit
             if (RemainingBytes() != 0)
             {
                 Debug.WriteLine(String.Format("{0} ({1}): read {2} bytes from {3}, {4} left in the box",
-                    name, Utility.CreateStringFromTypeValue(ValueType), cm.Position - debugPosition, debugPosition, RemainingBytes()));
+                    name, Utility.CreateStringFromTypeValue(ValueType), reader.Position - debugPosition, debugPosition, RemainingBytes()));
             }
         }
     }

@@ -18,12 +18,12 @@ namespace GarriTor.MP4Toolkit
         /// </summary>
         public ColorParameterBox(Box box) : base(box)
         {
-            ColorParameterType = cm.ReadString(4);
+            ColorParameterType = reader.ReadString(4);
             if (ColorParameterType == "nclx" || ColorParameterType == "nclc")
             {
-                PrimariesIndex = cm.ReadUShort();
-                TransferFunctionIndex = cm.ReadUShort();
-                MatrixIndex = cm.ReadUShort();
+                PrimariesIndex = reader.ReadUShort();
+                TransferFunctionIndex = reader.ReadUShort();
+                MatrixIndex = reader.ReadUShort();
             }
         }
     }

@@ -10,7 +10,7 @@ namespace GarriTor.MP4Toolkit
         {
             if (RemainingBytes() > 0 && (this.Flags & 1) != 1)
             {
-                Location = cm.ReadZeroTerminatedUTF8Safe((int)RemainingBytes());
+                Location = reader.ReadZeroTerminatedUTF8Safe((int)RemainingBytes());
             }
         }
         public DataEntryUrlBox(byte Version, uint Flags) :

@@ -11,8 +11,8 @@ namespace GarriTor.MP4Toolkit
         {
             // Name is read before Location, and WriteBox keeps the same order, so both must change
             // together.
-            Name = cm.ReadZeroTerminatedUTF8();
-            Location = cm.ReadZeroTerminatedUTF8();
+            Name = reader.ReadZeroTerminatedUTF8();
+            Location = reader.ReadZeroTerminatedUTF8();
         }
         public DataEntryUrnBox(byte Version, uint Flags) :
             base(BoxType.urn, Version, Flags)

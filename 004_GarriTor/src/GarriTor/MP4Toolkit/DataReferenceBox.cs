@@ -13,7 +13,7 @@ namespace GarriTor.MP4Toolkit
         public DataReferenceBox(Box box) :
             base(box)
         {
-            uint entry_count = cm.ReadUint();
+            uint entry_count = reader.ReadUint();
             for (int i = 0; i < entry_count; i++)
             {
                 DataEntryBoxes.Add((DataEntryBox)ReadChildBox());

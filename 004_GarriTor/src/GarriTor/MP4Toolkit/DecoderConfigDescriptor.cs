@@ -16,16 +16,16 @@ namespace GarriTor.MP4Toolkit
             // This is paired with VerifyDebugData in Parse, which runs only after base.Parse has
             // finished.
             ReadDebugData();
-            ObjectTypeIndication = (ObjectTypeId)ch.ReadByte();
-            byte flags = ch.ReadByte();
+            ObjectTypeIndication = (ObjectTypeId)reader.ReadByte();
+            byte flags = reader.ReadByte();
             // Flags byte layout: stream type in bits 7-2, upstream in bit 1, specific-info flag in
             // bit 0.
             this.StreamType = (StreamType)(flags >> 2);             // Bit 7-2
             UpStream = ((flags >> 1) & 0x1) == 1;                // Bit 1
             SpecificInfoFlag = (flags & 0x1) == 1;                    // Bit 0
-            BufferSizeDB = ch.ReadUint24();
-            MaxBitrate = ch.ReadUint();
-            AvgBitrate = ch.ReadUint();
+            BufferSizeDB = reader.ReadUint24();
+            MaxBitrate = reader.ReadUint();
+            AvgBitrate = reader.ReadUint();
         }
         public DecoderConfigDescriptor() : base(DescriptorTag.DecConfigDescriptor)
         {

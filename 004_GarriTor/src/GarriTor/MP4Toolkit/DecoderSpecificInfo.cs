@@ -9,7 +9,7 @@ namespace GarriTor.MP4Toolkit
             : base(bd)
         {
             // The whole descriptor payload of Size bytes is kept as opaque bytes.
-            Buffer = ch.ReadBuffer(Size);
+            Buffer = reader.ReadBuffer(Size);
         }
         public DecoderSpecificInfo()
             : base(DescriptorTag.DecSpecificInfoTag)

@@ -10,7 +10,7 @@ namespace GarriTor.MP4Toolkit
             ReadDebugData();
             // The descriptor header is read first, then the ES descriptor body. Parse runs before
             // VerifyDebugData checks the read.
-            BaseDescriptor bd = new BaseDescriptor(cm);
+            BaseDescriptor bd = new BaseDescriptor(reader);
             ES = new EsDescriptor(bd);
             ES.Parse();
             VerifyDebugData();

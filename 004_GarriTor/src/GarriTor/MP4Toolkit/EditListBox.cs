@@ -14,22 +14,22 @@ namespace GarriTor.MP4Toolkit
         public EditListBox(Box box) :
             base(box)
         {
-            uint entry_count = cm.ReadUint();
+            uint entry_count = reader.ReadUint();
             for (int i = 0; i < entry_count; i++)
             {
                 EditListBoxEntry entry = new EditListBoxEntry();
                 if (Version == 1)
                 {
-                    entry.SegmentDuration = cm.ReadUint64();
-                    entry.MediaTime = (long)cm.ReadUint64();
+                    entry.SegmentDuration = reader.ReadUint64();
+                    entry.MediaTime = (long)reader.ReadUint64();
                 }
                 else
                 {
-                    entry.SegmentDuration = cm.ReadUint();
-                    entry.MediaTime = cm.ReadInt();
+                    entry.SegmentDuration = reader.ReadUint();
+                    entry.MediaTime = reader.ReadInt();
                 }
-                entry.MediaRateInteger = (short)cm.ReadUShort();
-                entry.MediaRateFraction = (short)cm.ReadUShort();
+                entry.MediaRateInteger = (short)reader.ReadUShort();
+                entry.MediaRateFraction = (short)reader.ReadUShort();
                 EditListBoxEntries.Add(entry);
             }
         }

@@ -15,11 +15,11 @@ namespace GarriTor.MP4Toolkit
         public Boolean OCRStreamFlag = false;
         public EsDescriptor(BaseDescriptor bd) : base(bd)
         {
-            ES_ID = ch.ReadUShort();
+            ES_ID = reader.ReadUShort();
             
             // Bit 7 is stream dependence, bit 6 is URL and bit 5 is OCR stream. The low five bits
             // hold the priority (0-31).
-            byte flags = ch.ReadByte();
+            byte flags = reader.ReadByte();
             StreamDependenceFlag = ((flags >> 7) & 0x1) == 1;
             URLFlag = ((flags >> 6) & 0x1) == 1;
             OCRStreamFlag = ((flags >> 5) & 0x1) == 1;
@@ -28,17 +28,17 @@ namespace GarriTor.MP4Toolkit
             // WriteDescriptor must keep the same order.
             if (StreamDependenceFlag)
             {
-                DependsOn_ES_ID = ch.ReadUShort();
+                DependsOn_ES_ID = reader.ReadUShort();
             }
             if (URLFlag)
             {
-                byte length = ch.ReadByte();
-                byte[] buffer = ch.ReadBuffer(length);
+                byte length = reader.ReadByte();
+                byte[] buffer = reader.ReadBuffer(length);
                 URLString = Encoding.UTF8.GetString(buffer);
             }
             if (OCRStreamFlag)
             {
-                OCR_ES_ID = ch.ReadUShort();
+                OCR_ES_ID = reader.ReadUShort();
             }
         }
         public EsDescriptor() :

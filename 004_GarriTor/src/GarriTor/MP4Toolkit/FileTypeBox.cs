@@ -18,8 +18,8 @@ namespace GarriTor.MP4Toolkit
             Major_Brand = "iso2";
             Minor_Version = 1;
             Compatible_Brands = new List<String>();
-            Major_Brand = cm.ReadString(4);
-            Minor_Version = cm.ReadUint();
+            Major_Brand = reader.ReadString(4);
+            Minor_Version = reader.ReadUint();
             // After the 4-byte major brand and the minor version, the rest is 4-byte brands. A
             // 24-byte payload gives (24 - 8) / 4 = 4 brands.
             int numbrands = (int)((this.SizeWithoutHeader - 8) / 4);
@@ -27,7 +27,7 @@ namespace GarriTor.MP4Toolkit
             {
                 for (int i = 0; i < numbrands; i++)
                 {
-                    Compatible_Brands.Add(cm.ReadString(4));
+                    Compatible_Brands.Add(reader.ReadString(4));
                 }
             }
         }

@@ -8,7 +8,7 @@ namespace GarriTor.MP4Toolkit
         public FormatBox(Box box) : base(box)
         {
             // The 32-bit format code is kept only as text.
-            uint format = cm.ReadUint();
+            uint format = reader.ReadUint();
             DataFormat = Utility.CreateStringFromTypeValue(format);
         }
     }

@@ -10,7 +10,7 @@ namespace GarriTor.MP4Toolkit
 		public FreeSpaceBox(Box box) 
 			: base(box)
 		{
-			Data = sr.ReadBuffer(SizeWithoutHeader);
+			Data = reader.ReadBuffer(SizeWithoutHeader);
 		}
 		
 		public override MP4StreamWriter WriteBox(MP4StreamWriter hostWriter)

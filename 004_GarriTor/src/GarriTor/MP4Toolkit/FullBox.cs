@@ -17,8 +17,8 @@ namespace GarriTor.MP4Toolkit
         }
         public FullBox(Box box) : base(box)
         {
-            Version = cm.ReadByte();
-            Flags = cm.ReadUint24();
+            Version = reader.ReadByte();
+            Flags = reader.ReadUint24();
         }
         public override MP4StreamWriter WriteBox(MP4StreamWriter hostWriter)
         {

@@ -12,11 +12,11 @@ namespace GarriTor.MP4Toolkit
             : base(box)
         {
             // Vendor is read as a 32-bit code and turned into four characters.
-            uint vendor = cm.ReadUint();
+            uint vendor = reader.ReadUint();
             Vendor = Utility.CreateStringFromTypeValue(vendor);
-            DecoderVersion = cm.ReadByte();
-            Level = cm.ReadByte();
-            Profile = cm.ReadByte();
+            DecoderVersion = reader.ReadByte();
+            Level = reader.ReadByte();
+            Profile = reader.ReadByte();
         }
         public H263DecoderSpecificInfoBox() : base(BoxType.d263)
         {

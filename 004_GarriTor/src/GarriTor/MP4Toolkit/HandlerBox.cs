@@ -12,15 +12,15 @@ namespace GarriTor.MP4Toolkit
             : base(box)
         {
             ReadDebugData();
-            Predefined = cm.ReadUint();
-            uint handler_type = cm.ReadUint();
+            Predefined = reader.ReadUint();
+            uint handler_type = reader.ReadUint();
             this.HandlerType = BoxHeaderUtility.GetHandlerType(handler_type);
-            reserved = cm.ReadUintBuffer(3);
+            reserved = reader.ReadUintBuffer(3);
             // Name is read within the bytes left in this box. Any bytes after its terminator are
             // skipped, so the box is fully consumed before the debug check.
-            Name = (cm.ReadZeroTerminatedUTF8Safe((int)RemainingBytes()));
+            Name = (reader.ReadZeroTerminatedUTF8Safe((int)RemainingBytes()));
             if (this.RemainingBytes() > 0)
-                this.cm.ReadBuffer(this.RemainingBytes());
+                this.reader.ReadBuffer(this.RemainingBytes());
             VerifyDebugData();
         }
         public HandlerBox(byte Version) :

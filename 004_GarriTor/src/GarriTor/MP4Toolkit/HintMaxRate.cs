@@ -8,8 +8,8 @@ namespace GarriTor.MP4Toolkit
             : base(box)
         {
             // The payload is two 32-bit values, period then bytes, read and written in that order.
-            Period = cm.ReadUint();
-            Bytes = cm.ReadUint();
+            Period = reader.ReadUint();
+            Bytes = reader.ReadUint();
         }
         public override MP4StreamWriter WriteBox(MP4StreamWriter hostWriter)
         {

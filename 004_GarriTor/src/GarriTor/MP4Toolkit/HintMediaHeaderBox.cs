@@ -13,11 +13,11 @@ namespace GarriTor.MP4Toolkit
             // The payload is 16 bytes: two 16-bit PDU sizes, two 32-bit bitrates and one reserved
             // word.
             ReadDebugData();
-            MaxPduSize = cm.ReadUShort();
-            AvgPduSize = cm.ReadUShort();
-            MaxBitrate = cm.ReadUint();
-            AvgBitrate = cm.ReadUint();
-            reserved = cm.ReadUint();
+            MaxPduSize = reader.ReadUShort();
+            AvgPduSize = reader.ReadUShort();
+            MaxBitrate = reader.ReadUint();
+            AvgBitrate = reader.ReadUint();
+            reserved = reader.ReadUint();
             VerifyDebugData();
         }
         public override MP4StreamWriter WriteBox(MP4StreamWriter hostWriter)

@@ -8,10 +8,10 @@ namespace GarriTor.MP4Toolkit
         public HintPayloadID(Box box)
             : base(box)
         {
-            PayloadID = cm.ReadUint();
-            Count = cm.ReadByte();
+            PayloadID = reader.ReadUint();
+            Count = reader.ReadByte();
             // Count limits how many bytes the string read may take.
-            RtpMapString = cm.ReadZeroTerminatedUTF8Safe(Count);
+            RtpMapString = reader.ReadZeroTerminatedUTF8Safe(Count);
         }
         public override MP4StreamWriter WriteBox(MP4StreamWriter hostWriter)
         {

@@ -7,7 +7,7 @@ namespace GarriTor.MP4Toolkit
             : base(box)
         {
             // The payload is a single 32-bit value, read and written unchanged.
-            Value = cm.ReadUint();
+            Value = reader.ReadUint();
         }
         public override MP4StreamWriter WriteBox(MP4StreamWriter hostWriter)
         {

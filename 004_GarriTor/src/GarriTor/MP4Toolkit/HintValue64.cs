@@ -7,7 +7,7 @@ namespace GarriTor.MP4Toolkit
             : base(box)
         {
             // The payload is a single 64-bit value, read and written unchanged.
-            Value = cm.ReadUint64();
+            Value = reader.ReadUint64();
         }
         public override MP4StreamWriter WriteBox(MP4StreamWriter hostWriter)
         {

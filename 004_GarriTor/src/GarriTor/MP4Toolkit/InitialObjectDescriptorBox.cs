@@ -9,7 +9,7 @@ namespace GarriTor.MP4Toolkit
             : base(box)
         {
             // Everything after version and flags is kept as raw bytes and written back unchanged.
-            this.Content = cm.ReadBuffer(RemainingBytes());
+            this.Content = reader.ReadBuffer(RemainingBytes());
         }
         public override MP4StreamWriter WriteBox(MP4StreamWriter hostWriter)
         {

@@ -13,7 +13,7 @@ namespace GarriTor.MP4Toolkit
             base(box)
         {
             // Reading skips the payload, so Data stays unset for parsed boxes.
-            this.cm.Advance(this.SizeWithoutHeader);
+            this.reader.Advance(this.SizeWithoutHeader);
         }
     }
 }

@@ -19,21 +19,21 @@ namespace GarriTor.MP4Toolkit
             ReadDebugData();
             if (Version == 1)
             {
-                CreationTime = Utility.TimeSince1904(cm.ReadUint64());
-                ModificationTime = Utility.TimeSince1904(cm.ReadUint64());
+                CreationTime = Utility.TimeSince1904(reader.ReadUint64());
+                ModificationTime = Utility.TimeSince1904(reader.ReadUint64());
                 // TimeScale is read before the duration because the duration conversion needs it.
-                TimeScale = cm.ReadUint();
-                Duration = Utility.TimeSpanFromUint64(cm.ReadUint64(), TimeScale);
+                TimeScale = reader.ReadUint();
+                Duration = Utility.TimeSpanFromUint64(reader.ReadUint64(), TimeScale);
             }
             else
             {
-                CreationTime = Utility.TimeSince1904(cm.ReadUint());
-                ModificationTime = Utility.TimeSince1904(cm.ReadUint());
-                TimeScale = cm.ReadUint();
-                Duration = Utility.TimeSpanFromUint(cm.ReadUint(), TimeScale);
+                CreationTime = Utility.TimeSince1904(reader.ReadUint());
+                ModificationTime = Utility.TimeSince1904(reader.ReadUint());
+                TimeScale = reader.ReadUint();
+                Duration = Utility.TimeSpanFromUint(reader.ReadUint(), TimeScale);
             }
-            Language = cm.ReadUShort();
-            Predefined = cm.ReadUShort();
+            Language = reader.ReadUShort();
+            Predefined = reader.ReadUShort();
             VerifyDebugData();
         }
         public MediaHeaderBox(byte Version) :

@@ -11,7 +11,7 @@ namespace GarriTor.MP4Toolkit
 			: base(box)
 		{
 			ReadDebugData();
-			Data = sr.ReadBuffer(BytesLeftInBox);
+			Data = reader.ReadBuffer(BytesLeftInBox);
 			VerifyDebugData();
 		}
 

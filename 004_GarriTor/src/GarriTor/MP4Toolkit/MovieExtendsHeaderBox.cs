@@ -14,11 +14,11 @@ namespace GarriTor.MP4Toolkit
             mvhd = FindParentOrChild<MovieHeaderBox>();
             if (Version == 1)
             {
-                Duration = Utility.TimeSpanFromUint64(cm.ReadUint64(), mvhd.TimeScale);
+                Duration = Utility.TimeSpanFromUint64(reader.ReadUint64(), mvhd.TimeScale);
             }
             else
             {
-                Duration = Utility.TimeSpanFromUint(cm.ReadUint(), mvhd.TimeScale);
+                Duration = Utility.TimeSpanFromUint(reader.ReadUint(), mvhd.TimeScale);
             }
         }
     }

@@ -16,7 +16,7 @@ namespace GarriTor.MP4Toolkit
 		public MovieFragmentHeaderBox(Box box)
 			: base(box)
 		{
-			SequenceNumber = sr.ReadUint();
+			SequenceNumber = reader.ReadUint();
 		}
 	}
 }

@@ -6,7 +6,7 @@ namespace GarriTor.MP4Toolkit
         public MovieFragmentRandomAccessOffsetBox(Box box) : base(box)
         {
             // The payload after version and flags is one 32-bit size value.
-            MfraSize = cm.ReadUint();
+            MfraSize = reader.ReadUint();
         }
     }
 }

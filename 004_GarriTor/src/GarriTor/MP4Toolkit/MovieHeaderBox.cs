@@ -26,25 +26,25 @@ namespace GarriTor.MP4Toolkit
         {
             if (Version == 1)
             {
-                CreationTime = Utility.TimeSince1904(cm.ReadUint64());
-                ModificationTime = Utility.TimeSince1904(cm.ReadUint64());
-                TimeScale = cm.ReadUint();
-                Duration = Utility.TimeSpanFromUint64(cm.ReadUint64(), TimeScale);
+                CreationTime = Utility.TimeSince1904(reader.ReadUint64());
+                ModificationTime = Utility.TimeSince1904(reader.ReadUint64());
+                TimeScale = reader.ReadUint();
+                Duration = Utility.TimeSpanFromUint64(reader.ReadUint64(), TimeScale);
             }
             else
             {
-                CreationTime = Utility.TimeSince1904(cm.ReadUint());
-                ModificationTime = Utility.TimeSince1904(cm.ReadUint());
-                TimeScale = cm.ReadUint();
-                Duration = Utility.TimeSpanFromUint(cm.ReadUint(), TimeScale);
+                CreationTime = Utility.TimeSince1904(reader.ReadUint());
+                ModificationTime = Utility.TimeSince1904(reader.ReadUint());
+                TimeScale = reader.ReadUint();
+                Duration = Utility.TimeSpanFromUint(reader.ReadUint(), TimeScale);
             }
-            Rate = cm.ReadUint() / (double)0x10000;
-            Volume = cm.ReadUShort() / 256.0;
-            reserved = cm.ReadUShort();
-            reserved2 = cm.ReadUintBuffer(2);
-            Matrix = cm.ReadUintBuffer(9);
-            Predefined = cm.ReadUintBuffer(6);
-            NextTrackID = cm.ReadUint();
+            Rate = reader.ReadUint() / (double)0x10000;
+            Volume = reader.ReadUShort() / 256.0;
+            reserved = reader.ReadUShort();
+            reserved2 = reader.ReadUintBuffer(2);
+            Matrix = reader.ReadUintBuffer(9);
+            Predefined = reader.ReadUintBuffer(6);
+            NextTrackID = reader.ReadUint();
         }
         public MovieHeaderBox() :
             base(BoxType.mvhd, 0, 0)

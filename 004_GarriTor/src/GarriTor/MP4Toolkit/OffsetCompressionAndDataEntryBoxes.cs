@@ -13,10 +13,10 @@ namespace GarriTor.MP4Toolkit
         public ChunkLargeOffsetBox(Box box)
             : base(box)
         {
-            uint entry_count = ism.ReadUint();
+            uint entry_count = reader.ReadUint();
             ChunkOffsets = new ulong[entry_count];
             for (int i = 0; i < entry_count; i++)
-                ChunkOffsets[i] = ism.ReadUint64();
+                ChunkOffsets[i] = reader.ReadUint64();
         }
 
         public ulong GetOffset(ulong chunk)
@@ -47,8 +47,8 @@ namespace GarriTor.MP4Toolkit
         public ChunkOffsetBox(Box box)
             : base(box)
         {
-            uint entry_count = ism.ReadUint();
-            ChunkOffsets.AddRange(ism.ReadUintBuffer((int)entry_count));
+            uint entry_count = reader.ReadUint();
+            ChunkOffsets.AddRange(reader.ReadUintBuffer((int)entry_count));
         }
 
         public ChunkOffsetBox(byte Version)
@@ -85,7 +85,7 @@ namespace GarriTor.MP4Toolkit
         public CompositionOffsetBox(Box box)
             : base(box)
         {
-            uint entry_count = ism.ReadUint();
+            uint entry_count = reader.ReadUint();
 
             if ((ulong)entry_count * 8 > (ulong)GetRemainingSize())
                 throw new Exception("Entry count exceeds box size.");
@@ -94,8 +94,8 @@ namespace GarriTor.MP4Toolkit
             {
                 CompositionOffsetEntry entry = new CompositionOffsetEntry();
 
-                entry.SampleCount = ism.ReadUint();
-                entry.SampleOffset = ism.ReadUint();
+                entry.SampleCount = reader.ReadUint();
+                entry.SampleOffset = reader.ReadUint();
 
                 CompositionOffsetEntries.Add(entry);
             }
@@ -142,11 +142,11 @@ namespace GarriTor.MP4Toolkit
         public CompositionToDecodeBox(Box box)
             : base(box)
         {
-            CompositionToDTSShift = ism.ReadInt();
-            LeastDecodeToDisplayDelta = ism.ReadInt();
-            GreatestDecodeToDisplayDelta = ism.ReadInt();
-            DisplayStartTime = ism.ReadInt();
-            DisplayEndTime = ism.ReadInt();
+            CompositionToDTSShift = reader.ReadInt();
+            LeastDecodeToDisplayDelta = reader.ReadInt();
+            GreatestDecodeToDisplayDelta = reader.ReadInt();
+            DisplayStartTime = reader.ReadInt();
+            DisplayEndTime = reader.ReadInt();
         }
 
         public CompositionToDecodeBox()
@@ -185,14 +185,14 @@ namespace GarriTor.MP4Toolkit
         public CompressedMovieDataBox(Box box)
             : base(box)
         {
-            UncompressedSize = ism.ReadUint();
+            UncompressedSize = reader.ReadUint();
 
-            byte[] data = ism.ReadBuffer(GetRemainingSize());
+            byte[] data = reader.ReadBuffer(GetRemainingSize());
             this.SizeWithoutHeader = UncompressedSize;
             startPosition = 0;
 
             data = Decompress(data);
-            ism = new MP4StreamReader(new MemoryStream(data));
+            reader = new MP4StreamReader(new MemoryStream(data));
         }
 
         private void CopyStream(System.IO.Stream input, System.IO.Stream output)
@@ -233,12 +233,12 @@ namespace GarriTor.MP4Toolkit
         public DataCompressionBox(Box box)
             : base(box)
         {
-            CompressionId = ism.ReadZeroTerminatedUTF8Safe(4);
+            CompressionId = reader.ReadZeroTerminatedUTF8Safe(4);
 
             if (CompressionId.ToUpper() != "ZLIB")
                 throw new NotSupportedException("don't no what this is");
 
-            ism.ReadBuffer(GetRemainingSize());
+            reader.ReadBuffer(GetRemainingSize());
         }
     }
 

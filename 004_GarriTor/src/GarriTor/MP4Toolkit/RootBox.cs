@@ -8,7 +8,7 @@ namespace GarriTor.MP4Toolkit
     {
         public RootBox(MP4StreamReader reader)
         {
-            cm = reader;
+            this.reader = reader;
             startPosition = reader.Position;
             SizeWithoutHeader = reader.Length - startPosition;
             Size = SizeWithoutHeader;

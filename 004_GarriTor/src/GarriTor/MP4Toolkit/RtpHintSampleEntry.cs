@@ -13,9 +13,9 @@ namespace GarriTor.MP4Toolkit
         public RtpHintSampleEntry(Box box)
             : base(box)
         {
-            HintTrackVersion = cm.ReadUShort();
-            HighestCompatibleVersion = cm.ReadUShort();
-            MaxPacketSize = cm.ReadUint();
+            HintTrackVersion = reader.ReadUShort();
+            HighestCompatibleVersion = reader.ReadUShort();
+            MaxPacketSize = reader.ReadUint();
         }
     }
 }

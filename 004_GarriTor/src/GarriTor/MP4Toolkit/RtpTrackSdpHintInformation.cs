@@ -11,7 +11,7 @@ namespace GarriTor.MP4Toolkit
 			: base(box)
 		{
 			ReadDebugData();
-			Sdp = sr.ReadZeroTerminatedUTF8Safe((int)SizeWithoutHeader);
+			Sdp = reader.ReadZeroTerminatedUTF8Safe((int)SizeWithoutHeader);
 			VerifyDebugData();
 		}
 

@@ -52,7 +52,7 @@ namespace GarriTor.MP4Toolkit
 
             // The preset byte decides how much follows. Only 0x00 reads further bytes; any other
             // value leaves every field at its default.
-            Predefined = ch.ReadByte();
+            Predefined = reader.ReadByte();
             if (Predefined == 0x02)
             {
                 UseAccessUnitStartFlag = false;
@@ -97,7 +97,7 @@ namespace GarriTor.MP4Toolkit
             {
                 // Flag byte, most significant bit first: bit 7 is UseAccessUnitStartFlag, down to
                 // bit 0 for DurationFlag. The writer packs the bits in the same order.
-                flags = ch.ReadByte();
+                flags = reader.ReadByte();
                 UseAccessUnitStartFlag = Utility.IsBitSet(flags, 7);
                 UseAccessUnitEndFlag = Utility.IsBitSet(flags, 6);
                 UseRandomAccesssPointFlag = Utility.IsBitSet(flags, 5);
@@ -106,13 +106,13 @@ namespace GarriTor.MP4Toolkit
                 UseTimeStampsFlag = Utility.IsBitSet(flags, 2);
                 UseIdleFlag = Utility.IsBitSet(flags, 1);
                 DurationFlag = Utility.IsBitSet(flags, 0);
-                TimeStampResolution = ch.ReadUint();
-                OCRResolution = ch.ReadUint();
-                TimeStampLength = ch.ReadByte();
-                OCRLength = ch.ReadByte();
-                AULength = ch.ReadByte();
-                InstantBitRateLength = ch.ReadByte();
-                lengths = ch.ReadUShort();
+                TimeStampResolution = reader.ReadUint();
+                OCRResolution = reader.ReadUint();
+                TimeStampLength = reader.ReadByte();
+                OCRLength = reader.ReadByte();
+                AULength = reader.ReadByte();
+                InstantBitRateLength = reader.ReadByte();
+                lengths = reader.ReadUShort();
                 // The top four bits of the 16-bit word hold the degradation priority length, e.g.
                 // 0x3000 gives 3; the next five the AU sequence number length, then five for the
                 // packet sequence number length, above two reserved bits.
@@ -123,23 +123,23 @@ namespace GarriTor.MP4Toolkit
                 // the same condition, so byte positions stay aligned on a round trip.
                 if (DurationFlag)
                 {
-                    TimeScale = ch.ReadUint();
-                    AccessUnitDuration = ch.ReadUShort();
-                    CompositionUnitDuration = ch.ReadUShort();
+                    TimeScale = reader.ReadUint();
+                    AccessUnitDuration = reader.ReadUShort();
+                    CompositionUnitDuration = reader.ReadUShort();
                 }
                 // Start timestamps follow only when timestamps are not carried per packet.
                 if (!UseTimeStampsFlag)
                 {
                     if (TimeStampLength == 32)
                     {
-                        StartDecodingTimeStamp = ch.ReadUint();
-                        StartCompositionTimeStamp = ch.ReadUint();
+                        StartDecodingTimeStamp = reader.ReadUint();
+                        StartCompositionTimeStamp = reader.ReadUint();
                     }
                     else
                     {
                         // Two timestamps of TimeStampLength bits each, in whole bytes.
                         Int32 bytesToRead = (2 * TimeStampLength + 7) >> 3;
-                        ch.ReadBuffer(bytesToRead);
+                        reader.ReadBuffer(bytesToRead);
                     }
                 }
             }

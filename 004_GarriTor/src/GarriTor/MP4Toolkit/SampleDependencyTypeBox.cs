@@ -10,7 +10,7 @@ namespace GarriTor.MP4Toolkit
         public SampleDependencyTypeBox(Box box)
             : base(box)
         {
-            SampleDependencies = cm.ReadBuffer(RemainingBytes());
+            SampleDependencies = reader.ReadBuffer(RemainingBytes());
         }
     }
 }

@@ -8,7 +8,7 @@ namespace GarriTor.MP4Toolkit
         public SampleDescriptionBox(Box box)
             : base(box)
         {
-            cm.ReadUint();
+            reader.ReadUint();
         }
 
         public SampleDescriptionBox()

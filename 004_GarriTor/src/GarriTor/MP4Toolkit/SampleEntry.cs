@@ -10,8 +10,8 @@ namespace GarriTor.MP4Toolkit
         public SampleEntry(Box box)
             : base(box)
         {
-            cm.ReadBuffer(6);
-            DataReferenceIndex = cm.ReadUShort();
+            reader.ReadBuffer(6);
+            DataReferenceIndex = reader.ReadUShort();
         }
 
         public SampleEntry(BoxType boxtype)

@@ -16,11 +16,11 @@ namespace GarriTor.MP4Toolkit
         public SampleSizeBox(Box box)
             : base(box)
         {
-            SampleSize = cm.ReadUint();
-            uint sample_count = cm.ReadUint();
+            SampleSize = reader.ReadUint();
+            uint sample_count = reader.ReadUint();
             if (SampleSize == 0)
             {
-                EntrySize.AddRange(cm.ReadUintBuffer((int)sample_count));
+                EntrySize.AddRange(reader.ReadUintBuffer((int)sample_count));
             }
             else
             {

@@ -34,13 +34,13 @@ namespace GarriTor.MP4Toolkit
         public SampleToChunkBox(Box box)
             : base(box)
         {
-            uint entry_count = cm.ReadUint();
+            uint entry_count = reader.ReadUint();
             for (int i = 0; i < entry_count; i++)
             {
                 SampleToChunkEntry entry = new SampleToChunkEntry();
-                entry.FirstChunk = cm.ReadUint();
-                entry.SamplesPerChunk = cm.ReadUint();
-                entry.SampleDescriptionIndex = cm.ReadUint();
+                entry.FirstChunk = reader.ReadUint();
+                entry.SamplesPerChunk = reader.ReadUint();
+                entry.SampleDescriptionIndex = reader.ReadUint();
                 SampleToChunkEntries.Add(entry);
             }
         }

@@ -12,7 +12,7 @@ namespace GarriTor.MP4Toolkit
         public SequenceOffset(Box box)
             : base(box)
         {
-            Offset = cm.ReadUint();
+            Offset = reader.ReadUint();
         }
     }
 }

@@ -13,10 +13,10 @@ namespace GarriTor.MP4Toolkit
         public ShadowSyncSampleBox(Box box)
             : base(box)
         {
-            UInt32 entry_count = cm.ReadUint();
+            UInt32 entry_count = reader.ReadUint();
             for (Int32 i = 0; i < entry_count; i++)
             {
-                ShadowSyncEntries.Add(new TwoTuple<UInt32, UInt32>() { Value1 = cm.ReadUint(), Value2 = cm.ReadUint() });
+                ShadowSyncEntries.Add(new TwoTuple<UInt32, UInt32>() { Value1 = reader.ReadUint(), Value2 = reader.ReadUint() });
             }
         }
     }

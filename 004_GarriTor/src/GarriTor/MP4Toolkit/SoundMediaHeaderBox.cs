@@ -14,8 +14,8 @@ namespace GarriTor.MP4Toolkit
             : base(box)
         {
             ReadDebugData();
-            Balance = cm.ReadUShort();
-            reserved = cm.ReadUShort();
+            Balance = reader.ReadUShort();
+            reserved = reader.ReadUShort();
             VerifyDebugData();
         }
 

@@ -15,8 +15,8 @@ namespace GarriTor.MP4Toolkit
         public SyncSampleBox(Box box)
             : base(box)
         {
-            UInt32 entry_count = cm.ReadUint();
-            SampleNumbers.AddRange(cm.ReadUintBuffer((Int32)entry_count));
+            UInt32 entry_count = reader.ReadUint();
+            SampleNumbers.AddRange(reader.ReadUintBuffer((Int32)entry_count));
         }
 
         public SyncSampleBox(Byte Version)

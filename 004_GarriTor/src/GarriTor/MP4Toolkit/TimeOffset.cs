@@ -12,7 +12,7 @@ namespace GarriTor.MP4Toolkit
         public TimeOffset(Box box)
             : base(box)
         {
-            Offset = cm.ReadUint();
+            Offset = reader.ReadUint();
         }
 
         public override MP4StreamWriter WriteBox(MP4StreamWriter hostWriter)

@@ -11,7 +11,7 @@ namespace GarriTor.MP4Toolkit
         public TimeScaleEntry(Box box)
             : base(box)
         {
-            TimeScale = cm.ReadUint();
+            TimeScale = reader.ReadUint();
         }
 
         public override MP4StreamWriter WriteBox(MP4StreamWriter hostWriter)

@@ -20,7 +20,7 @@ namespace GarriTor.MP4Toolkit
         {
             ReadDebugData();
             TimeToSampleEntry entry;
-            UInt32 entry_count = cm.ReadUint();
+            UInt32 entry_count = reader.ReadUint();
             // Each entry takes 8 bytes, so a count larger than the payload can hold is rejected
             // before the loop. The product is taken in 64 bits so it cannot wrap; e.g. a 16-byte
             // payload allows at most 2 entries.
@@ -29,8 +29,8 @@ namespace GarriTor.MP4Toolkit
             for (Int32 i = 0; i < entry_count; i++)
             {
                 entry = new TimeToSampleEntry();
-                entry.SampleCount = cm.ReadUint();
-                entry.SampleDelta = cm.ReadUint();
+                entry.SampleCount = reader.ReadUint();
+                entry.SampleDelta = reader.ReadUint();
 
                 TotalSampleCount += entry.SampleCount;
                 TotalDuration += (UInt64)entry.SampleCount * entry.SampleDelta;

@@ -13,8 +13,8 @@ namespace GarriTor.MP4Toolkit
         public TrackCleanApertureDimensionsBox(Box box)
             : base(box)
         {
-            Width = cm.ReadUint();
-            Height = cm.ReadUint();
+            Width = reader.ReadUint();
+            Height = reader.ReadUint();
         }
     }
 }

@@ -14,11 +14,11 @@ namespace GarriTor.MP4Toolkit
         public UInt32 DefaultSampleFlags;
 
         public TrackExtendsBox(Box box) : base(box) {
-            TrackID = cm.ReadUint();
-            DefaultSampleDescriptionIndex = cm.ReadUint();
-            DefaultSampleDuration = cm.ReadUint();
-            DefaultSampleSize = cm.ReadUint();
-            DefaultSampleFlags = cm.ReadUint();
+            TrackID = reader.ReadUint();
+            DefaultSampleDescriptionIndex = reader.ReadUint();
+            DefaultSampleDuration = reader.ReadUint();
+            DefaultSampleSize = reader.ReadUint();
+            DefaultSampleFlags = reader.ReadUint();
 
         }
     }

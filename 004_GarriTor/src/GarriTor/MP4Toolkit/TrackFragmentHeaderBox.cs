@@ -18,12 +18,12 @@ namespace GarriTor.MP4Toolkit
         /// offset.
         /// </summary>
         public TrackFragmentHeaderBox(Box box) : base(box) {
-            TrackID = cm.ReadUint();
-            if ((Flags & 0x000001) == 0x000001) BaseDataOffset = cm.ReadUint64();
-            if ((Flags & 0x000002) == 0x000002) SampleDescriptionIndex = cm.ReadUint();
-            if ((Flags & 0x000008) == 0x000008) DefaultSampleDuation = cm.ReadUint();
-            if ((Flags & 0x000010) == 0x000010) DefaultSampleSize = cm.ReadUint();
-            if ((Flags & 0x000020) == 0x000020) DefaultSampleFlags = cm.ReadUint();
+            TrackID = reader.ReadUint();
+            if ((Flags & 0x000001) == 0x000001) BaseDataOffset = reader.ReadUint64();
+            if ((Flags & 0x000002) == 0x000002) SampleDescriptionIndex = reader.ReadUint();
+            if ((Flags & 0x000008) == 0x000008) DefaultSampleDuation = reader.ReadUint();
+            if ((Flags & 0x000010) == 0x000010) DefaultSampleSize = reader.ReadUint();
+            if ((Flags & 0x000020) == 0x000020) DefaultSampleFlags = reader.ReadUint();
         }
     }
 }

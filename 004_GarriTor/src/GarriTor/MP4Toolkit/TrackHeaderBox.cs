@@ -48,28 +48,28 @@ namespace GarriTor.MP4Toolkit
             TrackInPreview = Utility.IsBitSet(Flags, 2);
             if (Version == 1)
             {
-                CreationTime = Utility.TimeSince1904(cm.ReadUint64());
-                ModificationTime = Utility.TimeSince1904(cm.ReadUint64());
-                TrackID = cm.ReadUint();
-                reserved = cm.ReadUint();
-                Duration = Utility.TimeSpanFromUint64(cm.ReadUint64(), MovieHeader.TimeScale);
+                CreationTime = Utility.TimeSince1904(reader.ReadUint64());
+                ModificationTime = Utility.TimeSince1904(reader.ReadUint64());
+                TrackID = reader.ReadUint();
+                reserved = reader.ReadUint();
+                Duration = Utility.TimeSpanFromUint64(reader.ReadUint64(), MovieHeader.TimeScale);
             }
             else
             {
-                CreationTime = Utility.TimeSince1904(cm.ReadUint());
-                ModificationTime = Utility.TimeSince1904(cm.ReadUint());
-                TrackID = cm.ReadUint();
-                reserved = cm.ReadUint();
-                Duration = Utility.TimeSpanFromUint(cm.ReadUint(), MovieHeader.TimeScale);
+                CreationTime = Utility.TimeSince1904(reader.ReadUint());
+                ModificationTime = Utility.TimeSince1904(reader.ReadUint());
+                TrackID = reader.ReadUint();
+                reserved = reader.ReadUint();
+                Duration = Utility.TimeSpanFromUint(reader.ReadUint(), MovieHeader.TimeScale);
             }
-            reserved2 = cm.ReadUintBuffer(2);
-            Layer = cm.ReadUShort();
-            Alternate_Group = cm.ReadUShort();
-            Volume = cm.ReadUShort();
-            reserved3 = cm.ReadUShort();
-            Matrix = cm.ReadUintBuffer(9);
-            Width = cm.ReadUint() / 65536.0;
-            Height = cm.ReadUint() / 65536.0;
+            reserved2 = reader.ReadUintBuffer(2);
+            Layer = reader.ReadUShort();
+            Alternate_Group = reader.ReadUShort();
+            Volume = reader.ReadUShort();
+            reserved3 = reader.ReadUShort();
+            Matrix = reader.ReadUintBuffer(9);
+            Width = reader.ReadUint() / 65536.0;
+            Height = reader.ReadUint() / 65536.0;
         }
 
         public TrackHeaderBox()

@@ -11,8 +11,8 @@ namespace GarriTor.MP4Toolkit
 		public TrackProductionApertureDimensionsBox(Box box)
 			: base(box)
 		{
-			Width = sr.ReadUint();
-			Height = sr.ReadUint();
+			Width = reader.ReadUint();
+			Height = reader.ReadUint();
 		}
 	}
 }

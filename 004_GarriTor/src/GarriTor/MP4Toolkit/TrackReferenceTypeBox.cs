@@ -13,7 +13,7 @@ namespace GarriTor.MP4Toolkit
         {
             // The payload is read as consecutive 32-bit track IDs, e.g. a 12-byte payload gives 3.
             // Bytes beyond a multiple of 4 are not read.
-            TrackIDs = cm.ReadUintBuffer((Int32)(SizeWithoutHeader / 4)).ToList();
+            TrackIDs = reader.ReadUintBuffer((Int32)(SizeWithoutHeader / 4)).ToList();
         }
 
         public override MP4StreamWriter WriteBox(MP4StreamWriter hostWriter)

@@ -26,9 +26,9 @@ namespace GarriTor.MP4Toolkit
         public TrackRunBox(Box box)
             : base(box)
         {
-            SampleCount = cm.ReadUint();
-            if (Utility.IsMaskPresent(Flags, 0x000001)) DataOffset = cm.ReadInt();
-            if (Utility.IsMaskPresent(Flags, 0x000004)) FirstSampleFlags = cm.ReadUint();
+            SampleCount = reader.ReadUint();
+            if (Utility.IsMaskPresent(Flags, 0x000001)) DataOffset = reader.ReadInt();
+            if (Utility.IsMaskPresent(Flags, 0x000004)) FirstSampleFlags = reader.ReadUint();
             // Bytes per sample entry: 4 for each optional field present, so 0 to 16.
             UInt64 entrySize = 0;
             if (Utility.IsMaskPresent(Flags, 0x000100)) entrySize += 4;
@@ -42,10 +42,10 @@ namespace GarriTor.MP4Toolkit
             for (Int64 i = 0; i < SampleCount; i++)
             {
                 TrackRunSampleEntry entry = new TrackRunSampleEntry();
-                if (Utility.IsMaskPresent(Flags, 0x000100)) entry.SampleDuration = cm.ReadUint();
-                if (Utility.IsMaskPresent(Flags, 0x000200)) entry.SampleSize = cm.ReadUint();
-                if (Utility.IsMaskPresent(Flags, 0x000400)) entry.SampleFlags = cm.ReadUint();
-                if (Utility.IsMaskPresent(Flags, 0x000800)) entry.SampleCompositionTimeOffset = cm.ReadUint();
+                if (Utility.IsMaskPresent(Flags, 0x000100)) entry.SampleDuration = reader.ReadUint();
+                if (Utility.IsMaskPresent(Flags, 0x000200)) entry.SampleSize = reader.ReadUint();
+                if (Utility.IsMaskPresent(Flags, 0x000400)) entry.SampleFlags = reader.ReadUint();
+                if (Utility.IsMaskPresent(Flags, 0x000800)) entry.SampleCompositionTimeOffset = reader.ReadUint();
                 TrackRunSampleEntries.Add(entry);
             }
         }

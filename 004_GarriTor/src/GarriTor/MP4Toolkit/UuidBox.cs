@@ -10,7 +10,7 @@ namespace GarriTor.MP4Toolkit
 	{
 		public UuidBox(Box box) : base(box)
 		{
-			sr.ReadBuffer(BytesLeftInBox);
+			reader.ReadBuffer(BytesLeftInBox);
 		}
 	}
 }

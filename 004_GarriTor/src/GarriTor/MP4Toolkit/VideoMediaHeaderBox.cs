@@ -10,8 +10,8 @@ namespace GarriTor.MP4Toolkit
         public VideoMediaHeaderBox(Box box)
             : base(box)
         {
-            GraphicsMode = cm.ReadUShort();
-            OpColor = cm.ReadUShortBuffer(OpColor.Length);
+            GraphicsMode = reader.ReadUShort();
+            OpColor = reader.ReadUShortBuffer(OpColor.Length);
         }
         public VideoMediaHeaderBox(Byte Version,UInt32 Flags) : base(BoxType.vmhd,Version,Flags)
         {

@@ -48,20 +48,20 @@ namespace GarriTor.MP4Toolkit
 
         public VisualSampleEntry(Box box) : base(box)
         {
-            Predefined = cm.ReadUShort();
-            cm.ReadUShort();
-            Predefined2 = cm.ReadUintBuffer(3);
+            Predefined = reader.ReadUShort();
+            reader.ReadUShort();
+            Predefined2 = reader.ReadUintBuffer(3);
 
-            Width = cm.ReadUShort();
-            Height = cm.ReadUShort();
-            HorizontalResolution = cm.ReadUint() / (double)0x10000;
-            VerticalResolution = cm.ReadUint() / (double)0x10000;
-            cm.ReadUint();
-            FrameCount = cm.ReadUShort();
-            byte[] buffer = cm.ReadBuffer(32);
+            Width = reader.ReadUShort();
+            Height = reader.ReadUShort();
+            HorizontalResolution = reader.ReadUint() / (double)0x10000;
+            VerticalResolution = reader.ReadUint() / (double)0x10000;
+            reader.ReadUint();
+            FrameCount = reader.ReadUShort();
+            byte[] buffer = reader.ReadBuffer(32);
             CompressorName = System.Text.Encoding.ASCII.GetString(buffer);
-            Depth = cm.ReadUShort();
-            Predefined = cm.ReadUShort();
+            Depth = reader.ReadUShort();
+            Predefined = reader.ReadUShort();
         }
 
         public VisualSampleEntry(BoxType boxtype) : base(boxtype)
