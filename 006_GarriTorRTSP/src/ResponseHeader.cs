@@ -140,7 +140,7 @@ namespace GarriTor.RTSP
         {
             ResponseHeader header = new ResponseHeader();
 
-            header.version_ = "RTSP/1.0";
+            header.version_ = Constants.RTSPVersion;
             header.responseCode_ = responseCode;
             header.responseString_ = GetResponseCodeText(responseCode);
 
