@@ -81,9 +81,9 @@ namespace GarriTor.Tests
 			Assert.Equal(setup.Replace("\n", "\r\n"), msg.ToString());
 
 			// A key that ends the header with no value reads as empty.
-			Transport flag = new Transport();
-			Assert.True(flag.Parse("RTP/AVP;multicast;destination"));
-			Assert.Equal("", flag.Destination);
+			Transport transport = new Transport();
+			Assert.True(transport.Parse("RTP/AVP;multicast;destination"));
+			Assert.Equal("", transport.Destination);
 
 			// A header whose URL does not parse fails, so the message drops it.
 			Assert.False(new Location().Parse(""));
@@ -161,9 +161,9 @@ namespace GarriTor.Tests
 
 			RTSPRequest describe = mgr.Parse(Bytes("DESCRIBE rtsp://127.0.0.1/live.sdp RTSP/1.0\r\nCSeq: 1\r\nAccept: application/sdp\r\n\r\n")).Request;
 			Assert.Equal(SessionRequestType.STATELESS, mgr.QualifyRequestType(describe));
-			RTSPSession temp = mgr.CreateStatelessSession(describe, conn);
-			temp.AddRequest(describe);
-			string text = temp.CreateResponse(describe, 200, Sdp()).ToString();
+			RTSPSession stateless = mgr.CreateStatelessSession(describe, conn);
+			stateless.AddRequest(describe);
+			string text = stateless.CreateResponse(describe, 200, Sdp()).ToString();
 			Assert.DoesNotContain("Session:", text);
 			Assert.EndsWith("\r\n\r\n" + Body, text);
 			RTSPResponse reply = Parse(text).Response;
