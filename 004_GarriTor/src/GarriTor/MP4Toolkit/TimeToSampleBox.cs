@@ -19,7 +19,6 @@ namespace GarriTor.MP4Toolkit
             : base(box)
         {
             ReadDebugData();
-            TimeToSampleEntry entry;
             UInt32 entry_count = reader.ReadUint();
             // Each entry takes 8 bytes, so a count larger than the payload can hold is rejected
             // before the loop. The product is taken in 64 bits so it cannot wrap; e.g. a 16-byte
@@ -28,7 +27,7 @@ namespace GarriTor.MP4Toolkit
                 throw new InvalidDataException("Entry count exceeds the size of the stts box");
             for (Int32 i = 0; i < entry_count; i++)
             {
-                entry = new TimeToSampleEntry();
+                TimeToSampleEntry entry = new TimeToSampleEntry();
                 entry.SampleCount = reader.ReadUint();
                 entry.SampleDelta = reader.ReadUint();
 
