@@ -99,24 +99,9 @@ namespace GarriTor.MP4Toolkit
             SizeWithoutHeader = size - (startPosition - boxStart);
         }
 
-        public long LocalReaderBytesRead
-        {
-            get { return reader.Position - startPosition; }
-        }
-
         public long RemainingBytes()
         {
-            return SizeWithoutHeader - LocalReaderBytesRead;
-        }
-
-        public long GetRemainingSize()
-        {
-            return RemainingBytes();
-        }
-
-        public long BytesLeftInBox
-        {
-            get { return RemainingBytes(); }
+            return SizeWithoutHeader - (reader.Position - startPosition);
         }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace GarriTor.MP4Toolkit
 			Language = reader.ReadUShort();
 			// The notice ends at its terminator: one zero byte in UTF-8, two in UTF-16, which
 			// starts with the big-endian byte order mark.
-			byte[] buf = reader.ReadBuffer(SizeWithoutHeader - LocalReaderBytesRead);
+			byte[] buf = reader.ReadBuffer(RemainingBytes());
 			if (buf[0] == 0xFE && buf[1] == 0xFF)
 			{
 				Notice = System.Text.Encoding.BigEndianUnicode.GetString(buf, 2, buf.Length - 2).Split('\0')[0];

@@ -11,7 +11,7 @@ namespace GarriTor.MP4Toolkit
 			: base(box)
 		{
 			ReadDebugData();
-			Data = reader.ReadBuffer(BytesLeftInBox);
+			Data = reader.ReadBuffer(RemainingBytes());
 			VerifyDebugData();
 		}
 

@@ -87,7 +87,7 @@ namespace GarriTor.MP4Toolkit
         {
             uint entry_count = reader.ReadUint();
 
-            if ((ulong)entry_count * 8 > (ulong)GetRemainingSize())
+            if ((ulong)entry_count * 8 > (ulong)RemainingBytes())
                 throw new Exception("Entry count exceeds box size.");
 
             for (int i = 0; i < entry_count; i++)
@@ -187,7 +187,7 @@ namespace GarriTor.MP4Toolkit
         {
             UncompressedSize = reader.ReadUint();
 
-            byte[] data = reader.ReadBuffer(GetRemainingSize());
+            byte[] data = reader.ReadBuffer(RemainingBytes());
             this.SizeWithoutHeader = UncompressedSize;
             startPosition = 0;
 
@@ -238,7 +238,7 @@ namespace GarriTor.MP4Toolkit
             if (CompressionId.ToUpper() != "ZLIB")
                 throw new NotSupportedException("don't no what this is");
 
-            reader.ReadBuffer(GetRemainingSize());
+            reader.ReadBuffer(RemainingBytes());
         }
     }
 

@@ -10,7 +10,7 @@ namespace GarriTor.MP4Toolkit
 	{
 		public UuidBox(Box box) : base(box)
 		{
-			reader.ReadBuffer(BytesLeftInBox);
+			reader.ReadBuffer(RemainingBytes());
 		}
 	}
 }
